@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class PlayerAnimController : MonoBehaviour
+{
+    PlayerController m_Player;       //Player reference
+
+    void Awake()
+    {
+        // Set player reference.
+        m_Player = GetComponentInParent<PlayerController>();
+    }
+
+    /// <summary>
+    /// Animation events call these by method name, so renaming breaks them.
+    /// </summary>
+    public void AttackStart()
+    {
+        m_Player.AttackStart();
+    }
+
+    public void AttackEnd()
+    {
+        m_Player.AttackEnd();
+    }
+}
