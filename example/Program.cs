@@ -1,0 +1,113 @@
+// The start: the host's part of the game. It sets the project settings, registers the scenes,
+// loads scene 0, runs frames and feeds input read from standard input or from a file, one command a line:
+//   frames N | press NAME | release NAME | axis NAME VALUE | click OBJECT | print OBJECT | quit
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            Host.Boot();
+            string line;
+            while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length == 0 || w[0].StartsWith("#")) continue;
+                Console.WriteLine("> " + line.Trim());
+                switch (w[0])
+                {
+                    case "frames": Host.Frames(int.Parse(w[1], CultureInfo.InvariantCulture)); break;
+                    case "press": Input.SetButton(w[1], true); break;
+                    case "release": Input.SetButton(w[1], false); break;
+                    case "axis": Input.SetAxis(w[1], float.Parse(w[2], CultureInfo.InvariantCulture)); break;
+                    case "click": Host.Click(line.Trim().Substring(6).Trim()); break;
+                    case "print": Console.Write(Host.Describe(line.Trim().Substring(6).Trim())); break;
+                    case "quit": Application.Quit(); break;
+                    default: Console.WriteLine("unknown command: " + w[0]); break;
+                }
+            }
+            Console.WriteLine("ran " + Time.frameCount + " frames");
+            return 0;
+        }
+    }
+
+    /// <summary>What the engine host does: settings, scenes, the frame loop, and the inspector's view.</summary>
+    public static class Host
+    {
+        static bool s_Booted;
+
+        /// <summary>Project settings, the build's scene list, then scene 0.</summary>
+        public static void Boot()
+        {
+            if (s_Booted) { EngineLoop.Reset(); UnityEngine.SceneManagement.SceneManager.LoadScene(0); Frames(1); return; }
+            s_Booted = true;
+            ProjectSettings.Apply();
+            Scenes.Register();
+            EngineLoop.Start(typeof(UpdateManager).Assembly);
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n && !EngineLoop.QuitRequested; i++) EngineLoop.RunFrame();
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in EngineLoop.Objects) if (go.name == name) return go;
+            return null;
+        }
+
+        /// <summary>A mouse click on a UI button: invokes the onClick event of the object's component.</summary>
+        public static void Click(string name)
+        {
+            GameObject go = Find(name);
+            if (go == null || !go.activeInHierarchy) { Console.WriteLine("no active object " + name); return; }
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                PropertyInfo p = c.GetType().GetProperty("onClick");
+                if (p != null && c is Behaviour b && b.enabled) { p.GetValue(c).GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(p.GetValue(c), null); return; }
+            }
+            Console.WriteLine(name + " has no button");
+        }
+
+        /// <summary>Position, active state and the public fields and properties of each component.</summary>
+        public static string Describe(string name)
+        {
+            GameObject go = Find(name);
+            if (go == null) return "no object " + name + "\n";
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            sb.AppendLine(go.name + " active=" + go.activeInHierarchy + " position=" + go.transform.position);
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                sb.AppendLine("  " + c.GetType().Name);
+                for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                {
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                        sb.AppendLine("    " + f.Name + " = " + Show(() => f.GetValue(c)));
+                    foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                        if (p.GetIndexParameters().Length == 0 && p.CanRead)
+                            sb.AppendLine("    " + p.Name + " = " + Show(() => p.GetValue(c)));
+                }
+            }
+            return sb.ToString();
+        }
+
+        static string Show(Func<object> get)
+        {
+            try
+            {
+                object v = get();
+                return v == null || (v is UnityEngine.Object o && o == null) ? "null" : Convert.ToString(v, CultureInfo.InvariantCulture);
+            }
+            catch (Exception e) { return "(" + (e.InnerException ?? e).GetType().Name + ")"; }
+        }
+    }
+}
