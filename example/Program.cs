@@ -93,12 +93,15 @@ namespace Example
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                         sb.AppendLine("    " + f.Name + " = " + Show(() => f.GetValue(c)));
                     foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-                        if (p.GetIndexParameters().Length == 0 && p.CanRead)
+                        if (p.GetIndexParameters().Length == 0 && p.CanRead && Array.IndexOf(Instancing, p.Name) < 0)
                             sb.AppendLine("    " + p.Name + " = " + Show(() => p.GetValue(c)));
                 }
             }
             return sb.ToString();
         }
+
+        /// <summary>Getters that make a per-object copy as they are read; the inspector leaves them alone.</summary>
+        static readonly string[] Instancing = { "material", "materials", "mesh" };
 
         static string Show(Func<object> get)
         {

@@ -190,13 +190,14 @@ namespace UnityEngine
             if (o.m_Destroyed) return;
             if (o is GameObject go)
             {
-                foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
-                foreach (Component c in go.m_Components.ToArray()) DestroyNow(c);
-                go.m_Destroyed = true;
-                if (go.transform.m_Parent != null) go.transform.m_Parent.m_Children.Remove(go.transform);
+                Transform t = go.transform;
+                foreach (Transform child in t.m_Children.ToArray()) DestroyNow(child.gameObject);
+                for (int i = go.m_Components.Count - 1; i > 0; i--) DestroyNow(go.m_Components[i]);
+                go.m_Destroyed = t.m_Destroyed = true;
+                if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
                 GameObject.s_All.Remove(go);
             }
-            else if (o is Component c)
+            else if (o is Component c && !(o is Transform))
             {
                 if (c is Behaviour b && b.m_EnabledCalled) SetEnabledState(b, false);
                 if (c.m_Awoken && c is MonoBehaviour mb) Call(mb, "OnDestroy", null, false);
