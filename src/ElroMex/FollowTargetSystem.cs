@@ -53,9 +53,9 @@ namespace ElroMex
         void PausePatrol(Entity e, float time)
         {
             if (EntityManager.HasComponent<PausePatrolData>(e))
-                PostUpdateCommands.SetComponent(e, new PausePatrolData { Value = time });
+                PostUpdateCommands.SetComponent(e, new PausePatrolData(time));
             else
-                PostUpdateCommands.AddComponent(e, new PausePatrolData { Value = time });
+                PostUpdateCommands.AddComponent(e, new PausePatrolData(time));
         }
 
         protected override void OnUpdate()

@@ -1,4 +1,3 @@
-using INPUTFLAG = InputHistory.INPUTFLAG;
 using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using UnityEngine.Analytics;

@@ -217,7 +217,7 @@ namespace ElroMex
                             // collision checks.
                             m_EnemyGroup.RankData[val_indices[j].intValue] = new_rank = rank;
 
-                            if (fire_group.type == FIREGROUP.BATTLE && fire_group.group != 0)
+                            if (fire_group.type == FireGroupType.BATTLE && fire_group.group != 0)
                                 PostUpdateCommands.SetSharedComponent(value_entity, new FireGroup(fire_group.type, 0, 0));
                             else if (fire_group.group != i || fire_group.length != val_indices.Count)
                                 PostUpdateCommands.SetSharedComponent(value_entity, new FireGroup(fire_group.type, i, val_indices.Count));

@@ -1,0 +1,11 @@
+using Unity.Entities;
+
+namespace ElroMex
+{
+    /// <summary>
+    /// Tag of an alarm bell's entity.
+    /// </summary>
+    public struct AlarmBellData : IComponentData
+    {
+    }
+}

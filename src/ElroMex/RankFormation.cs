@@ -1,0 +1,12 @@
+namespace ElroMex
+{
+    /// <summary>
+    /// Shape of a formation of ranked units.
+    /// </summary>
+    public enum RankFormation
+    {
+        ThreeByThree,
+        ThreeByTwo,
+        TwoByTwo
+    }
+}

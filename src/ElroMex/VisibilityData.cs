@@ -1,0 +1,12 @@
+using Unity.Entities;
+
+namespace ElroMex
+{
+    /// <summary>
+    /// Current visibility of a character.
+    /// </summary>
+    public struct VisibilityData : IComponentData
+    {
+        public VISIBILITY Value;
+    }
+}
