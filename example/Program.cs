@@ -65,17 +65,11 @@ namespace Example
             return null;
         }
 
-        /// <summary>A mouse click on a UI button: invokes the onClick event of the object's component.</summary>
+        /// <summary>A mouse click on a UI button, through the event system as a pointer would.</summary>
         public static void Click(string name)
         {
             GameObject go = Find(name);
-            if (go == null || !go.activeInHierarchy) { Console.WriteLine("no active object " + name); return; }
-            foreach (Component c in go.GetComponents<Component>())
-            {
-                PropertyInfo p = c.GetType().GetProperty("onClick");
-                if (p != null && c is Behaviour b && b.enabled) { p.GetValue(c).GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(p.GetValue(c), null); return; }
-            }
-            Console.WriteLine(name + " has no button");
+            if (go == null || !UnityEngine.EventSystems.EventSystem.Click(go)) Console.WriteLine("nothing to click on " + name);
         }
 
         /// <summary>Position, active state and the public fields and properties of each component.</summary>
@@ -88,7 +82,8 @@ namespace Example
             foreach (Component c in go.GetComponents<Component>())
             {
                 sb.AppendLine("  " + c.GetType().Name);
-                for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                if (c is Transform) continue;
+                for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                         sb.AppendLine("    " + f.Name + " = " + Show(() => f.GetValue(c)));

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events (engine): events that really call their listeners.
+// Stand-in for UnityEngine.Events (engine): events that really call their listeners, both those added
+// at run time and the calls a designer wired in a scene or prefab (kept through Instantiate).
 using System;
 using System.Collections.Generic;
 
@@ -11,8 +12,28 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
+        /// <summary>A designer-wired call: a method by name on a target object, with an optional fixed argument.</summary>
+        [Serializable]
+        class PersistentCall { public Object target; public string method; public object argument; public bool hasArgument; }
+
+        List<PersistentCall> m_Calls = new List<PersistentCall>();
         [NonSerialized] internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+
         public void RemoveAllListeners() { m_Listeners.Clear(); }
+
+        /// <summary>Host entry: wires a call the way the editor's inspector does.</summary>
+        public void AddPersistentListener(Object target, string methodName) { m_Calls.Add(new PersistentCall { target = target, method = methodName }); }
+
+        public void AddPersistentListener(Object target, string methodName, object argument)
+        {
+            m_Calls.Add(new PersistentCall { target = target, method = methodName, argument = argument, hasArgument = true });
+        }
+
+        internal void InvokePersistent()
+        {
+            foreach (PersistentCall c in m_Calls.ToArray())
+                if (c.target != null) EngineLoop.Call(c.target, c.method, c.argument, c.hasArgument);
+        }
     }
 
     [Serializable]
@@ -20,7 +41,11 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
-        public void Invoke() { foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction)d)(); }
+        public void Invoke()
+        {
+            InvokePersistent();
+            foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction)d)();
+        }
     }
 
     [Serializable]
@@ -28,6 +53,10 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent();
+            foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
+        }
     }
 }

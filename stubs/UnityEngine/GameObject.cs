@@ -66,6 +66,7 @@ namespace UnityEngine
 
         internal Component AddComponentNoRequire(Type type)
         {
+            if (type == typeof(RectTransform)) return RectTransform.Install(this);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);

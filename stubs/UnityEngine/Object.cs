@@ -105,6 +105,7 @@ namespace UnityEngine
             go.transform.localPosition = src.transform.localPosition;
             go.transform.localRotation = src.transform.localRotation;
             go.transform.localScale = src.transform.localScale;
+            if (src.transform is RectTransform) map[src.transform] = RectTransform.Install(go);
             for (int i = 1; i < src.m_Components.Count; i++)
             {
                 Component c = src.m_Components[i];

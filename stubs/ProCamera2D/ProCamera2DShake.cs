@@ -1,0 +1,50 @@
+// Stand-in for Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake (ProCamera2D asset): records shake requests by preset index; the camera does not move.
+using System;
+using UnityEngine;
+
+namespace Com.LuisPedroFonseca.ProCamera2D
+{
+    /// <summary>
+    /// Shake extension. Instance throws a UnityException when the scene has none (callers catch it).
+    /// Shake(i) records i as <see cref="LastPreset"/>, counts it and sets <see cref="IsShaking"/>.
+    /// </summary>
+    public class ProCamera2DShake : BasePC2D
+    {
+        static ProCamera2DShake s_Instance;
+
+        /// <summary>Test view: last preset index requested (-1 before any), number of requests, shaking now.</summary>
+        [NonSerialized] public int LastPreset = -1;
+        [NonSerialized] public int ShakeCount;
+        [NonSerialized] public bool IsShaking;
+
+        public static ProCamera2DShake Instance
+        {
+            get
+            {
+                if (s_Instance == null)
+                {
+                    ProCamera2DShake[] all = FindObjectsOfType<ProCamera2DShake>();
+                    s_Instance = all.Length > 0 ? all[0] : null;
+                }
+                if (s_Instance == null) throw new MissingShakeException();
+                return s_Instance;
+            }
+        }
+
+        internal override void EngineAwake() { if (s_Instance == null) s_Instance = this; }
+
+        public void Shake(int presetIndex)
+        {
+            LastPreset = presetIndex;
+            ShakeCount++;
+            IsShaking = true;
+        }
+
+        public void StopShaking() { IsShaking = false; }
+
+        sealed class MissingShakeException : UnityException
+        {
+            public override string Message { get { return "No ProCamera2DShake in the scene."; } }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.AudioRolloffMode (engine enum): how a 3D sound fades with distance.
+namespace UnityEngine
+{
+    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1 }
+}

@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.Ray (engine math type): an origin and a unit direction (Camera.ScreenPointToRay -> Physics.Raycast).
+namespace UnityEngine
+{
+    /// <summary>A half-line; the direction is normalized.</summary>
+    public struct Ray
+    {
+        Vector3 m_Origin;
+        Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+
+        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+        public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
+    }
+}

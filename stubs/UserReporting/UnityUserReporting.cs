@@ -1,0 +1,27 @@
+// Stand-in for the user-reporting plugin (Unity.Cloud.UserReporting.Plugin): configuring and report requests are recorded and logged; nothing is sent.
+using UnityEngine;
+
+namespace Unity.Cloud.UserReporting
+{
+    /// <summary>The reporting client that Configure creates.</summary>
+    public class UserReportingClient
+    {
+        /// <summary>Test view: reports asked for through this client.</summary>
+        public int ReportsRequested { get; internal set; }
+    }
+}
+
+namespace Unity.Cloud.UserReporting.Plugin
+{
+    /// <summary>Entry to the plugin: Configure creates the current client and logs one line.</summary>
+    public static class UnityUserReporting
+    {
+        public static UserReportingClient CurrentClient { get; set; }
+
+        public static void Configure()
+        {
+            CurrentClient = new UserReportingClient();
+            Debug.Log("UserReporting: configured");
+        }
+    }
+}
