@@ -1,4 +1,5 @@
 using System;
+using ElroMex;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "NewAbility")]

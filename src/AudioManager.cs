@@ -1,4 +1,4 @@
-using ElroMex.HitboxManager;
+using static ElroMex.HitboxManager;
 using System.Collections.Generic;
 using UnityEngine;
 

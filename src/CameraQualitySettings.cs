@@ -1,5 +1,4 @@
 using UnityEngine;
-using MainMenu;
 
 public class CameraQualitySettings : MonoBehaviour
 {

@@ -9,7 +9,7 @@ public class MP_TEST_SPAWNER : MPTESTSPAWNERBehavior
         
 		// The server spawns player controller 0 and clients spawn 1, so the host and those who
 		// join get different controllers.
-		PlayerController player = BeardedManStudios.Forge.Networking.Unity.NetworkManager.Instance.InstantiatePlayerController(BeardedManStudios.Forge.Networking.Unity.NetworkManager.Instance.IsServer ? 0 : 1).GetComponentInChildren<PlayerController>();
+		ElroMex.PlayerController player = BeardedManStudios.Forge.Networking.Unity.NetworkManager.Instance.InstantiatePlayerController(BeardedManStudios.Forge.Networking.Unity.NetworkManager.Instance.IsServer ? 0 : 1).GetComponentInChildren<ElroMex.PlayerController>();
             
 		// The camera follows the local player with full horizontal and vertical influence and no
 		// blend duration.

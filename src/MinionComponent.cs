@@ -25,7 +25,7 @@ public class MinionComponent : ComponentDataWrapper<MinionData>
                 for (int i = 0; i < entities.Length; i++)
                 {
                     var child = entities[i];
-                    if (manager.HasComponent<PlayerController>(child))
+                    if (manager.HasComponent<ElroMex.PlayerController>(child))
                     {
                         // The loop does not stop at the first match, so with several same-team
                         // players the last one found becomes master. MaxRange is carried over.

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class PlayerAnimController : MonoBehaviour
 {
-    PlayerController m_Player;       //Player reference
+    ElroMex.PlayerController m_Player;       //Player reference
 
     void Awake()
     {
         // Set player reference.
-        m_Player = GetComponentInParent<PlayerController>();
+        m_Player = GetComponentInParent<ElroMex.PlayerController>();
     }
 
     /// <summary>

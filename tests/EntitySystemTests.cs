@@ -47,5 +47,50 @@ namespace Tests
             Assert.Equal(50f, em.GetComponentData<MoraleData>(foe).Value);
             Assert.Equal(50f, em.GetComponentData<MoraleData>(far).Value);
         }
+    
+
+        [Fact]
+        public void PatrolSteersToTheEndOfItsRangeTurnsPausesAndWalksBack()
+        {
+            NewWorld();
+            GameObject guard = new GameObject("Guard");
+            guard.SetActive(false);
+            guard.transform.position = new Vector3(10, 3, 0);
+            guard.AddComponent<PatrolComponent>().Value = new PatrolData(4, 1);
+            guard.AddComponent<JoystickComponent>();
+            guard.AddComponent<InputComponent>();
+            guard.AddComponent<TeamComponent>().Value = new TeamData(TEAM.HUNTER);
+            guard.SetActive(true);
+            GameObjectEntity goe = guard.GetComponent<GameObjectEntity>();
+            EntityManager em = goe.EntityManager;
+            Entity e = goe.Entity;
+
+            // The origin comes through the command buffer, so the first update does not steer yet.
+            EngineLoop.RunFrame();
+            Assert.Equal(new float2(10, 3), em.GetComponentData<PatrolOriginData>(e).Value);
+            Assert.Equal(0f, em.GetComponentData<JoystickData>(e).Value.x);
+            EngineLoop.RunFrame();
+            Assert.Equal(1f, em.GetComponentData<JoystickData>(e).Value.x);
+
+            guard.transform.position = new Vector3(11.5f, 3, 0);
+            EngineLoop.RunFrame();
+            Assert.Equal(0.75f, em.GetComponentData<JoystickData>(e).Value.x);
+
+            guard.transform.position = new Vector3(12.5f, 3, 0);
+            EngineLoop.RunFrame();
+            Assert.Equal(-1f, em.GetComponentData<PatrolData>(e).direction);
+            Assert.Equal(0f, em.GetComponentData<JoystickData>(e).Value.x);
+            float pause = em.GetComponentData<PausePatrolData>(e).timeRemaining;
+            Assert.InRange(pause, 0.5f, 5f);
+
+            // While paused the patrol group skips the guard; the countdown's writes land each frame.
+            EngineLoop.RunFrame();
+            Assert.True(em.GetComponentData<PausePatrolData>(e).timeRemaining < pause);
+            Assert.Equal(0f, em.GetComponentData<JoystickData>(e).Value.x);
+            int frames = 0;
+            while (em.HasComponent<PausePatrolData>(e) && frames++ < 400) EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+            Assert.Equal(-0.75f, em.GetComponentData<JoystickData>(e).Value.x);
+        }
     }
 }

@@ -87,7 +87,7 @@ namespace ElroMex
                         PostUpdateCommands.CreateEntity();
                         PostUpdateCommands.AddComponent(notif);
 
-                        ent.CastAlertableAudio(notif, announce: true);
+                        ent.CastAlertableAudio(notif, true);
                         ent.EVENT_PLAY_AUDIO(new FMODAudioEvent.Data { attached = true, eventName = "event:/NPC/Speech/NPC_Speech_TargetSighted" });
                     }
 

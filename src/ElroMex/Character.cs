@@ -2152,7 +2152,7 @@ namespace ElroMex
         {
         }
 
-        public void EVENT_SHAKE_CAMERA(int value)
+        public void EVENT_SHAKE_CAMERA(int value = 0)
         {
             try
             {

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using Unity.Entities;
 using Unity.Mathematics;
+using Unity.Transforms;
 using FMODUnity;
 
 namespace ElroMex

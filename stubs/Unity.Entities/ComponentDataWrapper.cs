@@ -32,15 +32,7 @@ namespace Unity.Entities
     }
 
     /// <summary>Base of SharedComponentDataWrapper&lt;T&gt;.</summary>
-    [RequireComponent(typeof(GameObjectEntity))]
-    public abstract class SharedComponentDataWrapperBase : MonoBehaviour
-    {
-        internal abstract Type DataType { get; }
-        internal abstract object BoxedValue { get; }
-
-        void OnEnable() { WrapperLink.Add(this, DataType, BoxedValue); }
-        void OnDisable() { WrapperLink.Remove(this, DataType); }
-    }
+    public abstract class SharedComponentDataWrapperBase : ComponentDataWrapperBase { }
 
     /// <summary>Puts a shared T on the GameObject's entity; Value set later is written to the entity too.</summary>
     public class SharedComponentDataWrapper<T> : SharedComponentDataWrapperBase where T : struct, ISharedComponentData

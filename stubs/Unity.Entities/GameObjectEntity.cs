@@ -47,7 +47,6 @@ namespace Unity.Entities
             {
                 if (c.m_Destroyed || !(c is Behaviour b) || !b.enabled) continue;
                 if (c is ComponentDataWrapperBase w) manager.AddOrSetBoxed(entity, w.DataType, w.BoxedValue);
-                else if (c is SharedComponentDataWrapperBase s) manager.AddOrSetBoxed(entity, s.DataType, s.BoxedValue);
             }
             m_Manager = manager;
             m_Entity = entity;
