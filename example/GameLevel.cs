@@ -1,6 +1,12 @@
 // Scene 1: the game level, laid out as a designer would (camera rig, navigation, ground, player,
 // enemies, door, pickup, ladder, alarm bell, wave and spawn managers).
+using Com.LuisPedroFonseca.ProCamera2D;
+using ElroMex;
+using FMODUnity;
+using Unity.Entities;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using static Example.Designer;
 
 namespace Example
@@ -9,8 +15,126 @@ namespace Example
     {
         public static void Build()
         {
-            GameObject cam = Object("Main Camera", null, typeof(Camera));
+            // Ground: the floor, a wall over the door, and a passable platform reached by the ladder.
+            Solid("Ground", new Vector2(10, -1), new Vector2(76, 2), ProjectSettings.Default);
+            Solid("Wall", new Vector2(20, 6.5f), new Vector2(0.5f, 7), ProjectSettings.Foreground);
+            Solid("Platform", new Vector2(15.25f, 4.75f), new Vector2(3.5f, 0.5f), ProjectSettings.PassableTerrain);
+            // The ladder up to the platform: its trigger is Height tall, its foot (child 0) sits below it, as
+            // Ladder.OnValidate lays them out in the editor.
+            GameObject ladder = Object("Ladder", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Ladder));
+            ladder.transform.position = new Vector3(13, 3.5f);
+            ladder.GetComponent<Ladder>().Height = 7;
+            ladder.GetComponent<BoxCollider2D>().isTrigger = true;
+            ladder.GetComponent<BoxCollider2D>().size = new Vector2(1, 7);
+            GameObject foot = Object("Ladder Foot", ladder.transform, typeof(BoxCollider2D));
+            foot.transform.localPosition = new Vector3(0, -3.75f);
+            foot.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
+
+            GameObject player = Prefabs.Player(new Vector3(0, 0));
+            Character hero = player.GetComponentInChildren<Character>();
+
+            GameObject cam = Object("Main Camera", null, typeof(Camera), typeof(ProCamera2D), typeof(ProCamera2DPixelPerfect), typeof(ProCamera2DShake),
+                typeof(CameraBounds), typeof(CameraQualitySettings));
             cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 2, -10);
+            cam.GetComponent<Camera>().orthographic = true;
+            cam.GetComponent<Camera>().orthographicSize = 6;
+            cam.GetComponent<ProCamera2D>().CameraTargets.Add(new CameraTarget { TargetTransform = player.transform, TargetOffset = new Vector2(0, 2) });
+            CameraQualitySettings quality = cam.GetComponent<CameraQualitySettings>();
+            quality.HighQualityLayers = quality.LowQualityLayers = ~0;
+            quality.ChildCameras = new GameObject[0];
+            Object("EventSystem", null, typeof(EventSystem));
+            Set(Object("Effects", null, typeof(EffectSpawner)).GetComponent<EffectSpawner>(), "m_Effects", Prefabs.Effects);
+            StudioEventEmitter emitter = Object("Stealth Music", null, typeof(StudioEventEmitter)).GetComponent<StudioEventEmitter>();
+            emitter.Event = "event:/Music/Stealth";
+            StealthMusicManager stealth = emitter.gameObject.AddComponent<StealthMusicManager>();
+            stealth.m_Player = (ElroMex.PlayerController)hero;
+            stealth.m_Emitter = emitter;
+
+            // Guards: one patrolling the yard, one with a vision cone near the bell.
+            Prefabs.FootmanAt("Footman A", new Vector3(8, 0.5f), 6, 1, false);
+            Prefabs.FootmanAt("Footman B", new Vector3(27, 0.5f), 6, 1, true);
+
+            // The alarm bell in the guards' yard; the reinforcements answer it.
+            GameObject bell = Object("Alarm Bell", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEventSound), typeof(AlarmBell));
+            bell.transform.position = new Vector3(34, 2.5f);
+            bell.GetComponent<Animator>().runtimeAnimatorController = Assets.BellController;
+            Set(bell.GetComponent<AlarmBell>(), "m_Animator", bell.GetComponent<Animator>());
+
+            // A locked door (one key) that guards open and shut as they pass; unlocking opens it and rings the bell.
+            GameObject door = Object("Door", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Door));
+            door.transform.position = new Vector3(20, 0);
+            door.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 3);
+            door.GetComponent<BoxCollider2D>().offset = new Vector2(0, 1.5f);
+            Door d = door.GetComponent<Door>();
+            Set(d, "m_OpenSprite", Assets.Sprite("Door Open"));
+            Set(d, "m_ShutSprite", Assets.Sprite("Door Shut"));
+            Set(d, "m_RequiredKeys", 1);
+            Wire(d, "m_OnUnlock", d, "Open", false);
+            Wire(d, "m_OnUnlock", bell.GetComponent<AlarmBell>(), "Activate", false);
+            d.openDoor = "event:/Objects/Door_Open";
+            d.closeDoor = "event:/Objects/Door_Close";
+
+            GameObject key = Object("Key", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Pickup));
+            key.transform.position = new Vector3(16, 5.5f);
+            key.GetComponent<SpriteRenderer>().sprite = Assets.Sprite("Key");
+            key.GetComponent<Pickup>().pickupSound = "event:/Objects/Key_Pickup";
+
+            // Reinforcements answer the alarm bell: spawned out of sight, counted on the HUD.
+            Spawner[] spawners = { Spawn("Spawner West", -26), Spawn("Spawner East", 44) };
+            GameObject waves = Object("Reinforcements", null, typeof(WaveManager));
+            WaveManager wm = waves.GetComponent<WaveManager>();
+            Set(wm, "m_Target", hero);
+            Set(wm, "m_SpawnLocation", spawners);
+            Set(wm, "m_StartImmedietely", false);
+            Set(wm, "m_TrackOnHUD", true);
+            Set(wm, "m_Waves", new[] { new WaveManager.Wave { units = new[] { new WaveManager.Wave.Unit { characters = new[] { Prefabs.Footman, Prefabs.Footman }, alert = 30, countedTowardsWaveCompletion = true } } } });
+            Set(wm, "m_OnWaveComplete", new WaveManager.WaveCompleteEvent());
+            Set(wm, "m_OnAllWavesComplete", new WaveManager.CompleteEvent());
+            Wire(wm, "m_OnAllWavesComplete", hero, "LevelComplete", null);
+            Set(bell.GetComponent<AlarmBell>(), "m_GuardsToAnswerAlarm", wm);
+
+            // Later on a berserk hunter comes for the player from a hidden spawn point.
+            SpawnManager mobs = Object("Hunting Party", null, typeof(SpawnManager)).GetComponent<SpawnManager>();
+            mobs.m_MaxLiveEnemies = 8;
+            mobs.m_Target = hero;
+            mobs.m_SpawnLocation = spawners;
+            mobs.m_MobSpawner = new[] { new SpawnManager.MobSpawner { enemies = new[] { Prefabs.Footman }, options = SpawnManager.SPAWN_OPTIONS.START_TIME, timeUntilStart = 25 } };
+
+            // The platform graph, baked over the level's ground (the editor bakes it when the bounds are set).
+            NavigationDataGenerator nav = Object("Navigation", null, typeof(NavigationDataGenerator)).GetComponent<NavigationDataGenerator>();
+            nav.startX = -28;
+            nav.startY = 1;
+            nav.endX = 48;
+            nav.endY = 12;
+            SceneManager.sceneLoaded += Bake;
+        }
+
+        /// <summary>
+        /// The editor's bake: once the level's colliders are live, the generator's OnValidate scans them, as it
+        /// does in the editor when the designer sets its bounds (the scene then holds the baked graph).
+        /// </summary>
+        static void Bake(Scene scene, LoadSceneMode mode)
+        {
+            SceneManager.sceneLoaded -= Bake;
+            foreach (NavigationDataGenerator nav in UnityEngine.Object.FindObjectsOfType<NavigationDataGenerator>())
+                typeof(NavigationDataGenerator).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(nav, null);
+        }
+
+        public static void Solid(string name, Vector2 centre, Vector2 size, int layer)
+        {
+            GameObject go = Object(name, null, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            go.layer = layer;
+            go.transform.position = centre;
+            go.GetComponent<BoxCollider2D>().size = size;
+            go.GetComponent<SpriteRenderer>().sprite = Assets.Sprite(name);
+        }
+
+        static Spawner Spawn(string name, float x)
+        {
+            GameObject go = Object(name, null, typeof(Spawner));
+            go.transform.position = new Vector3(x, 0.5f);
+            return go.GetComponent<Spawner>();
         }
     }
 }

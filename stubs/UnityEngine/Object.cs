@@ -156,11 +156,12 @@ namespace UnityEngine
             {
                 if (t.IsValueType && t.Namespace != null && (t.Namespace.StartsWithOrdinal("UnityEngine") || t.Namespace.StartsWithOrdinal("Unity."))) return v;
                 object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    object fv = f.IsNotSerialized ? Skip : CopyValue(f.GetValue(v), map);
-                    if (fv != Skip) f.SetValue(copy, fv);
-                }
+                for (Type b = t; b != null && b != typeof(object) && b != typeof(ValueType); b = b.BaseType)
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object fv = f.IsNotSerialized ? Skip : CopyValue(f.GetValue(v), map);
+                        if (fv != Skip) f.SetValue(copy, fv);
+                    }
                 return copy;
             }
             return Skip;
