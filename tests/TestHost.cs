@@ -12,7 +12,17 @@ namespace Tests
         static int s_Scene = -1;
         static Action s_Build;
 
+        /// <summary>A scene of the test's own, laid out with the example's builders.</summary>
         public static void Load(Action build)
+        {
+            s_Build = build;
+            Open(-1);
+        }
+
+        /// <summary>The example's title scene (scene 0).</summary>
+        public static void Title() { Open(Scenes.TitleScene); }
+
+        static void Open(int scene)
         {
             if (s_Scene < 0)
             {
@@ -22,8 +32,7 @@ namespace Tests
             EngineLoop.Reset();
             World.DisposeAllWorlds();
             World.Initialize(typeof(ElroMex.Character).Assembly);
-            s_Build = build;
-            SceneManager.LoadScene(s_Scene);
+            SceneManager.LoadScene(scene < 0 ? s_Scene : scene);
             EngineLoop.RunFrame();
         }
 

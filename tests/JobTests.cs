@@ -1,0 +1,98 @@
+using ElroMex;
+using Example;
+using FMOD.Studio;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The player's jobs, from the menu into the level, as the example lays them out.</summary>
+    public class JobTests
+    {
+        [Fact]
+        public void TheMenusStartButtonLeavesTheMenuForTheLevel()
+        {
+            TestHost.Title();
+            TestHost.Frames(30);
+            Assert.NotNull(Host.Find("Menu"));
+            Assert.True(EventSystem.Click(Host.Find("Start")));
+            TestHost.Frames(200);
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
+            Assert.Null(Host.Find("Menu"));
+            Assert.Null(Host.Find("ScenePreviewer"));
+            Assert.NotNull(Host.Find("Player"));
+        }
+
+        [Fact]
+        public void AVolumeSettingStepsItsBusAndLabel()
+        {
+            TestHost.Title();
+            TestHost.Frames(30);
+            float before = MainMenu.Settings.MasterVolume;
+            EventSystem.Click(Host.Find("Master Volume -"));
+            float after = Mathf.Clamp01(before - 0.1f);
+            Assert.Equal(after, MainMenu.Settings.MasterVolume, 4);
+            RuntimeManager.GetBus("bus:/Master").getVolume(out float volume);
+            Assert.Equal(after, volume, 4);
+            Assert.Equal("Master Volume [" + Mathf.RoundToInt(after * 100).ToString("00") + "]", Host.Find("Master Volume").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void ThePlayerWalksWithTheStickAndStopsWithoutIt()
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(40, 2), ProjectSettings.Default);
+                Prefabs.Player(new Vector3(0, 0));
+            });
+            Transform player = Host.Find("Player").transform;
+            TestHost.Frames(30);
+            Input.SetAxis("L_XAxis_1", 1);
+            TestHost.Frames(60);
+            Input.SetAxis("L_XAxis_1", 0);
+            float walked = player.position.x;
+            Assert.True(walked > 1);
+            TestHost.Frames(60);
+            Assert.InRange(player.position.x, walked, walked + 0.5f);
+        }
+
+        [Fact]
+        public void ThePlayerPicksUpAKeyAndUnlocksADoorWithIt()
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(40, 2), ProjectSettings.Default);
+                Prefabs.Player(new Vector3(0, 0));
+                GameObject key = Designer.Object("Key", null, typeof(Unity.Entities.GameObjectEntity), typeof(SpriteRenderer), typeof(Pickup));
+                key.transform.position = new Vector3(0.5f, 0.5f);
+                GameObject door = Designer.Object("Door", null, typeof(Unity.Entities.GameObjectEntity), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Door));
+                door.transform.position = new Vector3(2.5f, 0);
+                Door d = door.GetComponent<Door>();
+                Designer.Set(d, "m_RequiredKeys", 1);
+                Designer.Wire(d, "m_OnUnlock", d, "Open", false);
+            });
+            Character player = Host.Find("Player").GetComponentInChildren<Character>();
+            BoxCollider2D doorway = Host.Find("Door").GetComponent<BoxCollider2D>();
+            TestHost.Frames(80);
+            Assert.True(doorway.enabled);
+            Interact();
+            Assert.Equal(1, player.Keys);
+            Assert.Null(Host.Find("Key"));
+            Interact();
+            Assert.False(doorway.enabled);
+        }
+
+        /// <summary>D-pad up: the player's interact input.</summary>
+        static void Interact()
+        {
+            Input.SetAxis("DPad_YAxis_1", -1);
+            TestHost.Frames(3);
+            Input.SetAxis("DPad_YAxis_1", 0);
+            TestHost.Frames(3);
+        }
+    }
+}
