@@ -8,16 +8,16 @@ namespace Unity.Entities
     public struct ComponentDataArray<T> where T : struct, IComponentData
     {
         readonly EntityManager m_Manager;
-        readonly Entity[] m_Entities;
+        readonly EntityArray m_Entities;
 
-        internal ComponentDataArray(EntityManager manager, Entity[] entities) { m_Manager = manager; m_Entities = entities; }
+        internal ComponentDataArray(EntityManager manager, Entity[] entities) { m_Manager = manager; m_Entities = new EntityArray(manager, entities); }
 
-        public int Length { get { return m_Entities != null ? m_Entities.Length : 0; } }
+        public int Length { get { return m_Entities.Length; } }
 
         public T this[int index]
         {
-            get { Check(index); return m_Manager.GetComponentData<T>(m_Entities[index]); }
-            set { Check(index); m_Manager.SetComponentData(m_Entities[index], value); }
+            get { return m_Manager.GetComponentData<T>(m_Entities[index]); }
+            set { m_Manager.SetComponentData(m_Entities[index], value); }
         }
 
         // Copies dst.Length elements, starting at startIndex, into dst from its index 0.
@@ -25,11 +25,6 @@ namespace Unity.Entities
         {
             if (startIndex < 0 || startIndex + dst.Length > Length) throw new ArgumentOutOfRangeException(nameof(startIndex));
             for (int i = 0; i < dst.Length; i++) dst[i] = this[startIndex + i];
-        }
-
-        void Check(int index)
-        {
-            if ((uint)index >= (uint)Length) throw new IndexOutOfRangeException("Index " + index + " is out of range of '" + Length + "' Length.");
         }
     }
 }

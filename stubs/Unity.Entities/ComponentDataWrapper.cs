@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Unity.Entities
 {
-    /// <summary>Base of ComponentDataWrapper&lt;T&gt;.</summary>
+    /// <summary>Base of both wrappers, as GameObjectEntity sees them: the data type and the current value.</summary>
     [RequireComponent(typeof(GameObjectEntity))]
     public abstract class ComponentDataWrapperBase : MonoBehaviour
     {
@@ -17,7 +17,7 @@ namespace Unity.Entities
     }
 
     /// <summary>Puts a T on the GameObject's entity; Value set later is written to the entity too.</summary>
-    public class ComponentDataWrapper<T> : ComponentDataWrapperBase where T : struct, IComponentData
+    public abstract class DataWrapper<T> : ComponentDataWrapperBase where T : struct
     {
         [SerializeField] T m_SerializedData;
 
@@ -31,23 +31,11 @@ namespace Unity.Entities
         internal override object BoxedValue { get { return m_SerializedData; } }
     }
 
-    /// <summary>Base of SharedComponentDataWrapper&lt;T&gt;.</summary>
-    public abstract class SharedComponentDataWrapperBase : ComponentDataWrapperBase { }
+    /// <summary>Wraps per-entity data.</summary>
+    public class ComponentDataWrapper<T> : DataWrapper<T> where T : struct, IComponentData { }
 
-    /// <summary>Puts a shared T on the GameObject's entity; Value set later is written to the entity too.</summary>
-    public class SharedComponentDataWrapper<T> : SharedComponentDataWrapperBase where T : struct, ISharedComponentData
-    {
-        [SerializeField] T m_SerializedData;
-
-        public T Value
-        {
-            get { return m_SerializedData; }
-            set { m_SerializedData = value; WrapperLink.Set(this, typeof(T), value); }
-        }
-
-        internal override Type DataType { get { return typeof(T); } }
-        internal override object BoxedValue { get { return m_SerializedData; } }
-    }
+    /// <summary>Wraps shared data.</summary>
+    public class SharedComponentDataWrapper<T> : DataWrapper<T> where T : struct, ISharedComponentData { }
 
     /// <summary>Writes a wrapper's value to the entity of its GameObject, if that entity exists.</summary>
     internal static class WrapperLink

@@ -29,7 +29,7 @@ namespace Unity.Entities
             m_None = none.ToArray();
         }
 
-        internal bool IsEmptyIgnoreFilter { get { return !m_Manager.Any(m_All, m_None); } }
+        internal bool IsEmptyIgnoreFilter { get { return m_Manager.Query(m_All, m_None, null, null).Length == 0; } }
 
         internal Entity[] Entities() { return m_Manager.Query(m_All, m_None, m_FilterType, m_FilterValue); }
 

@@ -18,7 +18,5 @@ namespace Unity.Entities
         public static ComponentType Subtractive<T>() { return new ComponentType(typeof(T), Access.Subtractive); }
 
         public static implicit operator ComponentType(Type type) { return new ComponentType(type, Access.ReadWrite); }
-
-        public override string ToString() { return (m_Access == Access.Subtractive ? "-" : "") + (m_Type != null ? m_Type.Name : "None"); }
     }
 }

@@ -26,24 +26,21 @@ namespace Unity.Entities
 
             internal readonly List<Command> commands = new List<Command>();
             int m_Created;
-            Entity m_LastCreated;
-            bool m_HasCreated;
 
             internal Entity Create()
             {
                 m_Created++;
-                m_LastCreated = new Entity { Index = -m_Created, Version = 0 };
-                m_HasCreated = true;
-                commands.Add(new Command { op = Op.Create, entity = m_LastCreated });
-                return m_LastCreated;
+                commands.Add(new Command { op = Op.Create, entity = LastCreated });
+                return LastCreated;
             }
 
+            // The placeholder of the n-th entity this recording creates is Index -n, Version 0.
             internal Entity LastCreated
             {
                 get
                 {
-                    if (!m_HasCreated) throw new InvalidOperationException("AddComponent without an entity needs a CreateEntity first.");
-                    return m_LastCreated;
+                    if (m_Created == 0) throw new InvalidOperationException("AddComponent without an entity needs a CreateEntity first.");
+                    return new Entity { Index = -m_Created, Version = 0 };
                 }
             }
 
@@ -58,7 +55,6 @@ namespace Unity.Entities
                 Command[] list = commands.ToArray();
                 commands.Clear();
                 m_Created = 0;
-                m_HasCreated = false;
                 Dictionary<int, Entity> created = new Dictionary<int, Entity>();
                 foreach (Command c in list)
                 {

@@ -24,17 +24,11 @@ namespace Unity.Entities
 
         internal EntityManager() { }
 
-        internal int EntityCount { get { return m_Order.Count; } }
-
-        public Entity CreateEntity(params ComponentType[] types)
+        public Entity CreateEntity()
         {
             Record r = new Record { entity = new Entity { Index = m_NextIndex++, Version = 1 } };
             m_Records.Add(r.entity.Index, r);
             m_Order.Add(r);
-            if (types != null)
-                foreach (ComponentType t in types)
-                    if (t.m_Access != ComponentType.Access.Subtractive && IsDataType(t.m_Type) && !r.data.ContainsKey(t.m_Type))
-                        r.data.Add(t.m_Type, Activator.CreateInstance(t.m_Type));
             return r.entity;
         }
 
@@ -92,8 +86,8 @@ namespace Unity.Entities
         // Component T of the entity's GameObject, or null if it has none.
         public T GetComponentObject<T>(Entity entity) where T : Component
         {
-            Record r = Require(entity);
-            return r.gameObject != null && !r.gameObject.m_Destroyed ? (T)r.gameObject.GetComponentOf(typeof(T)) : null;
+            GameObject go = Require(entity).gameObject;
+            return go != null ? go.GetComponent<T>() : null;
         }
 
         // Every live entity, in creation order.
@@ -119,11 +113,6 @@ namespace Unity.Entities
 
         // ---- storage used by the other stand-ins ----
 
-        internal static bool IsDataType(Type t)
-        {
-            return t.IsValueType && (typeof(IComponentData).IsAssignableFrom(t) || typeof(ISharedComponentData).IsAssignableFrom(t));
-        }
-
         internal Record Find(Entity entity)
         {
             return m_Records.TryGetValue(entity.Index, out Record r) && r.entity.Version == entity.Version ? r : null;
@@ -136,28 +125,25 @@ namespace Unity.Entities
             return r;
         }
 
-        internal static bool Has(Record r, Type type)
+        static bool Has(Record r, Type type)
         {
             if (typeof(Component).IsAssignableFrom(type))
-                return r.gameObject != null && !r.gameObject.m_Destroyed && r.gameObject.GetComponentOf(type) != null;
+                return r.gameObject != null && r.gameObject.GetComponentOf(type) != null;
             return r.data.ContainsKey(type);
         }
 
-        internal object GetBoxed(Entity entity, Type type)
-        {
-            Record r = Require(entity);
-            if (!r.data.TryGetValue(type, out object v))
-                throw new ArgumentException("A component with type " + type.Name + " has not been added to the entity " + entity + ".");
-            return v;
-        }
-
-        internal void SetBoxed(Entity entity, Type type, object value)
+        // The entity's record, which must hold data of the type.
+        Record RequireData(Entity entity, Type type)
         {
             Record r = Require(entity);
             if (!r.data.ContainsKey(type))
                 throw new ArgumentException("A component with type " + type.Name + " has not been added to the entity " + entity + ".");
-            r.data[type] = value;
+            return r;
         }
+
+        internal object GetBoxed(Entity entity, Type type) { return RequireData(entity, type).data[type]; }
+
+        internal void SetBoxed(Entity entity, Type type, object value) { RequireData(entity, type).data[type] = value; }
 
         internal void AddBoxed(Entity entity, Type type, object value)
         {
@@ -192,12 +178,6 @@ namespace Unity.Entities
             return list.ToArray();
         }
 
-        internal bool Any(Type[] all, Type[] none)
-        {
-            foreach (Record r in m_Order) if (Matches(r, all, none)) return true;
-            return false;
-        }
-
         static bool Matches(Record r, Type[] all, Type[] none)
         {
             foreach (Type t in all) if (!Has(r, t)) return false;
@@ -215,7 +195,7 @@ namespace Unity.Entities
         internal void SyncPositions()
         {
             foreach (Record r in m_Order)
-                if (r.gameObject != null && !r.gameObject.m_Destroyed && r.data.ContainsKey(typeof(Transforms.Position)))
+                if (r.gameObject != null && r.data.ContainsKey(typeof(Transforms.Position)))
                     r.data[typeof(Transforms.Position)] = new Transforms.Position { Value = r.gameObject.transform.position };
         }
 

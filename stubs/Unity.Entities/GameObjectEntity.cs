@@ -44,10 +44,7 @@ namespace Unity.Entities
             manager.LinkGameObject(entity, gameObject);
             manager.AddOrSetBoxed(entity, typeof(Position), new Position { Value = transform.position });
             foreach (Component c in gameObject.m_Components)
-            {
-                if (c.m_Destroyed || !(c is Behaviour b) || !b.enabled) continue;
-                if (c is ComponentDataWrapperBase w) manager.AddOrSetBoxed(entity, w.DataType, w.BoxedValue);
-            }
+                if (c is ComponentDataWrapperBase w && !w.m_Destroyed && w.enabled) manager.AddOrSetBoxed(entity, w.DataType, w.BoxedValue);
             m_Manager = manager;
             m_Entity = entity;
         }

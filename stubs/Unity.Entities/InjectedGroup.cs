@@ -26,15 +26,14 @@ namespace Unity.Entities
             {
                 Type t = f.FieldType;
                 if (f.Name == "Length" && t == typeof(int)) { m_Length = f; continue; }
-                if (t == typeof(EntityArray)) { m_Arrays.Add(new KeyValuePair<FieldInfo, ConstructorInfo>(f, Ctor(t))); continue; }
-                if (!t.IsGenericType) { Debug.LogWarning("[Inject] " + field.DeclaringType.Name + "." + field.Name + ": field " + f.Name + " is not filled."); continue; }
-                Type def = t.GetGenericTypeDefinition(), arg = t.GetGenericArguments()[0];
-                if (def == typeof(SubtractiveComponent<>)) types.Add(new ComponentType(arg, ComponentType.Access.Subtractive));
+                Type def = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
+                if (def == typeof(SubtractiveComponent<>)) types.Add(new ComponentType(t.GetGenericArguments()[0], ComponentType.Access.Subtractive));
                 else if (def == typeof(ComponentDataArray<>) || def == typeof(ComponentArray<>) || def == typeof(SharedComponentDataArray<>))
                 {
-                    types.Add(new ComponentType(arg, ComponentType.Access.ReadWrite));
+                    types.Add(new ComponentType(t.GetGenericArguments()[0], ComponentType.Access.ReadWrite));
                     m_Arrays.Add(new KeyValuePair<FieldInfo, ConstructorInfo>(f, Ctor(t)));
                 }
+                else if (t == typeof(EntityArray)) m_Arrays.Add(new KeyValuePair<FieldInfo, ConstructorInfo>(f, Ctor(t)));
                 else Debug.LogWarning("[Inject] " + field.DeclaringType.Name + "." + field.Name + ": field " + f.Name + " is not filled.");
             }
             m_Group = new ComponentGroup(manager, types.ToArray());
@@ -50,8 +49,6 @@ namespace Unity.Entities
         {
             return field.FieldType.IsValueType ? new InjectedGroup(field, manager) : null;
         }
-
-        internal ComponentGroup Group { get { return m_Group; } }
 
         // Fills the group struct of the system from the current entities; returns its Length.
         internal int Fill(ComponentSystemBase system)

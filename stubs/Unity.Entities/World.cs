@@ -65,21 +65,11 @@ namespace Unity.Entities
 
         public EntityManager EntityManager { get { return m_EntityManager; } }
 
-        /// <summary>Every system in update order (phase by phase).</summary>
-        public IReadOnlyList<ComponentSystemBase> Systems { get { return m_Order; } }
-
-        public T GetExistingManager<T>() where T : ScriptBehaviourManager
-        {
-            if (typeof(T) == typeof(EntityManager)) return m_EntityManager as T;
-            return m_Systems.TryGetValue(typeof(T), out ComponentSystemBase s) ? (T)(object)s : null;
-        }
-
         World(List<Type> systemTypes)
         {
             systemTypes.Sort((a, b) => string.CompareOrdinal(a.FullName, b.FullName));
             foreach (Type t in systemTypes)
             {
-                if (m_Systems.ContainsKey(t)) continue;
                 ComponentSystemBase s = (ComponentSystemBase)Activator.CreateInstance(t, true);
                 s.m_World = this;
                 m_Systems.Add(t, s);
@@ -178,7 +168,7 @@ namespace Unity.Entities
                     }
                     members.Remove(best);
                     foreach (KeyValuePair<int, int> e in edges)
-                        if (e.Key == best && incoming.ContainsKey(e.Value) && members.Contains(e.Value)) incoming[e.Value]--;
+                        if (e.Key == best && incoming.ContainsKey(e.Value)) incoming[e.Value]--;
                     list.Add(m_Systems[types[best]]);
                 }
                 m_PhaseOrder[p] = list;

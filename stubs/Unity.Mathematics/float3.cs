@@ -13,11 +13,7 @@ namespace Unity.Mathematics
 
         public float3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-        public float2 xy
-        {
-            get { return new float2(x, y); }
-            set { x = value.x; y = value.y; }
-        }
+        public float2 xy { get { return new float2(x, y); } }
 
         public static float3 operator +(float3 a, float3 b) => new float3(a.x + b.x, a.y + b.y, a.z + b.z);
 

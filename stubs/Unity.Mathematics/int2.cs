@@ -16,6 +16,5 @@ namespace Unity.Mathematics
         public bool Equals(int2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is int2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => "int2(" + x + ", " + y + ")";
     }
 }

@@ -15,6 +15,5 @@ namespace Unity.Mathematics
         public bool Equals(int3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is int3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => "int3(" + x + ", " + y + ", " + z + ")";
     }
 }
