@@ -21,6 +21,9 @@ namespace Example
         public static ScriptableObject PlayerHits, FootmanHits;
         public static MovelistData FootmanMoves;
 
+        /// <summary>The events most clips share: movement and actions freed or locked, buffered inputs cleared.</summary>
+        static readonly AnimationEvent Free = Ev(0, "EnableBoth"), Locked = Ev(0, "DisableBoth"), Clear = Ev(0, "EVENT_CLEAR_INPUTS");
+
         /// <summary>A blank placeholder sprite (missing art): 1x1 texture, pivot at the feet.</summary>
         public static Sprite Sprite(string name)
         {
@@ -118,10 +121,9 @@ namespace Example
                 s.next = next;
                 return s;
             }
-            AnimationEvent free = Ev(0, "EnableBoth"), locked = Ev(0, "DisableBoth"), clear = Ev(0, "EVENT_CLEAR_INPUTS");
-            S("Idle", Clip("Hunter_Sword_Idle", 1f, free), true);
-            S("Run", Clip("Hunter_Sword_Run", 0.6f, free, Ev(0.3f, "PlayFootstep")), true);
-            S("Shuffle", Clip("Hunter_Sword_Shuffle", 0.8f, free), true);
+            S("Idle", Clip("Hunter_Sword_Idle", 1f, Free), true);
+            S("Run", Clip("Hunter_Sword_Run", 0.6f, Free, Ev(0.3f, "PlayFootstep")), true);
+            S("Shuffle", Clip("Hunter_Sword_Shuffle", 0.8f, Free), true);
             S("Jump", Clip("Hunter_Sword_Jump", 0.2f, Ev(0.02f, "EVENT_JUMP")), false, "Fall");
             S("Fall", Clip("Hunter_Sword_Fall", 0.5f), true);
             S("Ledge", Clip("Hunter_Ledge_Hang", 1f), true);
@@ -129,7 +131,7 @@ namespace Example
             S("Climb", Clip("Hunter_Ladder_Climb", 0.6f), true);
             AnimationClip Swing(string name, float length, float hit, params AnimationEvent[] more)
             {
-                AnimationClip clip = Clip(name, length, clear, locked, Ev(hit * 0.5f, "EVENT_PLAY_AUDIO", SwordSwing), Ev(hit, "_EVENT_SET_ONHIT_AUDIO", SwordHit),
+                AnimationClip clip = Clip(name, length, Clear, Locked, Ev(hit * 0.5f, "EVENT_PLAY_AUDIO", SwordSwing), Ev(hit, "_EVENT_SET_ONHIT_AUDIO", SwordHit),
                     Ev(hit + 0.05f, "EVENT_HITSTOP_TRIGGER"), Ev(length, "EnableBoth"));
                 foreach (AnimationEvent e in more) clip.AddEvent(e);
                 return clip;
@@ -138,20 +140,20 @@ namespace Example
             S("Attack 2", Swing("Hunter_Sword_Attack2", 0.45f, 0.14f));
             S("Attack 3", Swing("Hunter_Sword_Attack3", 0.6f, 0.2f, Ev(0.2f, "EVENT_SHAKE_CAMERA", 1)));
             S("Heavy Attack", Swing("Hunter_Sword_Heavy", 0.8f, 0.36f, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.7f, "EVENT_SUPER_POISE", 0)));
-            S("Dodge", Clip("Hunter_Sword_Dodge", 0.4f, clear, Ev(0, "EVENT_SPEND_STAMINA"), Ev(0, "EVENT_DISABLE_COLLISIONS"), Ev(0, "BlockDirection"),
+            S("Dodge", Clip("Hunter_Sword_Dodge", 0.4f, Clear, Ev(0, "EVENT_SPEND_STAMINA"), Ev(0, "EVENT_DISABLE_COLLISIONS"), Ev(0, "BlockDirection"),
                 Ev(0.02f, "EVENT_FORCE_JOYSTICK_INPUT"), Ev(0.1f, "EVENT_CANCEL_WINDOW_START"), Ev(0.3f, "EVENT_CANCEL_WINDOW_END"),
                 Ev(0.35f, "EVENT_ENABLE_COLLISIONS"), Ev(0.4f, "EnableDirection")));
             S("Guard Start", Clip("Hunter_Guard_Start", 0.1f, Ev(0, "EVENT_DISABLE_MOVE")), false, "Guard Idle");
             S("Guard Idle", Clip("Hunter_Guard_Idle", 1f), true);
             S("Guard Hit", Clip("Hunter_Guard_Hit", 0.25f), false, "Guard Idle");
             S("Guard End", Clip("Hunter_Guard_End", 0.1f, Ev(0.1f, "EnableMovement")));
-            S("Stagger", Clip("Footman_Combat_Stagger", 0.4f, clear, locked));
-            S("Stagger2", Clip("Footman_Combat_Stagger2", 0.5f, clear, locked));
-            S("Knockback", Clip("Hunter_Knockback", 0.5f, clear, locked), true);
+            S("Stagger", Clip("Footman_Combat_Stagger", 0.4f, Clear, Locked));
+            S("Stagger2", Clip("Footman_Combat_Stagger2", 0.5f, Clear, Locked));
+            S("Knockback", Clip("Hunter_Knockback", 0.5f, Clear, Locked), true);
             S("Knockback Land", Clip("Hunter_Knockback_Land", 0.8f, Ev(0, "EVENT_KNOCKDOWN"), Ev(0.7f, "EVENT_RECOVER")));
             S("Knockback Land Dead", Clip("Hunter_Knockback_Land_Dead", 0.8f, Ev(0, "EVENT_KNOCKDOWN"))).hold = true;
-            S("Die", Clip("Hunter_Die", 0.6f, clear, locked)).hold = true;
-            S("Transform", Clip("Placeholder_Transform", 0.6f, clear, locked), false, "Idle", "Loadout");
+            S("Die", Clip("Hunter_Die", 0.6f, Clear, Locked)).hold = true;
+            S("Transform", Clip("Placeholder_Transform", 0.6f, Clear, Locked), false, "Idle", "Loadout");
             S("Special Intro", Clip("Placeholder_Special_Intro", 0.3f), false, null, "Specials");
             for (int k = 1; k <= 8; k++) S("Special " + k, Clip("Placeholder_Special_0" + k, 0.5f), false, null, "Specials");
             S("Special Velocity", Clip("Placeholder_Special_Velocity", 0.5f), false, null, "Specials");
@@ -211,35 +213,34 @@ namespace Example
         /// <summary>The loadouts' own clips, their overrides, the abilities and the footman disguise.</summary>
         static void BuildLoadoutClips()
         {
-            AnimationEvent free = Ev(0, "EnableBoth"), locked = Ev(0, "DisableBoth");
             // The prisoner's running is heard by guards (an alerting sound); stalking is silent.
-            AnimationClip prisonerRun = Clip("Prisoner_Run", 0.6f, free, Ev(0.3f, "PlayFootstep"), Ev(0.3f, "EVENT_PLAY_AUDIO", Footsteps));
-            PrisonerStalk = Clip("Prisoner_Stalk", 0.8f, free);
-            MonsterStalk = Clip("Monster_Stalk", 0.8f, free);
+            AnimationClip prisonerRun = Clip("Prisoner_Run", 0.6f, Free, Ev(0.3f, "PlayFootstep"), Ev(0.3f, "EVENT_PLAY_AUDIO", Footsteps));
+            PrisonerStalk = Clip("Prisoner_Stalk", 0.8f, Free);
+            MonsterStalk = Clip("Monster_Stalk", 0.8f, Free);
             // The prisoner's heavy strikes twice when the first blow lands (the cancel entry replays the swing).
             PrisonerOverride = Override("Prisoner", ("Hunter_Sword_Run", prisonerRun),
-                ("Hunter_Sword_Heavy", Clip("Prisoner_Heavy", 0.8f, Ev(0, "EVENT_CLEAR_INPUTS"), locked, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.2f, "EVENT_PLAY_AUDIO", SwordSwing),
+                ("Hunter_Sword_Heavy", Clip("Prisoner_Heavy", 0.8f, Clear, Locked, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.2f, "EVENT_PLAY_AUDIO", SwordSwing),
                     Ev(0.3f, "EVENT_ATK_CANCEL_START"), Ev(0.36f, "_EVENT_SET_ONHIT_AUDIO", SwordHit), Ev(0.41f, "EVENT_HITSTOP_TRIGGER"), Ev(0.55f, "EVENT_ATK_CANCEL_ENTRY", 0.45f),
                     Ev(0.65f, "EVENT_ATK_CANCEL_END"), Ev(0.7f, "EVENT_SUPER_POISE", 0), Ev(0.8f, "EnableBoth"))),
-                ("Placeholder_Transform", Clip("Prisoner_Transform", 0.6f, Ev(0, "EVENT_CLEAR_INPUTS"), locked, Ev(0.3f, "EVENT_TRANSFORM_HUD"))));
-            MonsterOverride = Override("Monster", ("Hunter_Sword_Run", Clip("Monster_Run", 0.5f, free, Ev(0.25f, "EVENT_PLAY_AUDIO", Footsteps))),
-                ("Placeholder_Transform", Clip("Monster_Transform", 0.6f, Ev(0, "EVENT_CLEAR_INPUTS"), locked, Ev(0.3f, "EVENT_TRANSFORM_HUD"))),
-                ("Hunter_Sword_Heavy", Clip("Monster_Heavy", 0.8f, Ev(0, "EVENT_CLEAR_INPUTS"), locked, Ev(0.1f, "EVENT_SUPER_POISE", 1),
+                ("Placeholder_Transform", Clip("Prisoner_Transform", 0.6f, Clear, Locked, Ev(0.3f, "EVENT_TRANSFORM_HUD"))));
+            MonsterOverride = Override("Monster", ("Hunter_Sword_Run", Clip("Monster_Run", 0.5f, Free, Ev(0.25f, "EVENT_PLAY_AUDIO", Footsteps))),
+                ("Placeholder_Transform", Clip("Monster_Transform", 0.6f, Clear, Locked, Ev(0.3f, "EVENT_TRANSFORM_HUD"))),
+                ("Hunter_Sword_Heavy", Clip("Monster_Heavy", 0.8f, Clear, Locked, Ev(0.1f, "EVENT_SUPER_POISE", 1),
                     Ev(0.4f, "EVENT_HITSTOP_TRIGGER"), Ev(0.4f, "EVENT_SHAKE_CAMERA", 2), Ev(0.7f, "EVENT_SUPER_POISE", 0), Ev(0.8f, "EnableBoth"))));
-            FootmanIdleOverride = Override("Footman Idle", ("Hunter_Sword_Run", Clip("Footman_Walk", 0.8f, free, Ev(0.4f, "PlayFootstep"))),
-                ("Placeholder_Transform", Clip("Footman_Draw", 0.4f, locked)));
-            FootmanCombatOverride = Override("Footman Combat", ("Placeholder_Transform", Clip("Footman_Sheathe", 0.4f, locked)));
-            FootmanDisguiseOverride = Override("Footman Disguise", ("Hunter_Sword_Run", Clip("Footman_Disguised_Walk", 0.8f, free)));
-            DisguiseMorph = Clip("Disguise_Morph", 0.5f, locked);
+            FootmanIdleOverride = Override("Footman Idle", ("Hunter_Sword_Run", Clip("Footman_Walk", 0.8f, Free, Ev(0.4f, "PlayFootstep"))),
+                ("Placeholder_Transform", Clip("Footman_Draw", 0.4f, Locked)));
+            FootmanCombatOverride = Override("Footman Combat", ("Placeholder_Transform", Clip("Footman_Sheathe", 0.4f, Locked)));
+            FootmanDisguiseOverride = Override("Footman Disguise", ("Hunter_Sword_Run", Clip("Footman_Disguised_Walk", 0.8f, Free)));
+            DisguiseMorph = Clip("Disguise_Morph", 0.5f, Locked);
 
-            Absorb = Ability("Absorb", Clip("Prisoner_Absorb", 0.6f, locked, Ev(0.3f, "EVENT_ABSORB_BODY")));
-            Disguise = Ability("Disguise", Clip("Prisoner_Disguise", 0.5f, locked, Ev(0.25f, "EVENT_SET_DISGUISE")));
+            Absorb = Ability("Absorb", Clip("Prisoner_Absorb", 0.6f, Locked, Ev(0.3f, "EVENT_ABSORB_BODY")));
+            Disguise = Ability("Disguise", Clip("Prisoner_Disguise", 0.5f, Locked, Ev(0.25f, "EVENT_SET_DISGUISE")));
             Disguise.CastConditions = AbilityData.Conditions.NEED_DISGUISE;
             AnimationEvent rock = Ev(0.2f, "EVENT_PROJECTILE_1");
             rock.intParameter = Pixel(16, -48);
             rock.floatParameter = Pixel(48, -56);
-            Throw = Ability("Throw", Clip("Prisoner_Throw", 0.5f, locked, Ev(0.15f, "_EVENT_SET_ONHIT_AUDIO", SwordHit), rock));
-            Howl = Ability("Howl", Clip("Monster_Howl", 0.8f, locked, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.3f, "EVENT_SHAKE_CAMERA", 2), Ev(0.6f, "EVENT_SUPER_POISE", 0)));
+            Throw = Ability("Throw", Clip("Prisoner_Throw", 0.5f, Locked, Ev(0.15f, "_EVENT_SET_ONHIT_AUDIO", SwordHit), rock));
+            Howl = Ability("Howl", Clip("Monster_Howl", 0.8f, Locked, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.3f, "EVENT_SHAKE_CAMERA", 2), Ev(0.6f, "EVENT_SUPER_POISE", 0)));
         }
 
         static AbilityData Ability(string name, AnimationClip animation)
@@ -308,14 +309,27 @@ namespace Example
         }
 
         /// <summary>
-        /// A character's hitbox table (HitboxManager.m_Frames): per animator state, the normalized time window,
-        /// box type, size and offset (facing right, from the sprite's origin at body height y) and frame data index.
+        /// A character's hitbox table (HitboxManager.m_Frames): per animator state, the normalized time window, box
+        /// type, size and offset (facing right, from the sprite's origin at body height y) and frame data index. Every
+        /// character has the guard box and the attack boxes; the player's heavy attack first shows a DANGER box that
+        /// enemies react to (dodge, guard or step back).
         /// </summary>
-        public static Array Frames(ScriptableObject data, float y, params (string state, float start, float end, HitboxType type, float w, float h, float x, int index)[] rows)
+        public static Array CharacterFrames(ScriptableObject data, float y, bool warn)
         {
+            var rows = new System.Collections.Generic.List<(string state, float start, float end, HitboxType type, float w, float h, float x, int index)>
+            {
+                ("Attack 1", 0.3f, 0.6f, HitboxType.HURT, 1.4f, 1.2f, 1.0f, 0),
+                ("Attack 2", 0.3f, 0.6f, HitboxType.HURT, 1.4f, 1.2f, 1.0f, 0),
+                ("Attack 3", 0.33f, 0.6f, HitboxType.HURT, 1.6f, 1.4f, 1.1f, 1),
+                ("Heavy Attack", 0.45f, 0.62f, HitboxType.HURT, 1.8f, 1.6f, 1.2f, 2),
+                ("Guard Start", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
+                ("Guard Idle", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
+                ("Guard Hit", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0)
+            };
+            if (warn) rows.Add(("Heavy Attack", 0.1f, 0.4f, HitboxType.DANGER, 2.4f, 1.6f, 1.2f, 3));
             Type boxType = typeof(HitboxManager).GetNestedType("FrameBox", BindingFlags.NonPublic);
-            Array boxes = Array.CreateInstance(boxType, rows.Length);
-            for (int i = 0; i < rows.Length; i++)
+            Array boxes = Array.CreateInstance(boxType, rows.Count);
+            for (int i = 0; i < rows.Count; i++)
             {
                 object box = Activator.CreateInstance(boxType, true);
                 Designer.Set(box, "state", rows[i].state);
@@ -329,24 +343,6 @@ namespace Example
                 boxes.SetValue(box, i);
             }
             return boxes;
-        }
-
-        /// <summary>The guard box and the attack boxes every character's table shares; the player's heavy attack
-        /// first shows a DANGER box that enemies react to (dodge, guard or step back).</summary>
-        public static Array CharacterFrames(ScriptableObject data, float y, bool warn)
-        {
-            var rows = new System.Collections.Generic.List<(string, float, float, HitboxType, float, float, float, int)>
-            {
-                ("Attack 1", 0.3f, 0.6f, HitboxType.HURT, 1.4f, 1.2f, 1.0f, 0),
-                ("Attack 2", 0.3f, 0.6f, HitboxType.HURT, 1.4f, 1.2f, 1.0f, 0),
-                ("Attack 3", 0.33f, 0.6f, HitboxType.HURT, 1.6f, 1.4f, 1.1f, 1),
-                ("Heavy Attack", 0.45f, 0.62f, HitboxType.HURT, 1.8f, 1.6f, 1.2f, 2),
-                ("Guard Start", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
-                ("Guard Idle", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
-                ("Guard Hit", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0)
-            };
-            if (warn) rows.Add(("Heavy Attack", 0.1f, 0.4f, HitboxType.DANGER, 2.4f, 1.6f, 1.2f, 3));
-            return Frames(data, y, rows.ToArray());
         }
     }
 }

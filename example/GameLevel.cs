@@ -31,7 +31,7 @@ namespace Example
             foot.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
 
             GameObject player = Prefabs.Player(new Vector3(0, 0));
-            Character hero = player.GetComponentInChildren<Character>();
+            ElroMex.PlayerController hero = player.GetComponentInChildren<ElroMex.PlayerController>();
 
             GameObject cam = Object("Main Camera", null, typeof(Camera), typeof(ProCamera2D), typeof(ProCamera2DPixelPerfect), typeof(ProCamera2DShake),
                 typeof(CameraBounds), typeof(CameraQualitySettings));
@@ -48,7 +48,7 @@ namespace Example
             StudioEventEmitter emitter = Object("Stealth Music", null, typeof(StudioEventEmitter)).GetComponent<StudioEventEmitter>();
             emitter.Event = "event:/Music/Stealth";
             StealthMusicManager stealth = emitter.gameObject.AddComponent<StealthMusicManager>();
-            stealth.m_Player = (ElroMex.PlayerController)hero;
+            stealth.m_Player = hero;
             stealth.m_Emitter = emitter;
 
             // Guards: one patrolling the yard, one with a vision cone near the bell.

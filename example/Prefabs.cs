@@ -18,18 +18,14 @@ namespace Example
         public static GameObject Footman, Rock, AbsorbBody, DisguiseBreak;
         public static LoadoutData Prisoner, Monster, FootmanIdle, FootmanCombat;
 
-        static bool s_Registered;
-
-        /// <summary>Builds the assets once and fills the Resources folder.</summary>
+        /// <summary>Builds the assets and fills the Resources folder.</summary>
         public static void Register()
         {
-            if (s_Registered) return;
-            s_Registered = true;
             Assets.Build();
             BuildEffects();
             BuildProjectiles();
             Prisoner = Assets.Loadout("Prisoner", Assets.PrisonerOverride, Assets.PrisonerStalk, new Vector2(0, 1), 3, 0.5f, true, true, Rock.GetComponent<Projectile>(), AbsorbBody.GetComponent<Projectile>());
-            Monster = Assets.Loadout("Monster", Assets.MonsterOverride, Assets.MonsterStalk, new Vector2(0, 1), 2, 0.75f, false, true, Rock.GetComponent<Projectile>(), AbsorbBody.GetComponent<Projectile>());
+            Monster = Assets.Loadout("Monster", Assets.MonsterOverride, Assets.MonsterStalk, new Vector2(0, 1), 2, 0.75f, false, true);
             FootmanIdle = Assets.Loadout("Footman Idle", Assets.FootmanIdleOverride, null, new Vector2(0, 0.5f), 2, 0.5f, false, false);
             FootmanCombat = Assets.Loadout("Footman Combat", Assets.FootmanCombatOverride, null, new Vector2(0, 0.5f), 2, 0.5f, true, false);
             Footman = FootmanAt("Footman", Vector3.zero, 6, 1, false, true);
@@ -41,16 +37,7 @@ namespace Example
             Resources.Register("BlobShadow", shadow);
             AudioManager audio = Node("Audio_Manager", null, true).AddComponent<AudioManager>();
             audio.m_SFX_Footsteps = new[] { AudioClip.Create("Footstep_1", 4410, 1, 44100, false), AudioClip.Create("Footstep_2", 4410, 1, 44100, false) };
-            audio.m_SFX_Pain = audio.m_SFX_Roll = audio.m_SFX_Other = new AudioClip[0];
             Resources.Register("Audio_Manager", audio.gameObject);
-        }
-
-        /// <summary>A scene object, or a prefab asset node when <paramref name="asset"/>.</summary>
-        public static GameObject Node(string name, Transform parent, bool asset, params Type[] components)
-        {
-            GameObject go = asset ? GameObject.CreatePrefab(name, parent) : Designer.Object(name, parent);
-            foreach (Type t in components) go.AddComponent(t);
-            return go;
         }
 
         static GameObject Ui(string name, Transform parent, params Type[] components)
@@ -91,7 +78,6 @@ namespace Example
         static void BuildProjectiles()
         {
             Rock = Node("Rock", null, true, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Projectile));
-            Rock.layer = ProjectSettings.ProjectileMonster;
             Rock.GetComponent<SpriteRenderer>().sprite = Assets.Sprite("Rock");
             BoxCollider2D box = Rock.GetComponent<BoxCollider2D>();
             box.size = new Vector2(0.3f, 0.3f);
@@ -135,23 +121,23 @@ namespace Example
             return sprite;
         }
 
-        static void Stats(Character c, float health, int speed, LoadoutData[] loadouts, int[] combo, float[] combatSize, SpritePalette palette)
+        /// <summary>Values every character sets; the per-loadout ones follow its loadouts.</summary>
+        static void Stats(Character c, float health, int speed, LoadoutData[] loadouts, SpritePalette palette)
         {
             c.m_Health = health;
             c.m_MaxStamina = 3;
-            c.m_BodySize = new Unity.Mathematics.float2(1, 2);
             c.m_FallingGravity = 3;
             c.m_GroundSpeed = speed;
             c.m_JumpForce = 1000;
             c.m_CombatDistance = 1.5f;
             c.m_GroundLayer = ProjectSettings.GroundMask;
             c.m_Loadouts = loadouts;
-            c.m_BasicComboLength = combo;
+            c.m_BasicComboLength = Array.ConvertAll(loadouts, l => l.BasicComboLength);
             c.m_CanBlock = loadouts[0].CanBlock;
             c.m_CanDodge = loadouts[0].CanDodge;
             c.m_ActivePalette = palette;
             c.m_LifebarSprite = Assets.Sprite("Portrait");
-            Set(c, "m_CombatSize", combatSize);
+            Set(c, "m_CombatSize", Array.ConvertAll(loadouts, l => l.CombatSize));
         }
 
         /// <summary>The player: a prisoner (team Monster) who can transform into the monster, absorb bodies and wear their disguise.</summary>
@@ -162,9 +148,8 @@ namespace Example
             Set(input, "m_InputEvents", new InputHistory.InputEvent());
             Set(input, "m_OnChange", new InputHistory.InputEvent());
             ElroMex.PlayerController p = sprite.AddComponent<ElroMex.PlayerController>();
-            Stats(p, 40, 100, new[] { Prisoner, Monster }, new[] { 3, 2 }, new[] { 0.5f, 0.75f }, Assets.PlayerPalette);
+            Stats(p, 40, 100, new[] { Prisoner, Monster }, Assets.PlayerPalette);
             Set(p, "m_StalkAnimation", new[] { Assets.PrisonerStalk, Assets.MonsterStalk });
-            p.m_ID = CharacterID.HUMAN;
             p.m_BaseXP = 0;
             p.m_XpToTransform = 1;
             p.m_HealOnTransform = 0.25f;
@@ -191,9 +176,7 @@ namespace Example
                 sprite.AddComponent<LoSTargetMeshComponent>().Value = new LoSRenderData { filter = cone.GetComponent<MeshFilter>(), renderer = cone.GetComponent<MeshRenderer>() };
             }
             Enemy e = sprite.AddComponent<Enemy>();
-            Stats(e, 16, 70, new[] { FootmanIdle, FootmanCombat }, new[] { 2 }, new[] { 0.5f }, Assets.FootmanPalette);
-            e.m_ID = CharacterID.HUMAN;
-            e.m_BaseXP = 1;
+            Stats(e, 16, 70, new[] { FootmanIdle, FootmanCombat }, Assets.FootmanPalette);
             e.m_ShuffleDistance = 2;
             e.m_AirSpeed = 60;
             e.m_Identity = Assets.FootmanIdentity();
@@ -207,24 +190,21 @@ namespace Example
             root.GetComponent<Animator>().runtimeAnimatorController = Assets.HudController;
             Lifebar bar = root.AddComponent<Lifebar>();
             Transform t = root.transform;
-            Image Img(string name, Transform parent = null) { return Ui(name, parent ?? t, typeof(Image)).GetComponent<Image>(); }
+            Image Img(string name) { return Ui(name, t, typeof(Image)).GetComponent<Image>(); }
             Sprite[] Sprites(string name, int n) { Sprite[] s = new Sprite[n]; for (int i = 0; i < n; i++) s[i] = Assets.Sprite(name + " " + i); return s; }
             Img("red_splash");
             bar.HUD = Img("HUD");
             bar.LifeMeter = Ui("Life Meter", t, typeof(ProgressBarPro)).GetComponent<ProgressBarPro>();
             bar.StaminaMeter = Ui("Stamina Meter", t, typeof(ProgressBarPro)).GetComponent<ProgressBarPro>();
-            GameObject guard = Ui("Guard Meter", t, typeof(ProgressBarPro), typeof(ViewColor), typeof(CanvasGroup));
+            GameObject guard = Ui("Guard Meter", t, typeof(ProgressBarPro), typeof(ViewColor));
             bar.GuardMeter = guard.GetComponent<ProgressBarPro>();
             bar.GuardColor = guard.GetComponent<ViewColor>();
-            bar.GuardTransform = guard.transform;
-            bar.GuardAlpha = guard.GetComponent<CanvasGroup>();
             bar.m_GuardFadedColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             bar.XpBar = Img("XP Bar");
             bar.XpBar.fillAmount = 0;
             bar.XpBar_Pulse = Img("XP Pulse");
             bar.Prisoner = Img("Prisoner");
             bar.Prisoner_Progress = Img("Prisoner Progress");
-            bar.Monster = Img("Monster");
             bar.Monster_Pulse = Img("Monster Pulse");
             bar.KeyProgress = Img("Keys");
             bar.KeyCountSprites = Sprites("Keys", 4);
@@ -258,18 +238,10 @@ namespace Example
         {
             GameObject root = Ui("PauseMenu", null, typeof(Canvas));
             PauseMenu menu = root.AddComponent<PauseMenu>();
-            Button Btn(string name, string method)
-            {
-                GameObject go = Ui(name, root.transform, typeof(Image), typeof(Button));
-                Button b = go.GetComponent<Button>();
-                b.targetGraphic = go.GetComponent<Image>();
-                b.onClick.AddPersistentListener(menu, method);
-                return b;
-            }
             Set(menu, "m_Canvas", root.GetComponent<Canvas>());
-            Set(menu, "m_DefaultOption", Btn("Continue", "Continue"));
-            Btn("Return To Title", "ReturnToTitle");
-            Btn("Quit", "Exit");
+            Set(menu, "m_DefaultOption", Button<Button>("Continue", root.transform, menu, "Continue", asset: true));
+            Button<Button>("Return To Title", root.transform, menu, "ReturnToTitle", asset: true);
+            Button<Button>("Quit", root.transform, menu, "Exit", asset: true);
             Set(menu, "m_EnableControls", new GameObject[0]);
             Set(menu, "m_DisableControls", new GameObject[0]);
             root.SetActive(false);

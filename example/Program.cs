@@ -2,7 +2,6 @@
 // loads scene 0, runs frames and feeds input read from standard input or from a file, one command a line:
 //   frames N | press NAME | release NAME | axis NAME VALUE | click OBJECT | print OBJECT | quit
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -19,17 +18,18 @@ namespace Example
             string line;
             while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
             {
-                string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                line = line.Trim();
+                string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (w.Length == 0 || w[0].StartsWith("#")) continue;
-                Console.WriteLine("> " + line.Trim());
+                Console.WriteLine("> " + line);
                 switch (w[0])
                 {
                     case "frames": Host.Frames(int.Parse(w[1], CultureInfo.InvariantCulture)); break;
                     case "press": Input.SetButton(w[1], true); break;
                     case "release": Input.SetButton(w[1], false); break;
                     case "axis": Input.SetAxis(w[1], float.Parse(w[2], CultureInfo.InvariantCulture)); break;
-                    case "click": Host.Click(line.Trim().Substring(6).Trim()); break;
-                    case "print": Console.Write(Host.Describe(line.Trim().Substring(6).Trim())); break;
+                    case "click": Host.Click(line.Substring(6).Trim()); break;
+                    case "print": Console.Write(Host.Describe(line.Substring(6).Trim())); break;
                     case "quit": Application.Quit(); break;
                     default: Console.WriteLine("unknown command: " + w[0]); break;
                 }
@@ -42,13 +42,9 @@ namespace Example
     /// <summary>What the engine host does: settings, scenes, the frame loop, and the inspector's view.</summary>
     public static class Host
     {
-        static bool s_Booted;
-
         /// <summary>Project settings, the build's scene list, then scene 0.</summary>
         public static void Boot()
         {
-            if (s_Booted) { EngineLoop.Reset(); UnityEngine.SceneManagement.SceneManager.LoadScene(0); Frames(1); return; }
-            s_Booted = true;
             ProjectSettings.Apply();
             Scenes.Register();
             EngineLoop.Start(typeof(UpdateManager).Assembly);

@@ -1,5 +1,4 @@
 // The build's scene list, laid out in code as a designer would in the editor.
-using System;
 using ElroMex;
 using UnityEngine;
 using UnityEngine.EventSystems;
