@@ -42,7 +42,6 @@ namespace Example
             cam.GetComponent<ProCamera2D>().CameraTargets.Add(new CameraTarget { TargetTransform = player.transform, TargetOffset = new Vector2(0, 2) });
             CameraQualitySettings quality = cam.GetComponent<CameraQualitySettings>();
             quality.HighQualityLayers = quality.LowQualityLayers = ~0;
-            quality.ChildCameras = new GameObject[0];
             Object("EventSystem", null, typeof(EventSystem));
             Set(Object("Effects", null, typeof(EffectSpawner)).GetComponent<EffectSpawner>(), "m_Effects", Prefabs.Effects);
             StudioEventEmitter emitter = Object("Stealth Music", null, typeof(StudioEventEmitter)).GetComponent<StudioEventEmitter>();
@@ -89,8 +88,6 @@ namespace Example
             Set(wm, "m_StartImmedietely", false);
             Set(wm, "m_TrackOnHUD", true);
             Set(wm, "m_Waves", new[] { new WaveManager.Wave { units = new[] { new WaveManager.Wave.Unit { characters = new[] { Prefabs.Footman, Prefabs.Footman }, alert = 30, countedTowardsWaveCompletion = true } } } });
-            Set(wm, "m_OnWaveComplete", new WaveManager.WaveCompleteEvent());
-            Set(wm, "m_OnAllWavesComplete", new WaveManager.CompleteEvent());
             Wire(wm, "m_OnAllWavesComplete", hero, "LevelComplete", null);
             Set(bell.GetComponent<AlarmBell>(), "m_GuardsToAnswerAlarm", wm);
 

@@ -144,9 +144,7 @@ namespace Example
         public static GameObject Player(Vector3 position)
         {
             GameObject sprite = Body("Player", position, false, ProjectSettings.Monster, 1f, TEAM.MONSTER, Prisoner, Assets.PlayerHits, true);
-            InputHistory input = sprite.transform.parent.gameObject.AddComponent<InputHistory>();
-            Set(input, "m_InputEvents", new InputHistory.InputEvent());
-            Set(input, "m_OnChange", new InputHistory.InputEvent());
+            sprite.transform.parent.gameObject.AddComponent<InputHistory>();
             ElroMex.PlayerController p = sprite.AddComponent<ElroMex.PlayerController>();
             Stats(p, 40, 100, new[] { Prisoner, Monster }, Assets.PlayerPalette);
             Set(p, "m_StalkAnimation", new[] { Assets.PrisonerStalk, Assets.MonsterStalk });
@@ -242,8 +240,6 @@ namespace Example
             Set(menu, "m_DefaultOption", Button<Button>("Continue", root.transform, menu, "Continue", asset: true));
             Button<Button>("Return To Title", root.transform, menu, "ReturnToTitle", asset: true);
             Button<Button>("Quit", root.transform, menu, "Exit", asset: true);
-            Set(menu, "m_EnableControls", new GameObject[0]);
-            Set(menu, "m_DisableControls", new GameObject[0]);
             root.SetActive(false);
             return root;
         }

@@ -68,6 +68,7 @@ namespace UnityEngine
         {
             if (type == typeof(RectTransform)) return RectTransform.Install(this);
             Component c = (Component)Activator.CreateInstance(type, true);
+            InitSerialized(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             if (!m_IsAsset) EngineLoop.s_PendingAwake.Add(c);

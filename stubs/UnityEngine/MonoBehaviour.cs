@@ -40,6 +40,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject
         {
             T so = (T)Activator.CreateInstance(typeof(T), true);
+            InitSerialized(so);
             so.SendAwake();
             return so;
         }

@@ -133,6 +133,28 @@ namespace UnityEngine
 
         static readonly object Skip = new object();
 
+        /// <summary>
+        /// Gives a new script's null serialized fields what the engine's serializer gives them: an empty
+        /// array or list, a new instance of a serializable class (its own fields likewise).
+        /// </summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            for (Type t = o.GetType(); depth < 8 && t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(o) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                    Type ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object v = Activator.CreateInstance(ft);
+                        InitSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
+        }
+
         static object CopyValue(object v, Dictionary<object, object> map)
         {
             if (v == null) return null;
