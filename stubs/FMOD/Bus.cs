@@ -8,8 +8,6 @@ namespace FMOD.Studio
 
         internal Bus(BusState state) { m_State = state; }
 
-        public bool isValid() { return m_State != null; }
-
         public RESULT setVolume(float volume)
         {
             if (m_State == null) return RESULT.ERR_INVALID_HANDLE;
@@ -29,7 +27,6 @@ namespace FMOD.Studio
     /// <summary>The state behind a Bus handle (one per path).</summary>
     internal sealed class BusState
     {
-        public string path;
         public float volume = 1f;
     }
 }

@@ -15,17 +15,15 @@ namespace FMOD.Studio
 
         public bool isValid() { return m_State != null; }
 
-        /// <summary>Host/test view: the event path, whether it plays, whether it was released.</summary>
+        /// <summary>Host/test view: the event path and whether it plays.</summary>
         public string Path { get { return m_State?.path; } }
         public bool IsPlaying { get { return m_State != null && m_State.playing; } }
-        public bool IsReleased { get { return m_State != null && m_State.released; } }
 
         public RESULT start()
         {
             if (m_State == null) return RESULT.ERR_INVALID_HANDLE;
             m_State.playing = true;
             Debug.Log("FMOD: start " + m_State.path);
-            FMODUnity.RuntimeManager.RaiseStarted(this);
             return RESULT.OK;
         }
 
@@ -39,7 +37,6 @@ namespace FMOD.Studio
         public RESULT release()
         {
             if (m_State == null) return RESULT.ERR_INVALID_HANDLE;
-            m_State.released = true;
             FMODUnity.RuntimeManager.s_Instances.Remove(m_State);
             return RESULT.OK;
         }
@@ -65,17 +62,6 @@ namespace FMOD.Studio
         {
             if (m_State == null) return RESULT.ERR_INVALID_HANDLE;
             m_State.attributes = attributes;
-            m_State.attachedTo = null;
-            return RESULT.OK;
-        }
-
-        /// <summary>The position set last, or that of the transform the event is attached to.</summary>
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            attributes = default(ATTRIBUTES_3D);
-            if (m_State == null) return RESULT.ERR_INVALID_HANDLE;
-            attributes = m_State.attributes;
-            if (m_State.attachedTo != null) attributes.position = m_State.attachedTo.position;
             return RESULT.OK;
         }
     }
@@ -86,7 +72,6 @@ namespace FMOD.Studio
         public string path;
         public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         public bool playing;
-        public bool released;
         public ATTRIBUTES_3D attributes;
         public Transform attachedTo;
     }

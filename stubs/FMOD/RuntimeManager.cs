@@ -19,9 +19,6 @@ namespace FMODUnity
         static readonly Dictionary<Guid, string> s_Paths = new Dictionary<Guid, string>();
         static readonly Dictionary<string, BusState> s_Buses = new Dictionary<string, BusState>();
 
-        /// <summary>Host/test hook: raised after an event starts (the "FMOD: start" line has been printed).</summary>
-        public static event Action<EventInstance> EventStarted;
-
         /// <summary>Host/test view: instances created and not yet released.</summary>
         public static EventInstance[] Instances
         {
@@ -30,8 +27,6 @@ namespace FMODUnity
 
         /// <summary>Host entry (between tests): forgets instances, buses and GUIDs.</summary>
         public static void ResetState() { s_Instances.Clear(); s_Paths.Clear(); s_Buses.Clear(); }
-
-        internal static void RaiseStarted(EventInstance instance) { EventStarted?.Invoke(instance); }
 
         public static Guid PathToGUID(string path)
         {
@@ -91,7 +86,7 @@ namespace FMODUnity
                 return default(Bus);
             }
             BusState state;
-            if (!s_Buses.TryGetValue(path, out state)) s_Buses[path] = state = new BusState { path = path };
+            if (!s_Buses.TryGetValue(path, out state)) s_Buses[path] = state = new BusState();
             return new Bus(state);
         }
     }

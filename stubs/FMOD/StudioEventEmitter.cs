@@ -17,9 +17,6 @@ namespace FMODUnity
         [System.NonSerialized] EventInstance m_Instance;
         [System.NonSerialized] Dictionary<string, float> m_Parameters = new Dictionary<string, float>();
 
-        /// <summary>Host/test view of the emitter's instance (invalid before the first Play).</summary>
-        public EventInstance EventInstance { get { return m_Instance; } }
-
         void OnEnable() { if (PlayOnEnable) Play(); }
         void OnDisable() { Stop(); }
         void OnDestroy() { if (m_Instance.isValid()) m_Instance.release(); }
@@ -37,8 +34,6 @@ namespace FMODUnity
         }
 
         public void Stop() { m_Instance.stop(STOP_MODE.ALLOWFADEOUT); }
-
-        public bool IsPlaying() { return m_Instance.IsPlaying; }
 
         public void SetParameter(string name, float value, bool ignoreseekspeed = false)
         {

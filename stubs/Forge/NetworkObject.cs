@@ -16,25 +16,16 @@ namespace BeardedManStudios.Forge.Networking
         internal const byte FirstRpcId = 5;
         static uint s_LastId;
 
-        readonly List<string> m_RpcNames = new List<string>();
         readonly List<Action<RpcArgs>> m_Rpcs = new List<Action<RpcArgs>>();
 
-        protected NetworkObject()
-        {
-            NetworkId = ++s_LastId;
-            IsOwner = true;
-        }
+        protected NetworkObject() { NetworkId = ++s_LastId; }
 
-        public bool IsOwner { get; internal set; }
+        public bool IsOwner { get { return true; } }
         public uint NetworkId { get; private set; }
         /// <summary>Milliseconds between field updates (kept; there is nothing to send).</summary>
         public int UpdateInterval { get; set; }
 
-        internal void RegisterRpc(string name, Action<RpcArgs> method)
-        {
-            m_RpcNames.Add(name);
-            m_Rpcs.Add(method);
-        }
+        internal void RegisterRpc(Action<RpcArgs> method) { m_Rpcs.Add(method); }
 
         public void SendRpc(byte methodId, Receivers receivers, params object[] args)
         {
@@ -44,23 +35,7 @@ namespace BeardedManStudios.Forge.Networking
                 Debug.LogError("Forge: no RPC with id " + methodId + " on " + GetType().Name);
                 return;
             }
-            if (ReachesHere(receivers)) m_Rpcs[index](new RpcArgs((object[])args?.Clone(), default(RPCInfo)));
-        }
-
-        public void SendRpc(string methodName, Receivers receivers, params object[] args)
-        {
-            int index = m_RpcNames.IndexOf(methodName);
-            if (index < 0)
-            {
-                Debug.LogError("Forge: no RPC named " + methodName + " on " + GetType().Name);
-                return;
-            }
-            SendRpc((byte)(index + FirstRpcId), receivers, args);
-        }
-
-        static bool ReachesHere(Receivers receivers)
-        {
-            return receivers == Receivers.All || receivers == Receivers.AllBuffered || receivers == Receivers.Server || receivers == Receivers.Owner;
+            if (receivers == Receivers.All) m_Rpcs[index](new RpcArgs((object[])args?.Clone(), default(RPCInfo)));
         }
     }
 

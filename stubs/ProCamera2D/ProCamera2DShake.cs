@@ -1,21 +1,16 @@
-// Stand-in for Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake (ProCamera2D asset): records shake requests by preset index; the camera does not move.
-using System;
+// Stand-in for Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake (ProCamera2D asset): keeps the shake requested by preset index; the camera does not move.
 using UnityEngine;
 
 namespace Com.LuisPedroFonseca.ProCamera2D
 {
-    /// <summary>
-    /// Shake extension. Instance throws a UnityException when the scene has none (callers catch it).
-    /// Shake(i) records i as <see cref="LastPreset"/>, counts it and sets <see cref="IsShaking"/>.
-    /// </summary>
+    /// <summary>Shake extension. Instance throws a UnityException when the scene has none (callers catch it).</summary>
     public class ProCamera2DShake : BasePC2D
     {
         static ProCamera2DShake s_Instance;
 
-        /// <summary>Test view: last preset index requested (-1 before any), number of requests, shaking now.</summary>
-        [NonSerialized] public int LastPreset = -1;
-        [NonSerialized] public int ShakeCount;
-        [NonSerialized] public bool IsShaking;
+        /// <summary>The preset last asked for (-1 before any), and whether a shake is on.</summary>
+        [System.NonSerialized] public int LastPreset = -1;
+        [System.NonSerialized] public bool IsShaking;
 
         public static ProCamera2DShake Instance
         {
@@ -33,12 +28,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
         internal override void EngineAwake() { if (s_Instance == null) s_Instance = this; }
 
-        public void Shake(int presetIndex)
-        {
-            LastPreset = presetIndex;
-            ShakeCount++;
-            IsShaking = true;
-        }
+        public void Shake(int presetIndex) { LastPreset = presetIndex; IsShaking = true; }
 
         public void StopShaking() { IsShaking = false; }
 

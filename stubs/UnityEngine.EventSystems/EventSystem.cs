@@ -13,11 +13,7 @@ namespace UnityEngine.EventSystems
         [NonSerialized] GameObject m_Selected;
         [NonSerialized] bool m_Selecting;
 
-        public static EventSystem current
-        {
-            get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; }
-            set { if (value != null && s_Systems.Remove(value)) s_Systems.Add(value); }
-        }
+        public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; } }
 
         /// <summary>The selected object (read-back for the host and tests).</summary>
         public GameObject currentSelectedGameObject { get { return m_Selected; } }
@@ -49,7 +45,7 @@ namespace UnityEngine.EventSystems
         public static bool Click(GameObject target)
         {
             Button button = target != null ? target.transform.GetComponentInParent<Button>() : null;
-            if (button == null || !button.isActiveAndEnabled || !button.IsInteractable()) return false;
+            if (button == null || !button.isActiveAndEnabled || !button.interactable) return false;
             PointerEventData data = new PointerEventData(current);
             if (s_Hovered != button)
             {
@@ -58,7 +54,7 @@ namespace UnityEngine.EventSystems
                 button.OnPointerEnter(data);
             }
             if (current != null) current.SetSelectedGameObject(button.gameObject);
-            if (button.isActiveAndEnabled && button.IsInteractable()) button.onClick.Invoke();
+            if (button.isActiveAndEnabled && button.interactable) button.onClick.Invoke();
             return true;
         }
     }

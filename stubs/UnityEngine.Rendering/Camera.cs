@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>A view. Its pixel size is the target texture's, else the screen's; aspect follows it unless set.</summary>
+    /// <summary>A view. Its pixel size is the target texture's, else the screen's; aspect follows it.</summary>
     public class Camera : Behaviour
     {
         const float NearClip = 0.3f;
@@ -11,7 +11,6 @@ namespace UnityEngine
 
         bool m_Orthographic;
         float m_OrthographicSize = 5f;
-        float m_Aspect = -1f;
         Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
         int m_CullingMask = -1;
@@ -35,7 +34,7 @@ namespace UnityEngine
 
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)PixelWidth / Math.Max(1, PixelHeight); } set { m_Aspect = value; } }
+        public float aspect { get { return (float)PixelWidth / Math.Max(1, PixelHeight); } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.CameraClearFlags (engine enum): what a camera clears before drawing.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Color = 2 }
 }

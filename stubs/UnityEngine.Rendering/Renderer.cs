@@ -12,7 +12,7 @@ namespace UnityEngine
         [NonSerialized] bool m_Instanced;
         [NonSerialized] Dictionary<int, object> m_Block;
 
-        public Material sharedMaterial { get { return m_SharedMaterial; } set { m_SharedMaterial = value; m_Instanced = false; } }
+        public Material sharedMaterial { get { return m_SharedMaterial; } }
 
         /// <summary>This renderer's own copy of its material, made on first access.</summary>
         public Material material
@@ -22,7 +22,6 @@ namespace UnityEngine
                 if (!m_Instanced && m_SharedMaterial != null) { m_SharedMaterial = new Material(m_SharedMaterial); m_Instanced = true; }
                 return m_SharedMaterial;
             }
-            set { m_SharedMaterial = value; m_Instanced = true; }
         }
 
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }

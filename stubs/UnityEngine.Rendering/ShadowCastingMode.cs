@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rendering.ShadowCastingMode (engine enum): how a drawn mesh casts shadows; kept, never used.
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1 }
+    public enum ShadowCastingMode { }
 }

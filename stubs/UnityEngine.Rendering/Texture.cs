@@ -7,11 +7,10 @@ namespace UnityEngine
         int m_Width;
         int m_Height;
 
-        protected Texture() { }
         internal Texture(int width, int height) { m_Width = width; m_Height = height; }
 
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+        public int width { get { return m_Width; } set { m_Width = value; } }
+        public int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
     }

@@ -7,15 +7,10 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         internal readonly Color[] m_Pixels;
-        internal readonly TextureFormat m_Format;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height) : base(width, height) { m_Pixels = new Color[Math.Max(0, width) * Math.Max(0, height)]; }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : base(width, height)
-        {
-            m_Format = textureFormat;
-            m_Pixels = new Color[Math.Max(0, width) * Math.Max(0, height)];
-        }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         public void SetPixel(int x, int y, Color color)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.TextureFormat (engine enum): pixel layout of a Texture2D.
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { ARGB32 = 5 }
 }

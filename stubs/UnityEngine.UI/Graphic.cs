@@ -14,19 +14,10 @@ namespace UnityEngine.UI
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
 
-        CanvasRenderer Tint
-        {
-            get
-            {
-                CanvasRenderer r = GetComponent<CanvasRenderer>();
-                return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
-            }
-        }
-
         /// <summary>Fades the tint over duration seconds (real time when ignoreTimeScale); alpha stays unless useAlpha.</summary>
         public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
-            CanvasRenderer r = Tint;
+            CanvasRenderer r = GetComponent<CanvasRenderer>();
             Color from = r.GetColor();
             if (!useAlpha) targetColor.a = from.a;
             if (m_Fade != null) { StopCoroutine(m_Fade); m_Fade = null; }

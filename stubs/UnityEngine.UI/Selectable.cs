@@ -27,16 +27,6 @@ namespace UnityEngine.UI
             if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
         }
 
-        /// <summary>Interactable here and in every CanvasGroup above.</summary>
-        internal bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-                foreach (CanvasGroup g in t.gameObject.GetComponents<CanvasGroup>())
-                    if (g.enabled && !g.interactable) return false;
-            return true;
-        }
-
         public void Select()
         {
             EventSystem es = EventSystem.current;

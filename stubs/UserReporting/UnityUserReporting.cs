@@ -1,14 +1,10 @@
-// Stand-in for the user-reporting plugin (Unity.Cloud.UserReporting.Plugin): configuring and report requests are recorded and logged; nothing is sent.
+// Stand-in for the user-reporting plugin (Unity.Cloud.UserReporting.Plugin): configuring creates a client and logs a line; nothing is sent.
 using UnityEngine;
 
 namespace Unity.Cloud.UserReporting
 {
     /// <summary>The reporting client that Configure creates.</summary>
-    public class UserReportingClient
-    {
-        /// <summary>Test view: reports asked for through this client.</summary>
-        public int ReportsRequested { get; internal set; }
-    }
+    public class UserReportingClient { }
 }
 
 namespace Unity.Cloud.UserReporting.Plugin

@@ -26,12 +26,12 @@ namespace BeardedManStudios.Forge.Networking.Generated
         internal override NetworkObject CreateNetworkObject()
         {
             networkObject = new PlayerControllerNetworkObject();
-            networkObject.RegisterRpc("attack", attack);
-            networkObject.RegisterRpc("jump", jump);
-            networkObject.RegisterRpc("input", input);
-            networkObject.RegisterRpc("onhit", onhit);
-            networkObject.RegisterRpc("onguard", onguard);
-            networkObject.RegisterRpc("onattack", onattack);
+            networkObject.RegisterRpc(attack);
+            networkObject.RegisterRpc(jump);
+            networkObject.RegisterRpc(input);
+            networkObject.RegisterRpc(onhit);
+            networkObject.RegisterRpc(onguard);
+            networkObject.RegisterRpc(onattack);
             return networkObject;
         }
 
