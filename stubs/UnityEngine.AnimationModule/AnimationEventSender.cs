@@ -8,7 +8,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>Picks, per receiver, the overload that fits the event: AnimationEvent first, then an Object
-    /// parameter matching objectReferenceParameter, then string/float/int/enum (preferring a non-empty
+    /// parameter matching objectReferenceParameter, then float/int/enum (preferring a non-zero
     /// parameter), then an Object parameter when none is set, then no parameter.</summary>
     static class AnimationEventSender
     {
@@ -44,7 +44,6 @@ namespace UnityEngine
                         if (obj != null) { if (!t.IsInstanceOfType(obj)) continue; rank = 1; a = obj; }
                         else rank = 7;
                     }
-                    else if (t == typeof(string)) { rank = string.IsNullOrEmpty(e.stringParameter) ? 6 : 2; a = e.stringParameter; }
                     else if (t == typeof(float)) { rank = e.floatParameter != 0 ? 3 : 5; a = e.floatParameter; }
                     else if (t == typeof(int)) { rank = e.intParameter != 0 ? 3 : 5; a = e.intParameter; }
                     else if (t.IsEnum) { rank = e.intParameter != 0 ? 4 : 6; a = Enum.ToObject(t, e.intParameter); }

@@ -9,7 +9,7 @@ using UnityEngine.Experimental.PlayerLoop;
 namespace UnityEngine
 {
     /// <summary>Plays one layer of a controller: enters the default state when bound, takes trigger/condition and
-    /// "Any State" transitions, advances the state's time by deltaTime * speed * state speed, sends the clip's events
+    /// "Any State" transitions, advances the state's time by deltaTime * speed * the state's speed parameter, sends the clip's events
     /// whose time it passes, and at the end of a non-looping clip takes an exit-time transition or goes to the
     /// state's next state (default: the default state). Disabling it resets it, as the engine does by default.</summary>
     public class Animator : Behaviour
@@ -24,7 +24,7 @@ namespace UnityEngine
         [NonSerialized] AnimatorController m_Ctrl;
         [NonSerialized] AnimatorState m_State;
         [NonSerialized] double m_Time;
-        [NonSerialized] bool m_Bound, m_Registered, m_Dirty, m_Entered, m_HasPlay;
+        [NonSerialized] bool m_Bound, m_Dirty, m_Entered, m_HasPlay;
         [NonSerialized] int m_BindVersion, m_StateVersion, m_PlayHash;
         [NonSerialized] float m_PlayTime;
         [NonSerialized] readonly Dictionary<int, double> m_Values = new Dictionary<int, double>();
@@ -104,7 +104,7 @@ namespace UnityEngine
 
         internal override void EngineAwake()
         {
-            if (!m_Registered) { m_Registered = true; s_Live.Add(this); }
+            s_Live.Add(this);
             if (!m_Bound) Bind();
         }
 
@@ -113,7 +113,6 @@ namespace UnityEngine
             s_Live.RemoveAll(a => a.m_Destroyed);
             foreach (Animator a in s_Live.ToArray())
             {
-                if (a.m_Destroyed) continue;
                 if (!a.isActiveAndEnabled) { if (a.m_Dirty) a.Bind(); continue; }
                 a.m_Dirty = true;
                 a.Tick(deltaTime * a.m_Speed);
@@ -135,14 +134,10 @@ namespace UnityEngine
                 m_Values[id] = p.defaultValue; m_Kinds[id] = p.type;
             }
             foreach (KeyValuePair<string, StateMachineBehaviour> p in m_Ctrl.machineBehaviours) Instance(p.Value);
-            foreach (AnimatorState s in m_Ctrl.states) foreach (StateMachineBehaviour b in s.behaviours) Instance(b);
             m_State = Default();
         }
 
-        AnimatorState Default()
-        {
-            return m_Ctrl.FindState(m_Ctrl.defaultState) ?? (m_Ctrl.states.Count > 0 ? m_Ctrl.states[0] : null);
-        }
+        AnimatorState Default() { return m_Ctrl.states.Count > 0 ? m_Ctrl.states[0] : null; }
 
         void Set(int id, double value, AnimatorControllerParameterType kind) { m_Values[id] = value; m_Kinds[id] = kind; m_Dirty = true; }
 
@@ -153,18 +148,14 @@ namespace UnityEngine
         void Tick(float dt)
         {
             if (m_Ctrl == null || m_State == null) return;
-            int bind = m_BindVersion;
             if ((!m_Entered || m_HasPlay) && !ApplyPlay()) return;
             AnimatorTransition tr = Pick(false, 0, 0);
             if (tr != null && !Take(tr)) return;
 
             AnimatorState st = m_State;
-            int sv = m_StateVersion;
             double len = Length(st), prev = m_Time;
-            m_Time += dt * st.speed * (st.speedParameter == null ? 1 : (m_Values.TryGetValue(StringToHash(st.speedParameter), out double k) ? k : 1));
+            m_Time += dt * (st.speedParameter == null ? 1 : (m_Values.TryGetValue(StringToHash(st.speedParameter), out double k) ? k : 1));
             if (!FireEvents(st, prev, m_Time)) return;
-            CallState(st, 1);
-            if (!Same(bind, sv)) return;
 
             double pn = Norm(prev, len), n = Norm(m_Time, len);
             tr = Pick(true, pn, n);
@@ -218,9 +209,7 @@ namespace UnityEngine
                     case AnimatorConditionMode.If: ok = v != 0; break;
                     case AnimatorConditionMode.IfNot: ok = v == 0; break;
                     case AnimatorConditionMode.Greater: ok = v > c.threshold; break;
-                    case AnimatorConditionMode.Less: ok = v < c.threshold; break;
-                    case AnimatorConditionMode.Equals: ok = v == c.threshold; break;
-                    default: ok = v != c.threshold; break;
+                    default: ok = v < c.threshold; break;
                 }
                 if (!ok) return false;
             }
@@ -238,15 +227,15 @@ namespace UnityEngine
             return ChangeState(m_Ctrl.FindState(t.destination), 0);
         }
 
-        /// <summary>Exits the playing state (and its sub-state machine if it changes), enters the new one and sends
-        /// its events at time 0. False if a callback rebound, moved or disabled the animator.</summary>
+        /// <summary>Exits the playing state (and its sub-state machine if it changes), enters the new one (and its
+        /// sub-state machine) and sends its events at time 0. False if a callback rebound, moved or disabled the animator.</summary>
         bool ChangeState(AnimatorState to, double time)
         {
             int bind = m_BindVersion, sv = m_StateVersion;
             AnimatorState from = m_Entered ? m_State : null;
             if (from != null)
             {
-                CallState(from, 2);
+                CallExit(from);
                 if (!Same(bind, sv)) return false;
                 if (from.subMachine != null && from.subMachine != to.subMachine)
                 {
@@ -261,8 +250,6 @@ namespace UnityEngine
                 CallMachine(to.subMachine, true);
                 if (!Same(bind, sv)) return false;
             }
-            CallState(to, 0);
-            if (!Same(bind, sv)) return false;
             AnimationClip clip = m_Controller.Resolve(to.clip);
             return time > Eps || clip == null || FireRange(clip, -1, 0, bind, sv);
         }
@@ -304,7 +291,7 @@ namespace UnityEngine
         AnimatorStateInfo Info(AnimatorState s)
         {
             double len = Length(s);
-            return new AnimatorStateInfo(s.name, s.FullPath, (float)(len > 0 ? m_Time / len : 0), (float)len);
+            return new AnimatorStateInfo(s.name, s.FullPath, (float)(len > 0 ? m_Time / len : 0));
         }
 
         StateMachineBehaviour Instance(StateMachineBehaviour asset)
@@ -314,13 +301,12 @@ namespace UnityEngine
             return b;
         }
 
-        /// <summary>kind 0 enter, 1 update, 2 exit: to the layer's, the sub-state machine's and the state's behaviours.</summary>
-        void CallState(AnimatorState s, int kind)
+        /// <summary>OnStateExit to the layer's behaviours, then to the state's sub-state machine's.</summary>
+        void CallExit(AnimatorState s)
         {
             List<StateMachineBehaviour> list = new List<StateMachineBehaviour>();
             foreach (KeyValuePair<string, StateMachineBehaviour> p in m_Ctrl.machineBehaviours) if (p.Key == null) list.Add(p.Value);
             if (s.subMachine != null) foreach (KeyValuePair<string, StateMachineBehaviour> p in m_Ctrl.machineBehaviours) if (p.Key == s.subMachine) list.Add(p.Value);
-            list.AddRange(s.behaviours);
             if (list.Count == 0) return;
             int bind = m_BindVersion;
             AnimatorStateInfo info = Info(s);
@@ -328,12 +314,7 @@ namespace UnityEngine
             {
                 StateMachineBehaviour b = Instance(asset);
                 if (b == null) continue;
-                try
-                {
-                    if (kind == 0) b.OnStateEnter(this, info, 0);
-                    else if (kind == 1) b.OnStateUpdate(this, info, 0);
-                    else b.OnStateExit(this, info, 0);
-                }
+                try { b.OnStateExit(this, info, 0); }
                 catch (Exception ex) { Debug.LogException(ex); }
                 if (bind != m_BindVersion) return;
             }

@@ -6,10 +6,10 @@ namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
-    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4 }
 
     /// <summary>Host-authored controller: one layer of states (optionally grouped into named sub-state machines),
-    /// "Any State" and per-state transitions, declared parameters and a default state.</summary>
+    /// "Any State" and per-state transitions, declared parameters; the first state is the default state.</summary>
     public class AnimatorController : RuntimeAnimatorController
     {
         public List<AnimatorState> states = new List<AnimatorState>();
@@ -18,17 +18,13 @@ namespace UnityEngine
         /// <summary>Behaviours of a sub-state machine (null name: the whole layer): they get the state callbacks of
         /// every state inside it, and OnStateMachineEnter/Exit when the playing state moves into or out of it.</summary>
         public List<KeyValuePair<string, StateMachineBehaviour>> machineBehaviours = new List<KeyValuePair<string, StateMachineBehaviour>>();
-        /// <summary>Entered on bind and when a non-looping state without a next state ends; defaults to the first state.</summary>
-        public string defaultState;
 
-        public AnimatorController() { }
         public AnimatorController(string name) { this.name = name; }
 
         public AnimatorState AddState(string name, AnimationClip clip, bool loop = false, string subMachine = null)
         {
             AnimatorState s = new AnimatorState { name = name, clip = clip, loop = loop, subMachine = subMachine, controller = this };
             states.Add(s);
-            if (defaultState == null) defaultState = name;
             return s;
         }
 
@@ -65,8 +61,6 @@ namespace UnityEngine
 
         internal override AnimatorController Controller { get { return this; } }
 
-        internal override AnimationClip Resolve(AnimationClip original) { return original; }
-
         /// <summary>The distinct clips of the states, in state order.</summary>
         internal List<AnimationClip> Clips()
         {
@@ -85,22 +79,20 @@ namespace UnityEngine
         public float defaultValue;
     }
 
-    /// <summary>A state: its clip, looping or not, playback speed (times an optional float parameter), its
-    /// sub-state machine, behaviours, outgoing transitions, and where a non-looping clip goes when it ends.</summary>
+    /// <summary>A state: its clip, looping or not, an optional float parameter as playback speed, its
+    /// sub-state machine, outgoing transitions, and where a non-looping clip goes when it ends.</summary>
     public class AnimatorState
     {
         public string name;
         public AnimationClip clip;
         public bool loop;
-        public float speed = 1f;
-        /// <summary>Float parameter multiplying the speed (undeclared and unset: 1).</summary>
+        /// <summary>Float parameter giving the playback speed (undeclared and unset: 1).</summary>
         public string speedParameter;
         public string subMachine;
         /// <summary>State entered when the non-looping clip ends (null: the default state).</summary>
         public string next;
         /// <summary>A non-looping clip holds its last frame at the end instead of leaving the state.</summary>
         public bool hold;
-        public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
         internal AnimatorController controller;
 
@@ -113,8 +105,6 @@ namespace UnityEngine
             transitions.Add(t);
             return t;
         }
-
-        public AnimatorState AddStateMachineBehaviour(StateMachineBehaviour behaviour) { behaviours.Add(behaviour); return this; }
 
         public AnimatorState Next(string state) { next = state; return this; }
     }
@@ -145,7 +135,7 @@ namespace UnityEngine
             if (controller != null && !controller.parameters.Exists(p => p.name == trigger)) controller.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
         }
 
-        /// <summary>Adds a condition on a parameter (If/IfNot for bools and triggers, Greater/Less/Equals/NotEqual for numbers).</summary>
+        /// <summary>Adds a condition on a parameter (If/IfNot for bools and triggers, Greater/Less for numbers).</summary>
         public AnimatorTransition When(string parameter, AnimatorConditionMode mode, float threshold = 0f)
         {
             conditions.Add(new AnimatorCondition { parameter = parameter, mode = mode, threshold = threshold });

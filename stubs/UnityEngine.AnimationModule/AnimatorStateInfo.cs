@@ -5,11 +5,11 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         readonly string m_Name, m_FullPath;
-        readonly float m_NormalizedTime, m_Length;
+        readonly float m_NormalizedTime;
 
-        internal AnimatorStateInfo(string name, string fullPath, float normalizedTime, float length)
+        internal AnimatorStateInfo(string name, string fullPath, float normalizedTime)
         {
-            m_Name = name; m_FullPath = fullPath; m_NormalizedTime = normalizedTime; m_Length = length;
+            m_Name = name; m_FullPath = fullPath; m_NormalizedTime = normalizedTime;
         }
 
         /// <summary>True for the state's name or its full path ("Base Layer.[SubMachine.]Name").</summary>
@@ -17,6 +17,5 @@ namespace UnityEngine
         public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
         /// <summary>Time in the state divided by the clip length; the integer part counts loops.</summary>
         public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
     }
 }

@@ -20,14 +20,9 @@ namespace UnityEngine
         RuntimeAnimatorController m_Controller;
         readonly Dictionary<AnimationClip, AnimationClip> m_Overrides = new Dictionary<AnimationClip, AnimationClip>();
 
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        /// <summary>The overridden controller (host entry as well).</summary>
-        public RuntimeAnimatorController runtimeAnimatorController
+        public AnimatorOverrideController(RuntimeAnimatorController controller)
         {
-            get { return m_Controller; }
-            set { m_Controller = value is AnimatorOverrideController o ? o.m_Controller : value; m_Overrides.Clear(); }
+            m_Controller = controller is AnimatorOverrideController o ? o.m_Controller : controller;
         }
 
         /// <summary>Number of distinct clips of the base controller.</summary>
@@ -72,7 +67,7 @@ namespace UnityEngine
 
         internal override AnimationClip Resolve(AnimationClip original)
         {
-            return original != null && m_Overrides.TryGetValue(original, out AnimationClip r) && r != null ? r : original;
+            return original != null && m_Overrides.TryGetValue(original, out AnimationClip r) ? r : original;
         }
 
         List<AnimationClip> Originals() { AnimatorController c = Controller; return c == null ? new List<AnimationClip>() : c.Clips(); }

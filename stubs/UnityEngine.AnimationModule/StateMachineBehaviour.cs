@@ -5,8 +5,6 @@ namespace UnityEngine
     /// <summary>Receives the state and sub-state machine callbacks of the states it is attached to.</summary>
     public abstract class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }

@@ -23,16 +23,14 @@ namespace UnityEngine
         internal override Vector2 ScaledSize(Vector3 s) { return new Vector2(Math.Abs(m_Size.x * s.x), Math.Abs(m_Size.y * s.y)); }
     }
 
-    /// <summary>A circle, treated as its bounding square; radius is a host setting (scene building).</summary>
+    /// <summary>A circle of radius 0.5, treated as its bounding square.</summary>
     public class CircleCollider2D : Collider2D
     {
-        float m_Radius = 0.5f;
-
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
+        const float Radius = 0.5f;
 
         internal override Vector2 ScaledSize(Vector3 s)
         {
-            float d = 2f * m_Radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
+            float d = 2f * Radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
             return new Vector2(d, d);
         }
     }

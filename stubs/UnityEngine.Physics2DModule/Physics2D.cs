@@ -17,17 +17,13 @@ namespace UnityEngine
 
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
-        /// <summary>Host setting: acceleration applied to dynamic bodies, times their gravityScale.</summary>
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
         /// <summary>Host setting (layer collision matrix): colliders on these layers neither collide nor trigger.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore) { s_IgnoreMask[layer1] |= 1 << layer2; s_IgnoreMask[layer2] |= 1 << layer1; }
-            else { s_IgnoreMask[layer1] &= ~(1 << layer2); s_IgnoreMask[layer2] &= ~(1 << layer1); }
+            s_IgnoreMask[layer1] |= 1 << layer2;
+            s_IgnoreMask[layer2] |= 1 << layer1;
         }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (s_IgnoreMask[layer1] & (1 << layer2)) != 0; }
 
         internal static bool LayersCollide(int a, int b) { return (s_IgnoreMask[a] & (1 << b)) == 0; }
 
@@ -48,20 +44,17 @@ namespace UnityEngine
 
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask)
         {
-            Vector2 d = end - start;
-            return First(Cast(start, Vector2.zero, d.normalized, d.magnitude, Legacy(layerMask)));
+            return First(Line(start, end, Legacy(layerMask)));
         }
 
         public static int Linecast(Vector2 start, Vector2 end, ContactFilter2D contactFilter, RaycastHit2D[] results)
         {
-            Vector2 d = end - start;
-            return Copy(Cast(start, Vector2.zero, d.normalized, d.magnitude, contactFilter), results);
+            return Copy(Line(start, end, contactFilter), results);
         }
 
         public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask)
         {
-            Vector2 d = end - start;
-            return Copy(Cast(start, Vector2.zero, d.normalized, d.magnitude, Legacy(layerMask)), results);
+            return Copy(Line(start, end, Legacy(layerMask)), results);
         }
 
         /// <summary>Sweeps an axis-aligned box (angle ignored); point is on the hit collider's face.</summary>
@@ -74,6 +67,12 @@ namespace UnityEngine
         static ContactFilter2D Legacy(int layerMask)
         {
             return new ContactFilter2D { useTriggers = queriesHitTriggers, useLayerMask = true, layerMask = layerMask };
+        }
+
+        static List<RaycastHit2D> Line(Vector2 start, Vector2 end, ContactFilter2D filter)
+        {
+            Vector2 d = end - start;
+            return Cast(start, Vector2.zero, d.normalized, d.magnitude, filter);
         }
 
         static RaycastHit2D First(List<RaycastHit2D> hits) { return hits.Count > 0 ? hits[0] : new RaycastHit2D(); }

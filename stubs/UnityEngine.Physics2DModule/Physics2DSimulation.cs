@@ -17,6 +17,8 @@ namespace UnityEngine
         struct Message { public string name; public Collider2D self; public Rigidbody2D body; public object arg; }
 
         const float Skin = 1e-4f, Touch = 0.01f;
+        /// <summary>Acceleration applied to dynamic bodies, times their gravityScale.</summary>
+        static readonly Vector2 s_Gravity = new Vector2(0f, -9.81f);
         internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
         static readonly List<Rigidbody2D> s_Bodies = new List<Rigidbody2D>();
         static readonly List<Shape> s_Shapes = new List<Shape>();
@@ -80,7 +82,7 @@ namespace UnityEngine
             if (b.m_BodyType == RigidbodyType2D.Dynamic)
             {
                 float m = b.mass;
-                b.m_Velocity = (b.m_Velocity + (gravity * b.gravityScale + b.m_Force / m) * dt) * (1f / (1f + dt * b.drag));
+                b.m_Velocity = (b.m_Velocity + (s_Gravity * b.gravityScale + b.m_Force / m) * dt) * (1f / (1f + dt * b.drag));
                 if (b.m_Torque != 0f) b.m_AngularVelocity += b.m_Torque / (m * Inertia(b)) * dt * Mathf.Rad2Deg;
                 b.m_AngularVelocity *= 1f / (1f + dt * b.angularDrag);
             }
@@ -202,16 +204,14 @@ namespace UnityEngine
                     if (!Dynamic(a.body) && !Dynamic(b.body)) continue;
                     if (ox < -Touch || oy < -Touch || Math.Max(ox, oy) <= 0f) continue;
                     Vector2 n = ox < oy ? new Vector2(a.lo.x + a.hi.x >= b.lo.x + b.hi.x ? 1f : -1f, 0f) : new Vector2(0f, a.lo.y + a.hi.y >= b.lo.y + b.hi.y ? 1f : -1f);
-                    Vector2 p = new Vector2(Math.Max(a.lo.x, b.lo.x) + Math.Min(a.hi.x, b.hi.x), Math.Max(a.lo.y, b.lo.y) + Math.Min(a.hi.y, b.hi.y)) * 0.5f;
-                    ContactPoint2D ca = new ContactPoint2D { m_Point = p, m_Normal = n, m_Collider = b.c, m_OtherCollider = a.c, m_Rigidbody = b.body };
-                    ContactPoint2D cb = new ContactPoint2D { m_Point = p, m_Normal = new Vector2(0f - n.x, 0f - n.y), m_Collider = a.c, m_OtherCollider = b.c, m_Rigidbody = a.body };
+                    ContactPoint2D ca = new ContactPoint2D { m_Normal = n, m_Collider = b.c };
+                    ContactPoint2D cb = new ContactPoint2D { m_Normal = new Vector2(0f - n.x, 0f - n.y), m_Collider = a.c };
                     if (a.body != null) { a.body.m_Contacts.Add(ca); a.body.m_Touching.Add(b.c); }
                     if (b.body != null) { b.body.m_Contacts.Add(cb); b.body.m_Touching.Add(a.c); }
                     s_NextCollisions[key] = pair;
                     string msg = s_Collisions.ContainsKey(key) ? "OnCollisionStay2D" : "OnCollisionEnter2D";
-                    Vector2 va = a.body != null ? a.body.m_Velocity : Vector2.zero, vb = b.body != null ? b.body.m_Velocity : Vector2.zero;
-                    Queue(msg, a.c, a.body, new Collision2D { m_Collider = b.c, m_OtherCollider = a.c, m_Rigidbody = b.body, m_Contacts = new[] { ca }, m_RelativeVelocity = vb - va });
-                    Queue(msg, b.c, b.body, new Collision2D { m_Collider = a.c, m_OtherCollider = b.c, m_Rigidbody = a.body, m_Contacts = new[] { cb }, m_RelativeVelocity = va - vb });
+                    Queue(msg, a.c, a.body, new Collision2D { m_Contacts = new[] { ca } });
+                    Queue(msg, b.c, b.body, new Collision2D { m_Contacts = new[] { cb } });
                 }
             foreach (KeyValuePair<long, Pair> old in s_Triggers)
                 if (!s_NextTriggers.ContainsKey(old.Key))
@@ -222,9 +222,8 @@ namespace UnityEngine
             foreach (KeyValuePair<long, Pair> old in s_Collisions)
                 if (!s_NextCollisions.ContainsKey(old.Key))
                 {
-                    Pair p = old.Value;
-                    Queue("OnCollisionExit2D", p.a, p.ba, new Collision2D { m_Collider = p.b, m_OtherCollider = p.a, m_Rigidbody = p.bb, m_Contacts = new ContactPoint2D[0] });
-                    Queue("OnCollisionExit2D", p.b, p.bb, new Collision2D { m_Collider = p.a, m_OtherCollider = p.b, m_Rigidbody = p.ba, m_Contacts = new ContactPoint2D[0] });
+                    Queue("OnCollisionExit2D", old.Value.a, old.Value.ba, new Collision2D { m_Contacts = new ContactPoint2D[0] });
+                    Queue("OnCollisionExit2D", old.Value.b, old.Value.bb, new Collision2D { m_Contacts = new ContactPoint2D[0] });
                 }
             Dictionary<long, Pair> t = s_Triggers; s_Triggers = s_NextTriggers; s_NextTriggers = t;
             t = s_Collisions; s_Collisions = s_NextCollisions; s_NextCollisions = t;

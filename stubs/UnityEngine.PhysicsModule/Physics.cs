@@ -4,7 +4,7 @@ namespace UnityEngine
     /// <summary>A 3D hit; blittable (it is kept in unmanaged buffers), so it holds no object and transform is null. Distance 0 is no hit.</summary>
     public struct RaycastHit
     {
-        internal Vector3 m_Point, m_Normal;
+        internal Vector3 m_Normal;
         internal float m_Distance;
 
         public float distance { get { return m_Distance; } set { m_Distance = value; } }

@@ -7,17 +7,14 @@ namespace UnityEngine
     /// <summary>One 3D ray of a batch (blittable).</summary>
     public struct RaycastCommand
     {
-        Vector3 m_From, m_Direction;
+        Vector3 m_Direction;
         float m_Distance;
-        int m_LayerMask, m_MaxHits;
 
+        /// <summary>Origin, layer mask and hit count are not kept: nothing is hit.</summary>
         public RaycastCommand(Vector3 from, Vector3 direction, float distance = float.MaxValue, int layerMask = -5, int maxHits = 1)
         {
-            m_From = from;
             m_Direction = direction;
             m_Distance = distance;
-            m_LayerMask = layerMask;
-            m_MaxHits = maxHits;
         }
 
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value; } }
