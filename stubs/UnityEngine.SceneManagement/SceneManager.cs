@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_Index;
         public string name { get { return SceneManager.s_Scenes[m_Index].name; } }
-        public int buildIndex { get { return m_Index; } }
     }
 
     /// <summary>Loads a registered scene at the end of the frame: destroys what is not kept, builds, wakes, raises sceneLoaded.</summary>

@@ -100,12 +100,5 @@ namespace UnityEngine
             m_ActiveSelf = value;
             if (was != activeInHierarchy) EngineLoop.ActivationChanged(this, value);
         }
-
-        /// <summary>Calls the method by name on every MonoBehaviour of this object.</summary>
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in m_Components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_Destroyed) EngineLoop.Call(mb, methodName, value, value != null);
-        }
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? LayerNames[layer] ?? "" : ""; }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -22,11 +22,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in EngineLoop.s_Coroutines) if (co.m_Owner == this) co.m_Done = true;
-        }
-
         /// <summary>Calls the method by name after <paramref name="time"/> seconds of game time.</summary>
         public void Invoke(string methodName, float time)
         {
