@@ -99,11 +99,19 @@ namespace Example
             mobs.m_MobSpawner = new[] { new SpawnManager.MobSpawner { enemies = new[] { Prefabs.Footman }, options = SpawnManager.SPAWN_OPTIONS.START_TIME, timeUntilStart = 25 } };
 
             // The platform graph, baked over the level's ground (the editor bakes it when the bounds are set).
+            Navigation(-28, 1, 48, 12);
+        }
+
+        /// <summary>
+        /// The navigation generator over the given bounds, baked once the scene's colliders are live.
+        /// </summary>
+        public static void Navigation(float startX, float startY, float endX, float endY)
+        {
             NavigationDataGenerator nav = Object("Navigation", null, typeof(NavigationDataGenerator)).GetComponent<NavigationDataGenerator>();
-            nav.startX = -28;
-            nav.startY = 1;
-            nav.endX = 48;
-            nav.endY = 12;
+            nav.startX = startX;
+            nav.startY = startY;
+            nav.endX = endX;
+            nav.endY = endY;
             SceneManager.sceneLoaded += Bake;
         }
 

@@ -110,7 +110,9 @@ namespace UnityEngine
                     if (!Slab(o.x, d.x, lo.x, hi.x, half.x > 0f, 0, ref tin, ref tout, ref axis) || !Slab(o.y, d.y, lo.y, hi.y, half.y > 0f, 1, ref tin, ref tout, ref axis)) continue;
                     if (axis < 0) continue;
                     if (tin < 0f) tin = 0f;
-                    if (tin > tout || tout <= 1e-6f || tin > dist) continue;
+                    // A ray that only reaches the box at its end (within Inside) misses: the engine holds a resting
+                    // body a contact offset off the face, so a ray ending at it stops short of the face.
+                    if (tin > tout || tout <= 1e-6f || tin > dist || half == Vector2.zero && tin > dist - Inside) continue;
                     t = tin;
                     Vector2 centre = o + d * t;
                     if (axis == 0)
