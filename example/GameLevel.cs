@@ -19,16 +19,7 @@ namespace Example
             Solid("Ground", new Vector2(10, -1), new Vector2(76, 2), ProjectSettings.Default);
             Solid("Wall", new Vector2(20, 6.5f), new Vector2(0.5f, 7), ProjectSettings.Foreground);
             Solid("Platform", new Vector2(15.25f, 4.75f), new Vector2(3.5f, 0.5f), ProjectSettings.PassableTerrain);
-            // The ladder up to the platform: its trigger is Height tall, its foot (child 0) sits below it, as
-            // Ladder.OnValidate lays them out in the editor.
-            GameObject ladder = Object("Ladder", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Ladder));
-            ladder.transform.position = new Vector3(13, 3.5f);
-            ladder.GetComponent<Ladder>().Height = 7;
-            ladder.GetComponent<BoxCollider2D>().isTrigger = true;
-            ladder.GetComponent<BoxCollider2D>().size = new Vector2(1, 7);
-            GameObject foot = Object("Ladder Foot", ladder.transform, typeof(BoxCollider2D));
-            foot.transform.localPosition = new Vector3(0, -3.75f);
-            foot.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
+            Ladder(13);
 
             GameObject player = Prefabs.Player(new Vector3(0, 0));
             ElroMex.PlayerController hero = player.GetComponentInChildren<ElroMex.PlayerController>();
@@ -55,10 +46,7 @@ namespace Example
             Prefabs.FootmanAt("Footman B", new Vector3(27, 0.5f), 6, 1, true);
 
             // The alarm bell in the guards' yard; the reinforcements answer it.
-            GameObject bell = Object("Alarm Bell", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEventSound), typeof(AlarmBell));
-            bell.transform.position = new Vector3(34, 2.5f);
-            bell.GetComponent<Animator>().runtimeAnimatorController = Assets.BellController;
-            Set(bell.GetComponent<AlarmBell>(), "m_Animator", bell.GetComponent<Animator>());
+            AlarmBell bell = Bell(34);
 
             // A locked door (one key) that guards open and shut as they pass; unlocking opens it and rings the bell.
             GameObject door = Object("Door", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Door));
@@ -70,7 +58,7 @@ namespace Example
             Set(d, "m_ShutSprite", Assets.Sprite("Door Shut"));
             Set(d, "m_RequiredKeys", 1);
             Wire(d, "m_OnUnlock", d, "Open", false);
-            Wire(d, "m_OnUnlock", bell.GetComponent<AlarmBell>(), "Activate", false);
+            Wire(d, "m_OnUnlock", bell, "Activate", false);
             d.openDoor = "event:/Objects/Door_Open";
             d.closeDoor = "event:/Objects/Door_Close";
 
@@ -81,15 +69,10 @@ namespace Example
 
             // Reinforcements answer the alarm bell: spawned out of sight, counted on the HUD.
             Spawner[] spawners = { Spawn("Spawner West", -26), Spawn("Spawner East", 44) };
-            GameObject waves = Object("Reinforcements", null, typeof(WaveManager));
-            WaveManager wm = waves.GetComponent<WaveManager>();
-            Set(wm, "m_Target", hero);
-            Set(wm, "m_SpawnLocation", spawners);
-            Set(wm, "m_StartImmedietely", false);
+            WaveManager wm = Reinforcements(hero, spawners);
             Set(wm, "m_TrackOnHUD", true);
-            Set(wm, "m_Waves", new[] { new WaveManager.Wave { units = new[] { new WaveManager.Wave.Unit { characters = new[] { Prefabs.Footman, Prefabs.Footman }, alert = 30, countedTowardsWaveCompletion = true } } } });
             Wire(wm, "m_OnAllWavesComplete", hero, "LevelComplete", null);
-            Set(bell.GetComponent<AlarmBell>(), "m_GuardsToAnswerAlarm", wm);
+            Set(bell, "m_GuardsToAnswerAlarm", wm);
 
             // Later on a berserk hunter comes for the player from a hidden spawn point.
             SpawnManager mobs = Object("Hunting Party", null, typeof(SpawnManager)).GetComponent<SpawnManager>();
@@ -135,7 +118,42 @@ namespace Example
             go.GetComponent<SpriteRenderer>().sprite = Assets.Sprite(name);
         }
 
-        static Spawner Spawn(string name, float x)
+        /// <summary>A ladder standing on the ground at x: its trigger is Height tall, its foot (child 0) sits below it, as
+        /// Ladder.OnValidate lays them out in the editor.</summary>
+        public static void Ladder(float x)
+        {
+            GameObject ladder = Object("Ladder", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Ladder));
+            ladder.transform.position = new Vector3(x, 3.5f);
+            ladder.GetComponent<Ladder>().Height = 7;
+            ladder.GetComponent<BoxCollider2D>().isTrigger = true;
+            ladder.GetComponent<BoxCollider2D>().size = new Vector2(1, 7);
+            GameObject foot = Object("Ladder Foot", ladder.transform, typeof(BoxCollider2D));
+            foot.transform.localPosition = new Vector3(0, -3.75f);
+            foot.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
+        }
+
+        /// <summary>An alarm bell hanging at x.</summary>
+        public static AlarmBell Bell(float x)
+        {
+            GameObject bell = Object("Alarm Bell", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEventSound), typeof(AlarmBell));
+            bell.transform.position = new Vector3(x, 2.5f);
+            bell.GetComponent<Animator>().runtimeAnimatorController = Assets.BellController;
+            Set(bell.GetComponent<AlarmBell>(), "m_Animator", bell.GetComponent<Animator>());
+            return bell.GetComponent<AlarmBell>();
+        }
+
+        /// <summary>A wave manager sending one wave of two footmen at the target from the spawners, when started.</summary>
+        public static WaveManager Reinforcements(Character target, Spawner[] spawners)
+        {
+            WaveManager wm = Object("Reinforcements", null, typeof(WaveManager)).GetComponent<WaveManager>();
+            Set(wm, "m_Target", target);
+            Set(wm, "m_SpawnLocation", spawners);
+            Set(wm, "m_StartImmedietely", false);
+            Set(wm, "m_Waves", new[] { new WaveManager.Wave { units = new[] { new WaveManager.Wave.Unit { characters = new[] { Prefabs.Footman, Prefabs.Footman }, alert = 30, countedTowardsWaveCompletion = true } } } });
+            return wm;
+        }
+
+        public static Spawner Spawn(string name, float x)
         {
             GameObject go = Object(name, null, typeof(Spawner));
             go.transform.position = new Vector3(x, 0.5f);
