@@ -136,7 +136,7 @@ namespace Example
         public static AlarmBell Bell(float x)
         {
             GameObject bell = Object("Alarm Bell", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEventSound), typeof(AlarmBell));
-            bell.transform.position = new Vector3(x, 2.5f);
+            bell.transform.position = new Vector3(x, 1.5f);
             bell.GetComponent<Animator>().runtimeAnimatorController = Assets.BellController;
             Set(bell.GetComponent<AlarmBell>(), "m_Animator", bell.GetComponent<Animator>());
             return bell.GetComponent<AlarmBell>();

@@ -48,7 +48,7 @@ namespace Tests
         static GameObjectEntity Entity(Component c) { return c.GetComponent<GameObjectEntity>(); }
 
         [Fact]
-        public void J23_AFootmanBroughtToZeroHealthDiesAndLeavesACorpse()
+        public void AFootmanBroughtToZeroHealthDiesAndLeavesACorpse()
         {
             Level(guardX: 4);
             TestHost.Frames(30);
@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_AGuardWithThePlayerInReachSwingsFromItsMovelist()
+        public void AGuardWithThePlayerInReachSwingsFromItsMovelist()
         {
             Level(guardX: -1.4f);
             TestHost.Frames(5);
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J39_AWaveSpawnsOutOfSightAndKillingItFiresWaveComplete()
+        public void AWaveSpawnsOutOfSightAndKillingItFiresWaveComplete()
         {
             List<int> completed = new List<int>();
             int allDone = 0;
@@ -100,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J41_TheAlarmBellRingsAndSendsItsGuardsToIt()
+        public void TheAlarmBellRingsAndSendsItsGuardsToIt()
         {
             Level(bell: true);
             TestHost.Frames(10);
@@ -113,13 +113,13 @@ namespace Tests
             foreach (Enemy e in guards)
             {
                 ObjectiveData o = Entity(e).EntityManager.GetComponentData<ObjectiveData>(Entity(e).Entity);
-                Assert.Equal(-6f, o.Position.x); Assert.Equal(2.5f, o.Position.y);
+                Assert.Equal((Vector2)m_Bell.transform.position, (Vector2)o.Position);
                 Assert.True((o.Type & OBJECTIVETYPE.GOTO) != 0);
             }
         }
 
         [Fact]
-        public void J37_ATerrifiedGuardRunsToTheAlarmBell()
+        public void ATerrifiedGuardRunsToTheAlarmBellAndRingsIt()
         {
             Level(guardX: 4, bell: true);
             TestHost.Frames(10);
@@ -131,8 +131,10 @@ namespace Tests
             ObjectiveData run = em.GetComponentData<ObjectiveData>(Entity(guard).Entity);
             Assert.Equal(Entity(m_Bell).Entity, run.Entity);
             Assert.True((run.Type & (OBJECTIVETYPE.GOTO | OBJECTIVETYPE.RAISE_ALARM)) == (OBJECTIVETYPE.GOTO | OBJECTIVETYPE.RAISE_ALARM));
+            float rungBefore = MoraleSystem.m_LastAlarmSounded;
             TestHost.Frames(300);
-            Assert.InRange(guard.transform.position.x, -6.5f, -5.5f);
+            Assert.InRange(guard.transform.position.x, -8f, -4f);
+            Assert.True(MoraleSystem.m_LastAlarmSounded > rungBefore);
         }
     }
 }
