@@ -24,7 +24,7 @@ namespace UnityEngine
         [NonSerialized] AnimatorController m_Ctrl;
         [NonSerialized] AnimatorState m_State;
         [NonSerialized] double m_Time;
-        [NonSerialized] bool m_Bound, m_Dirty, m_Entered, m_HasPlay;
+        [NonSerialized] bool m_Bound, m_Entered, m_HasPlay;
         [NonSerialized] int m_BindVersion, m_StateVersion, m_PlayHash;
         [NonSerialized] float m_PlayTime;
         [NonSerialized] readonly Dictionary<int, double> m_Values = new Dictionary<int, double>();
@@ -70,7 +70,6 @@ namespace UnityEngine
         public void ResetTrigger(int id)
         {
             m_Values[id] = 0;
-            m_Dirty = true;
             if (!m_Kinds.ContainsKey(id)) m_Kinds[id] = AnimatorControllerParameterType.Trigger;
         }
 
@@ -94,13 +93,15 @@ namespace UnityEngine
                 Debug.LogWarning("Animator.Play: state " + (name ?? hash.ToString()) + " not found on " + this.name);
                 return;
             }
-            m_HasPlay = m_Dirty = true; m_PlayHash = hash; m_PlayTime = normalizedTime;
+            m_HasPlay = true; m_PlayHash = hash; m_PlayTime = normalizedTime;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return m_State == null ? default(AnimatorStateInfo) : Info(m_State);
         }
+
+        internal override void EngineSetEnabled(bool on) { if (!on) Bind(); }
 
         internal override void EngineAwake()
         {
@@ -113,16 +114,13 @@ namespace UnityEngine
             s_Live.RemoveAll(a => a.m_Destroyed);
             foreach (Animator a in s_Live.ToArray())
             {
-                if (!a.isActiveAndEnabled) { if (a.m_Dirty) a.Bind(); continue; }
-                a.m_Dirty = true;
-                a.Tick(deltaTime * a.m_Speed);
+                if (a.isActiveAndEnabled) a.Tick(deltaTime * a.m_Speed);
             }
         }
 
         void Bind()
         {
             m_Bound = true;
-            m_Dirty = false;
             m_BindVersion++;
             m_Values.Clear(); m_Kinds.Clear();
             m_State = null; m_Entered = false; m_HasPlay = false; m_Time = 0;
@@ -139,11 +137,11 @@ namespace UnityEngine
 
         AnimatorState Default() { return m_Ctrl.states.Count > 0 ? m_Ctrl.states[0] : null; }
 
-        void Set(int id, double value, AnimatorControllerParameterType kind) { m_Values[id] = value; m_Kinds[id] = kind; m_Dirty = true; }
+        void Set(int id, double value, AnimatorControllerParameterType kind) { m_Values[id] = value; m_Kinds[id] = kind; }
 
         double Value(int id) { return m_Values.TryGetValue(id, out double v) ? v : 0; }
 
-        bool Same(int bind, int state) { return bind == m_BindVersion && state == m_StateVersion && m_Enabled && !m_Destroyed && gameObject.activeInHierarchy; }
+        bool Same(int bind, int state) { return bind == m_BindVersion && state == m_StateVersion; }
 
         void Tick(float dt)
         {

@@ -76,5 +76,8 @@ namespace UnityEngine
         }
 
         public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
+
+        /// <summary>Engine hook: the behaviour became enabled (and active) or stopped being so.</summary>
+        internal virtual void EngineSetEnabled(bool on) { }
     }
 }

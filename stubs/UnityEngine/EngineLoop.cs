@@ -154,6 +154,7 @@ namespace UnityEngine
         {
             if (b.m_EnabledCalled == on) return;
             b.m_EnabledCalled = on;
+            b.EngineSetEnabled(on);
             if (!(b is MonoBehaviour mb)) return;
             Call(mb, on ? "OnEnable" : "OnDisable", null, false);
             if (on && !mb.m_Started && !s_PendingStart.Contains(mb)) s_PendingStart.Add(mb);
