@@ -176,7 +176,7 @@ namespace UnityEngine
             }
             if (t.IsSerializable || t.IsValueType)
             {
-                if (t.IsValueType && t.Namespace != null && (t.Namespace.StartsWithOrdinal("UnityEngine") || t.Namespace.StartsWithOrdinal("Unity."))) return v;
+                if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
                 object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
                 for (Type b = t; b != null && b != typeof(object) && b != typeof(ValueType); b = b.BaseType)
                     foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -188,10 +188,5 @@ namespace UnityEngine
             }
             return Skip;
         }
-    }
-
-    static class StringExt
-    {
-        public static bool StartsWithOrdinal(this string s, string p) { return s != null && s.StartsWith(p, StringComparison.Ordinal); }
     }
 }
