@@ -322,9 +322,9 @@ namespace Example
                 ("Attack 2", 0.3f, 0.6f, HitboxType.HURT, 1.4f, 1.2f, 1.0f, 0),
                 ("Attack 3", 0.33f, 0.6f, HitboxType.HURT, 1.6f, 1.4f, 1.1f, 1),
                 ("Heavy Attack", 0.45f, 0.62f, HitboxType.HURT, 1.8f, 1.6f, 1.2f, 2),
-                ("Guard Start", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
-                ("Guard Idle", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0),
-                ("Guard Hit", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 0.7f, 0)
+                ("Guard Start", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 1.35f, 0),
+                ("Guard Idle", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 1.35f, 0),
+                ("Guard Hit", 0f, 1f, HitboxType.GUARD, 0.5f, 2f, 1.35f, 0)
             };
             if (warn) rows.Add(("Heavy Attack", 0.1f, 0.4f, HitboxType.DANGER, 2.4f, 1.6f, 1.2f, 3));
             Type boxType = typeof(HitboxManager).GetNestedType("FrameBox", BindingFlags.NonPublic);

@@ -123,6 +123,7 @@ namespace Example
         public static void Ladder(float x)
         {
             GameObject ladder = Object("Ladder", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Ladder));
+            ladder.layer = ProjectSettings.Ladder;
             ladder.transform.position = new Vector3(x, 3.5f);
             ladder.GetComponent<Ladder>().Height = 7;
             ladder.GetComponent<BoxCollider2D>().isTrigger = true;

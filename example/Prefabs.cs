@@ -223,6 +223,7 @@ namespace Example
             bar.Death = Img("Death");
             bar.Death.gameObject.SetActive(false);
             bar.BlackFade = Img("Black Fade");
+            bar.BlackFade.color = new Color(0, 0, 0, 0);
             bar.BlackFade.gameObject.SetActive(false);
             GameObject petal = Ui("Abilities", t, typeof(AbilityPetal));
             Text[] labels = new Text[4];

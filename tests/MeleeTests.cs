@@ -52,6 +52,22 @@ namespace Tests
             TestHost.Frames(40);
             Assert.True(m_Guard.Health < afterFirstHit);
         }
+
+        [Fact]
+        public void AThreeSwingComboLandsThreeHits()
+        {
+            Fight(1.2f);
+            float health = m_Guard.Health;
+            int hits = 0;
+            for (int i = 0; i < 100; i++)
+            {
+                Input.SetButton("X_1", i < 54 && i % 18 < 3);
+                TestHost.Frames(1);
+                if (m_Guard.Health < health) hits++;
+                health = m_Guard.Health;
+            }
+            Assert.Equal(3, hits);
+        }
     
 
         [Fact]

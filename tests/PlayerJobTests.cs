@@ -130,5 +130,29 @@ namespace Tests
             TestHost.Frames(60);
             Assert.True(m_Footman.Health < health);
         }
+
+        [Fact]
+        public void AThrownRockIsGoneAfterItStops()
+        {
+            Scene();
+            TestHost.Press("Special_3");
+            TestHost.Frames(30);
+            Projectile rock = Assert.Single(Object.FindObjectsOfType<Projectile>());
+            TestHost.Frames(600);
+            Assert.True(rock == null);
+        }
+
+        [Fact]
+        public void GuardingWithRBBreaksARockThrownAtTheFront()
+        {
+            Scene(8f, 1);
+            Input.SetButton("RB_1", true);
+            TestHost.Frames(10);
+            Object.Instantiate(Prefabs.Rock, new Vector3(4, 1), Quaternion.identity).GetComponent<Projectile>().Fire(m_Footman, Vector2.left, ProjectSettings.Hunter);
+            TestHost.Frames(30);
+            Input.SetButton("RB_1", false);
+            Assert.Equal(2, Object.FindObjectsOfType<Projectile>().Length);
+            Assert.Equal(m_Player.MaxHealth, m_Player.Health);
+        }
     }
 }

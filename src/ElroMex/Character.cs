@@ -1936,7 +1936,7 @@ namespace ElroMex
                 projectile.GetComponent<ScriptableAnimationAction>().Action = () =>
                 {
                     m_Identity = enemy.m_Identity;
-                    Destroy(enemy.gameObject);
+                    Destroy(enemy.Transform.gameObject);
                 };
                 StartCoroutine(CleanupBlood(enemy.m_BloodPool?.GetComponent<SpriteRenderer>()));
                 EVENT_SPEND_AP(1);

@@ -40,7 +40,7 @@ namespace ElroMex
 			// and the loadout is not changed.
 			if (character.QueueForDestroy == true)
 			{
-				Destroy(character.gameObject);
+				Destroy(character.Transform.gameObject);
 				return;
 			}
 			

@@ -177,7 +177,7 @@ namespace ElroMex {
 			for (int pass = 0; pass < 2; pass++) {
 				for (int i = 0; i < m_Contacts.Count; i++) {
 					ContactPair pair = m_Contacts[i];
-					if (pair.a == null || pair.b == null || pair.a.Owner == pair.b.Owner)
+					if (pair.a == null || pair.b == null || pair.a.Owner == pair.b.Owner || !pair.b.Collider.enabled)
 						continue;
 					if ((pair.a.Type == HitboxType.GUARD) == (pass == 0))
 						pair.a.HandleContact(pair.b);

@@ -176,6 +176,7 @@ namespace ElroMex {
                 // slowing logic.
                 m_Strength = m_Damage = 0f;
                 m_RigidBody.drag = 0.5f;
+                StartCoroutine(DisableWhenInactive());
             }
         }
 
@@ -218,6 +219,7 @@ namespace ElroMex {
             b.m_RigidBody.velocity = v;
             b.m_RigidBody.AddForce(Vector2.down * 100 * rng);
             b.m_RigidBody.AddTorque(-rng * 3);
+            b.StartCoroutine(b.DisableWhenInactive());
 
             // The piece favoured by rng draws in front at sorting order 6.
             if (rng > 0)
