@@ -67,6 +67,9 @@ namespace UnityEngine
             }
             RunStarts();
             Broadcast("Update");
+            // Scripts created during Update start here, as the engine's delayed Start calls do after the Update
+            // scripts (ScriptRunDelayedDynamicFrameRate), before the Update phase's systems and LateUpdate.
+            RunStarts();
             RunInvokes();
             Resume(Stage.Update);
             Phase?.Invoke(typeof(Update));
