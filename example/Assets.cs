@@ -16,6 +16,7 @@ namespace Example
         public static AnimatorOverrideController PrisonerOverride, MonsterOverride, FootmanIdleOverride, FootmanCombatOverride, FootmanDisguiseOverride;
         public static AnimationClip PrisonerStalk, MonsterStalk, DisguiseMorph;
         public static AbilityData Absorb, Disguise, Throw, Howl;
+        public static AbilityData Summon;
         public static SpritePalette PlayerPalette, FootmanPalette;
         public static FMODAudioEvent Footsteps, SwordSwing, SwordHit;
         public static ScriptableObject PlayerHits, FootmanHits;
@@ -241,6 +242,12 @@ namespace Example
             rock.floatParameter = Pixel(48, -56);
             Throw = Ability("Throw", Clip("Prisoner_Throw", 0.5f, Locked, Ev(0.15f, "_EVENT_SET_ONHIT_AUDIO", SwordHit), rock));
             Howl = Ability("Howl", Clip("Monster_Howl", 0.8f, Locked, Ev(0.1f, "EVENT_SUPER_POISE", 1), Ev(0.3f, "EVENT_SHAKE_CAMERA", 2), Ev(0.6f, "EVENT_SUPER_POISE", 0)));
+            // Two or three minions at once (its SpawnObject is the minion prefab).
+            Summon = Ability("Summon", Clip("Monster_Summon", 0.5f, Locked));
+            Summon.SpawnOnCast = true;
+            Summon.SpawnDistance = 2;
+            Summon.MinSpawnCount = 2;
+            Summon.MaxSpawnCount = 4;
         }
 
         static AbilityData Ability(string name, AnimationClip animation)

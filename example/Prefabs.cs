@@ -16,6 +16,7 @@ namespace Example
     {
         public static AttackFX[] Effects;
         public static GameObject Footman, Rock, AbsorbBody, DisguiseBreak;
+        public static GameObject Minion;
         public static LoadoutData Prisoner, Monster, FootmanIdle, FootmanCombat;
 
         /// <summary>Builds the assets and fills the Resources folder.</summary>
@@ -29,6 +30,8 @@ namespace Example
             FootmanIdle = Assets.Loadout("Footman Idle", Assets.FootmanIdleOverride, null, new Vector2(0, 0.5f), 2, 0.5f, false, false);
             FootmanCombat = Assets.Loadout("Footman Combat", Assets.FootmanCombatOverride, null, new Vector2(0, 0.5f), 2, 0.5f, true, false);
             Footman = FootmanAt("Footman", Vector3.zero, 6, 1, false, true);
+            Minion = MinionPrefab();
+            Assets.Summon.SpawnObject = Minion;
 
             Resources.Register("UI/Lifebar", BuildLifebar());
             Resources.Register("UI/PauseMenu", BuildPauseMenu());
@@ -153,7 +156,7 @@ namespace Example
             p.m_HealOnTransform = 0.25f;
             p.m_DisguiseBreak = DisguiseBreak;
             Set(p, "m_PrisonerAbilities", new[] { Assets.Absorb, Assets.Disguise, Assets.Throw });
-            Set(p, "m_MonsterAbilities", new[] { Assets.Howl });
+            Set(p, "m_MonsterAbilities", new[] { Assets.Howl, Assets.Summon });
             return sprite.transform.parent.gameObject;
         }
 
@@ -178,6 +181,25 @@ namespace Example
             e.m_ShuffleDistance = 2;
             e.m_AirSpeed = 60;
             e.m_Identity = Assets.FootmanIdentity();
+            return sprite.transform.parent.gameObject;
+        }
+
+        /// <summary>The monster's minion (team Monster, as its master): a footman's body and moves, patrolling around
+        /// the player and leashed to him within MaxRange.</summary>
+        static GameObject MinionPrefab()
+        {
+            GameObject sprite = Body("Minion", Vector3.zero, true, ProjectSettings.Monster, 0.5f, TEAM.MONSTER, FootmanIdle, Assets.FootmanHits, false);
+            sprite.AddComponent<JoystickComponent>();
+            sprite.AddComponent<InputComponent>();
+            sprite.AddComponent<PatrolComponent>().Value = new PatrolData(4, 1);
+            sprite.AddComponent<SimpleLineOfSightComponent>().Value = new SimpleLineOfSightData { distance = 12 };
+            sprite.AddComponent<FireGroupComponent>().Value = new FireGroup(FireGroupType.BATTLE, 0, 0);
+            sprite.AddComponent<MovelistComponent>().Value = Assets.FootmanMoves;
+            sprite.AddComponent<MinionComponent>().Value = new MinionData { MaxRange = 8 };
+            Enemy e = sprite.AddComponent<Enemy>();
+            Stats(e, 10, 70, new[] { FootmanIdle, FootmanCombat }, Assets.FootmanPalette);
+            e.m_ShuffleDistance = 2;
+            e.m_AirSpeed = 60;
             return sprite.transform.parent.gameObject;
         }
 

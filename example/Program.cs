@@ -99,6 +99,9 @@ namespace Example
             try
             {
                 object v = get();
+                // A struct without its own text shows its public fields, as the inspector unfolds it.
+                FieldInfo[] fields = v != null && v.GetType().IsValueType && v.ToString() == v.GetType().ToString() ? v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public) : new FieldInfo[0];
+                if (fields.Length > 0) return "{ " + string.Join(", ", Array.ConvertAll(fields, f => f.Name + " = " + Show(() => f.GetValue(v)))) + " }";
                 return v == null || (v is UnityEngine.Object o && o == null) ? "null" : Convert.ToString(v, CultureInfo.InvariantCulture);
             }
             catch (Exception e) { return "(" + (e.InnerException ?? e).GetType().Name + ")"; }

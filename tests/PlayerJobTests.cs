@@ -1,12 +1,13 @@
 using ElroMex;
 using Example;
+using Unity.Entities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The player's own jobs (pause, guard, transform, ladder, death, throw), as the example lays them out.</summary>
+    /// <summary>The player's own jobs (pause, guard, transform, ladder, death, throw, summon), as the example lays them out.</summary>
     public class PlayerJobTests
     {
         Character m_Player, m_Footman;
@@ -129,6 +130,23 @@ namespace Tests
             TestHost.Press("Special_3");
             TestHost.Frames(60);
             Assert.True(m_Footman.Health < health);
+        }
+
+        [Fact]
+        public void TheMonstersSummonGivesMinionsOfThePlayerThatWalkBackWithinRange()
+        {
+            Scene(more: () => ((ElroMex.PlayerController)m_Player).m_XpToTransform = 0);
+            TestHost.Press("Morph");
+            TestHost.Frames(100);
+            TestHost.Press("Special_2");
+            GameObjectEntity player = m_Player.GetComponent<GameObjectEntity>();
+            Assert.NotEmpty(m_Player.Minions);
+            foreach (Character minion in m_Player.Minions)
+                Assert.Equal(player.Entity, player.EntityManager.GetComponentData<MinionData>(minion.GetComponent<GameObjectEntity>().Entity).Master);
+            Transform carried = m_Player.Minions[0].transform.parent;
+            carried.position = new Vector3(14, carried.position.y);
+            TestHost.Frames(200);
+            Assert.True(Mathf.Abs(carried.position.x - m_Player.transform.position.x) < 8);
         }
     }
 }

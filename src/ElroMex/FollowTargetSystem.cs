@@ -17,7 +17,8 @@ namespace ElroMex
     class FollowTargetSystem : ComponentSystem
     {
         /// <summary>
-        /// Enemies with a target that are not returning to a master, travelling, entering or dead.
+        /// Enemies with a target that are not travelling, entering or dead; a minion returning to its
+        /// master chases the master here.
         /// </summary>
         struct CombatGroup
         {
@@ -30,7 +31,6 @@ namespace ElroMex
             public ComponentDataArray<JoystickData> JoystickData;
             public ComponentArray<Enemy> EnemyData;
 
-            public SubtractiveComponent<MinionOutOfRange> filter1;
             public SubtractiveComponent<TravelData> filter2;
             public SubtractiveComponent<EntryData> filter3;
             public SubtractiveComponent<DeceasedData> filter4;

@@ -8,7 +8,7 @@ using Unity.Burst;
 namespace ElroMex
 {
     /// <summary>
-    /// Runs before FollowTargetSystem so a minion sent back to its master is excluded there on the
+    /// Runs before FollowTargetSystem so a minion sent back to its master follows it there on the
     /// next frame.
     /// </summary>
     [UpdateBefore(typeof(FollowTargetSystem))]
@@ -77,7 +77,7 @@ namespace ElroMex
                     entityPos);
 
                 // Past max range the minion targets its master and is tagged, so
-                // FollowTargetSystem drops it and it walks home.
+                // FollowTargetSystem walks it home.
                 if (distance > md.MaxRange)
                 {
                     ce.Shuffle = false;
