@@ -1,5 +1,5 @@
 // Scene 1: the game level, laid out as a designer would (camera rig, navigation, ground, player,
-// enemies, door, pickup, ladder, alarm bell, wave and spawn managers).
+// enemies, door, pickup, ladder, torch, alarm bell, wave and spawn managers).
 using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
 using FMODUnity;
@@ -20,6 +20,7 @@ namespace Example
             Solid("Wall", new Vector2(20, 6.5f), new Vector2(0.5f, 7), ProjectSettings.Foreground);
             Solid("Platform", new Vector2(15.25f, 4.75f), new Vector2(3.5f, 0.5f), ProjectSettings.PassableTerrain);
             Ladder(13);
+            Torch(18, 5.5f);
 
             GameObject player = Prefabs.Player(new Vector3(0, 0));
             ElroMex.PlayerController hero = player.GetComponentInChildren<ElroMex.PlayerController>();
@@ -130,6 +131,16 @@ namespace Example
             GameObject foot = Object("Ladder Foot", ladder.transform, typeof(BoxCollider2D));
             foot.transform.localPosition = new Vector3(0, -3.75f);
             foot.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
+        }
+
+        /// <summary>A torch at (x, y): its light raises a character in its line of sight to near, normal and far visibility within 6, 4
+        /// and 2.5 of it.</summary>
+        public static void Torch(float x, float y)
+        {
+            GameObject torch = Object("Torch", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(VisibilityModifierComponent));
+            torch.transform.position = new Vector3(x, y);
+            torch.GetComponent<SpriteRenderer>().sprite = Assets.Sprite("Torch");
+            torch.GetComponent<VisibilityModifierComponent>().Value = new VisibilityModifierData { NearVisibilityDistance = 6, NormalVisibilityDistance = 4, FarVisiblityDistance = 2.5f, Conditions = VISIBILITYMODIFIERCONDITIONS.LINE_OF_SIGHT };
         }
 
         /// <summary>An alarm bell hanging at x.</summary>

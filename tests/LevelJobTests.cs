@@ -4,12 +4,13 @@ using ElroMex;
 using Example;
 using Unity.Entities;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Example.Designer;
 
 namespace Tests
 {
-    /// <summary>Death, guard attacks, waves, the alarm bell and terror, laid out as the example's level does.</summary>
+    /// <summary>Death, guard attacks, waves, the alarm bell, terror and the torch's light, laid out as the example's level does.</summary>
     public class LevelJobTests
     {
         Character m_Player;
@@ -17,8 +18,8 @@ namespace Tests
         AlarmBell m_Bell;
 
         /// <summary>Ground, player, the level's camera (its CameraBounds hides far spawners), an optional guard, and
-        /// optionally a bell with its reinforcements (one wave of two footmen) as GameLevel.Build wires them.</summary>
-        void Level(float guardX = float.NaN, bool bell = false, bool waves = false)
+        /// optionally a bell with its reinforcements (one wave of two footmen) as GameLevel.Build wires them, and a torch at x 8.</summary>
+        void Level(float guardX = float.NaN, bool bell = false, bool waves = false, bool torch = false)
         {
             TestHost.Load(() =>
             {
@@ -39,6 +40,8 @@ namespace Tests
                     m_Bell = GameLevel.Bell(-6);
                     Set(m_Bell, "m_GuardsToAnswerAlarm", m_Waves);
                 }
+                if (torch)
+                    GameLevel.Torch(8, 1.5f);
                 GameLevel.Navigation(-12, 1, 44, 12);
             });
         }
@@ -135,6 +138,21 @@ namespace Tests
             TestHost.Frames(300);
             Assert.InRange(guard.transform.position.x, -8f, -4f);
             Assert.True(MoraleSystem.m_LastAlarmSounded > rungBefore);
+        }
+
+        [Fact]
+        public void ThePlayerBesideTheLevelsTorchIsMoreVisibleThanAwayFromItAndHisPortraitShowsIt()
+        {
+            Level(torch: true);
+            TestHost.Frames(10);
+            EntityManager em = Entity(m_Player).EntityManager;
+            Image portrait = Host.Find("Portrait").GetComponent<Image>();
+            VISIBILITY away = em.GetComponentData<VisibilityData>(Entity(m_Player).Entity).Value;
+            Sprite awayPortrait = portrait.sprite;
+            m_Player.transform.position = new Vector3(8, 0);
+            TestHost.Frames(10);
+            Assert.True(em.GetComponentData<VisibilityData>(Entity(m_Player).Entity).Value > away);
+            Assert.NotEqual(awayPortrait, portrait.sprite);
         }
     }
 }

@@ -25,7 +25,10 @@ namespace ElroMex
             set;
         }
 
-        private Vector2 m_LastPosition;
+        /// <summary>
+        /// Starts infinitely high, so the first fixed update always casts for the ground.
+        /// </summary>
+        private Vector2 m_LastPosition = new Vector2(0f, float.PositiveInfinity);
         private Coroutine m_FadeRoutine;
         private static BlobShadow m_Instance
         {

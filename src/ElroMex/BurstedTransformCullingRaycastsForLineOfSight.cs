@@ -28,10 +28,9 @@ namespace ElroMex
             for (int i = 0; i < numRays; ++i)
             {
                 float angle = (data[index].angle * Mathf.Deg2Rad) / 2f;
-                // Rays sweep from +half-angle toward -half-angle; since i/numRays stops below 1,
-                // the last ray falls one step short of -half-angle. For 90 degrees and 4 rays: 45,
-                // 22.5, 0, -22.5.
-                float currentAngle = math.lerp(angle, -angle, (float)i / numRays);
+                // Rays sweep from +half-angle to -half-angle. For 90 degrees and 4 rays: 45, 15,
+                // -15, -45.
+                float currentAngle = math.lerp(angle, -angle, (float)i / (numRays - 1));
 
                 quaternion rotation = math.mul(quaternion.identity, quaternion.RotateZ(currentAngle));
 

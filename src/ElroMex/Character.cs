@@ -2018,7 +2018,7 @@ namespace ElroMex
         public void UpdateLightingData(LightingData data)
         {
             if (data != null && (data.NormalMap != m_PrevNormalMap || data.EmissionMap != m_PrevEmissionMap)) UpdateLightingData(data.NormalMap, data.EmissionMap);
-            else UpdateLightingData(null, null);
+            else if (data == null) UpdateLightingData(null, null);
         }
 
         /// <summary>

@@ -452,8 +452,8 @@ namespace ElroMex
         }
 
         /// <summary>
-        /// Fills every platform's pathTo with one entry per destination. The entry is null when the
-        /// destination cannot be reached and for the platform itself.
+        /// Fills every platform's pathTo with one entry per destination: the first hop FindPlatform
+        /// records. The entry is null when the destination cannot be reached and for the platform itself.
         /// </summary>
         private void CalculateAllPaths()
         {
@@ -462,7 +462,7 @@ namespace ElroMex
 
             for (int i = 0; i < m_Platforms.Count; i++)
             {
-                for (int t = 0; t < m_Platforms.Count; t++) m_Platforms[i].pathTo[t] = FindPlatform(null, i, t);
+                for (int t = 0; t < m_Platforms.Count; t++) FindPlatform(null, i, t);
             }
         }
 

@@ -422,9 +422,6 @@ namespace ElroMex
             {
                 if (prevRank.row == rank.row)
                     rank.row += 1;
-                else
-                if (prevRank.row == rank.row - (stride - 1))
-                    rank.row -= 1;
 
                 if (rank.row == stride)
                 {

@@ -1,0 +1,7 @@
+using ElroMex;
+using Unity.Entities;
+
+/// <summary>
+/// Lets VisibilityModifierData be attached to a GameObject (a light, a torch) as a component.
+/// </summary>
+public class VisibilityModifierComponent : ComponentDataWrapper<VisibilityModifierData> { }
