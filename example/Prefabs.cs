@@ -141,9 +141,9 @@ namespace Example
         }
 
         /// <summary>The player: a prisoner (team Monster) who can transform into the monster, absorb bodies and wear their disguise.</summary>
-        public static GameObject Player(Vector3 position)
+        public static GameObject Player(Vector3 position, bool asset = false)
         {
-            GameObject sprite = Body("Player", position, false, ProjectSettings.Monster, 1f, TEAM.MONSTER, Prisoner, Assets.PlayerHits, true);
+            GameObject sprite = Body("Player", position, asset, ProjectSettings.Monster, 1f, TEAM.MONSTER, Prisoner, Assets.PlayerHits, true);
             sprite.transform.parent.gameObject.AddComponent<InputHistory>();
             ElroMex.PlayerController p = sprite.AddComponent<ElroMex.PlayerController>();
             Stats(p, 40, 100, new[] { Prisoner, Monster }, Assets.PlayerPalette);

@@ -1,15 +1,25 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using BeardedManStudios.Forge.Networking;
+using BeardedManStudios.Forge.Networking.Unity;
+using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
 using Example;
 using Unity.Entities;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static Example.Designer;
+using Entry = ElroMex.NavigationDataGenerator.Entry;
+using Platform = ElroMex.NavigationDataGenerator.Platform;
 
 namespace Tests
 {
-    /// <summary>Death, guard attacks, waves, the alarm bell and terror, laid out as the example's level does.</summary>
+    /// <summary>Death, guard attacks, waves, the alarm bell and terror, the hunting party, the navigation bake, analytics,
+    /// a networked player, and the title's previews and exit, laid out as the example's scenes do.</summary>
     public class LevelJobTests
     {
         Character m_Player;
@@ -17,8 +27,9 @@ namespace Tests
         AlarmBell m_Bell;
 
         /// <summary>Ground, player, the level's camera (its CameraBounds hides far spawners), an optional guard, and
-        /// optionally a bell with its reinforcements (one wave of two footmen) as GameLevel.Build wires them.</summary>
-        void Level(float guardX = float.NaN, bool bell = false, bool waves = false)
+        /// optionally a bell with its reinforcements (one wave of two footmen) as GameLevel.Build wires them, and optionally a
+        /// hunting party (SpawnManager) whose one group sends a footman on the group's timing.</summary>
+        void Level(float guardX = float.NaN, bool bell = false, bool waves = false, SpawnManager.MobSpawner? mobs = null)
         {
             TestHost.Load(() =>
             {
@@ -32,8 +43,18 @@ namespace Tests
                 if (!float.IsNaN(guardX))
                     Prefabs.FootmanAt("Guard", new Vector3(guardX, 0), 0.1f, 1, false).GetComponentInChildren<PatrolComponent>().enabled = false;
                 // One spawner in view and one out of sight.
+                Spawner[] spawners = bell || waves || mobs != null ? new[] { GameLevel.Spawn("Spawner In View", 8), GameLevel.Spawn("Spawner Hidden", 40) } : null;
                 if (bell || waves)
-                    m_Waves = GameLevel.Reinforcements(m_Player, new[] { GameLevel.Spawn("Spawner In View", 8), GameLevel.Spawn("Spawner Hidden", 40) });
+                    m_Waves = GameLevel.Reinforcements(m_Player, spawners);
+                if (mobs is SpawnManager.MobSpawner group)
+                {
+                    group.enemies = new[] { Prefabs.Footman };
+                    SpawnManager hunters = Object("Hunting Party", null, typeof(SpawnManager)).GetComponent<SpawnManager>();
+                    hunters.m_MaxLiveEnemies = 8;
+                    hunters.m_Target = m_Player;
+                    hunters.m_SpawnLocation = spawners;
+                    hunters.m_MobSpawner = new[] { group };
+                }
                 if (bell)
                 {
                     m_Bell = GameLevel.Bell(-6);
@@ -46,6 +67,17 @@ namespace Tests
         static Enemy[] Spawned() { return UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => e.transform.parent.name != "Guard").ToArray(); }
 
         static GameObjectEntity Entity(Component c) { return c.GetComponent<GameObjectEntity>(); }
+
+        /// <summary>What the game logs (analytics events included) while <paramref name="act"/> runs.</summary>
+        static string Logged(System.Action act)
+        {
+            TextWriter console = System.Console.Out;
+            StringWriter log = new StringWriter();
+            System.Console.SetOut(log);
+            try { act(); }
+            finally { System.Console.SetOut(console); }
+            return log.ToString();
+        }
 
         [Fact]
         public void AFootmanBroughtToZeroHealthDiesAndLeavesACorpse()
@@ -135,6 +167,130 @@ namespace Tests
             TestHost.Frames(300);
             Assert.InRange(guard.transform.position.x, -8f, -4f);
             Assert.True(MoraleSystem.m_LastAlarmSounded > rungBefore);
+        }
+
+        [Fact]
+        public void TheHuntingPartySpawnsOutOfSightRepeatingFasterUntilItStops()
+        {
+            // Starting an act resets the count of live enemies, as the menu does.
+            Enemy.AliveCount = 0;
+            Level(mobs: new SpawnManager.MobSpawner { options = SpawnManager.SPAWN_OPTIONS.START_TIME | SpawnManager.SPAWN_OPTIONS.REPEAT_TIME, timeUntilStart = 0.5f, repeatTime = 1, repeatDecay = 0.5f });
+            HashSet<Enemy> seen = new HashSet<Enemy>();
+            List<float> times = new List<float>();
+            for (int i = 0; i < 300; i++)
+            {
+                TestHost.Frames(1);
+                foreach (Enemy e in Spawned().Where(seen.Add))
+                {
+                    times.Add(Time.time);
+                    Assert.True(e.transform.position.x > 30);
+                }
+            }
+            Assert.Equal(3, times.Count);
+            Assert.InRange(times[1] - times[0], 0.95f, 1.1f);
+            Assert.InRange(times[2] - times[1], 0.45f, 0.6f);
+        }
+
+        [Fact]
+        public void TheNavigationBakeLinksTheGroundAndAPlatformByJumpFallAndLadder()
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(10, -1), new Vector2(40, 2), ProjectSettings.Default);
+                GameLevel.Solid("Platform", new Vector2(15.25f, 4.75f), new Vector2(3.5f, 0.5f), ProjectSettings.PassableTerrain);
+                GameLevel.Ladder(13);
+                GameLevel.Navigation(-8, 1, 28, 12);
+            });
+            List<Platform> platforms = NavigationDataGenerator.instance.Platforms;
+            Platform ground = platforms.Single(p => p.tiles.All(t => t.point.y == 0 && !t.passable));
+            Platform top = platforms.Single(p => p.tiles.All(t => t.point.y == 5 && t.passable));
+            int down = platforms.IndexOf(ground), up = platforms.IndexOf(top);
+            Assert.Contains(ground.adjacent, e => e.platformIdx == up && e.method == Entry.Method.JUMP);
+            Assert.Contains(ground.adjacent, e => e.platformIdx == up && e.method == Entry.Method.LADDER);
+            Assert.Contains(top.adjacent, e => e.platformIdx == down && e.method == Entry.Method.FALL);
+            Assert.Contains(top.adjacent, e => e.platformIdx == down && e.method == Entry.Method.LADDER);
+        }
+
+        [Fact]
+        public void TheLevelReportsTheCastCountsOnCompletionAndAFailOnThePlayersDeath()
+        {
+            Level();
+            TestHost.Frames(30);
+            string log = Logged(() =>
+            {
+                TestHost.Press("Special_3");
+                TestHost.Frames(60);
+                TestHost.Press("Special_3");
+                TestHost.Frames(60);
+                // The level's last wave calls LevelComplete.
+                ((ElroMex.PlayerController)m_Player).LevelComplete();
+            });
+            Assert.Matches("Analytics: level_complete .* Throw=2", log);
+
+            Level();
+            TestHost.Frames(30);
+            log = Logged(() =>
+            {
+                m_Player.OnHitReceived(m_Player.Health, 0, Vector2.zero, m_Player);
+                TestHost.Frames(400);
+            });
+            Assert.Contains("Analytics: level_fail", log);
+        }
+
+        [Fact]
+        public void ANetworkedPlayerSpawnsThroughTheTestSpawnerAndItsAttackRpcReachesIt()
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(40, 2), ProjectSettings.Default);
+                GameObject prefab = Prefabs.Player(Vector3.zero, true);
+                prefab.AddComponent<PlayerNetworkController>();
+                Object("Network Manager", null, typeof(NetworkManager)).GetComponent<NetworkManager>().PlayerControllerPrefabs = new[] { prefab };
+                Object("Main Camera", null, typeof(Camera), typeof(ProCamera2D)).tag = "MainCamera";
+                Object("MP Test Spawner", null, typeof(MP_TEST_SPAWNER));
+            });
+            TestHost.Frames(30);
+            Character player = Host.Find("Player(Clone)").GetComponentInChildren<Character>();
+            Assert.Contains(Host.Find("Main Camera").GetComponent<ProCamera2D>().CameraTargets, t => t.TargetTransform == player.transform);
+            // The RPC may land at once or on the next fixed step.
+            player.networkObject.SendRpc(5, Receivers.All);
+            TestHost.Frames(5);
+            Assert.True(player.CurrentAnimationState().IsName("Attack 1"));
+        }
+
+        [Fact]
+        public void TheTitlesPreviewerMovesToItsNextPreviewAfterItsPreviewTime()
+        {
+            TestHost.Title();
+            float awake = Time.time;
+            TestHost.Frames(2);
+            ScenePreviewer previewer = Host.Find("ScenePreviewer").GetComponent<ScenePreviewer>();
+            List<float> loads = new List<float>();
+            UnityAction<Scene, LoadSceneMode> loaded = (s, m) => loads.Add(Time.time);
+            SceneManager.sceneLoaded += loaded;
+            try { TestHost.Frames(Mathf.CeilToInt((previewer.PreviewTimeInSeconds + 1 / previewer.PreviewFadeSpeed + 0.5f) * 60)); }
+            finally { SceneManager.sceneLoaded -= loaded; }
+            Assert.Single(loads);
+            Assert.True(loads[0] >= awake + previewer.PreviewTimeInSeconds);
+            Assert.NotNull(Host.Find("Menu"));
+        }
+
+        [Fact]
+        public void ExitSavesTheSettingsReportsGameOverAndEndsTheRun()
+        {
+            TestHost.Title();
+            TestHost.Frames(30);
+            // The settings go to a file of the test's own, so the player's saved settings stay as they were.
+            string prefs = PlayerPrefs.Path, saved = Path.Combine(Path.GetTempPath(), "exit-test-prefs.txt");
+            File.Delete(saved);
+            PlayerPrefs.Path = saved;
+            string log;
+            try { log = Logged(() => EventSystem.Click(Host.Find("Exit"))); }
+            finally { PlayerPrefs.Path = prefs; }
+            Assert.Contains(File.ReadAllLines(saved), l => l.StartsWith("MasterVolume="));
+            File.Delete(saved);
+            Assert.Contains("Analytics: game_over time_played=", log);
+            Assert.True(EngineLoop.QuitRequested);
         }
     }
 }
