@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
 using Example;
 using FMODUnity;
@@ -10,9 +14,187 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Music and menu widgets as the scenes use them.</summary>
+    /// <summary>Music, menu widgets, the camera, sound, lights and sprites as the scenes use them.</summary>
     public class PresentationTests
     {
+        Character m_Player;
+
+        /// <summary>Ground, the player at the origin and the level's camera rig following him, as GameLevel lays them out.</summary>
+        void Level(Action more = null)
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(-6, -1), new Vector2(20, 2), ProjectSettings.Default);
+                GameObject player = Prefabs.Player(new Vector3(0, 0));
+                m_Player = player.GetComponentInChildren<Character>();
+                GameObject cam = Designer.Object("Main Camera", null, typeof(Camera), typeof(ProCamera2D), typeof(ProCamera2DShake));
+                cam.transform.position = new Vector3(0, 2, -10);
+                cam.GetComponent<Camera>().orthographic = true;
+                cam.GetComponent<ProCamera2D>().CameraTargets.Add(new CameraTarget { TargetTransform = player.transform, TargetOffset = new Vector2(0, 2) });
+                more?.Invoke();
+            });
+            TestHost.Frames(30);
+        }
+
+        /// <summary>Holds the left stick at <paramref name="x"/> for some frames, then lets go.</summary>
+        static void Run(float x, int frames)
+        {
+            Input.SetAxis("L_XAxis_1", x);
+            TestHost.Frames(frames);
+            Input.SetAxis("L_XAxis_1", 0);
+        }
+
+        /// <summary>The first colours of the palette texture a renderer swaps its sprite's colours with (its _SwapTex).</summary>
+        static Color[] SwapColours(Renderer renderer)
+        {
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            renderer.GetPropertyBlock(block);
+            object swap = ((Dictionary<int, object>)Designer.Get(block, "m_Values"))[Shader.PropertyToID("_SwapTex")];
+            return ((Color[])Designer.Get(swap, "m_Pixels")).Take(2).ToArray();
+        }
+
+        [Fact]
+        public void TheCameraLooksAheadOfThePlayersRunAndTheRightStickMovesIt()
+        {
+            Level();
+            ProCamera2D rig = ProCamera2D.Instance;
+            Run(1, 60);
+            Assert.True(rig.OffsetX > 0.5f);
+            Input.SetAxis("R_XAxis_1", -1);
+            Input.SetAxis("R_YAxis_1", -1);
+            TestHost.Frames(60);
+            Input.SetAxis("R_XAxis_1", 0);
+            Input.SetAxis("R_YAxis_1", 0);
+            Assert.InRange(rig.OffsetX, -10f, -8f);
+            Assert.InRange(rig.OffsetY, 5f, 6f);
+        }
+
+        [Fact]
+        public void RunningPlaysFootstepsFromThePoolAndStartsTheFootstepEvent()
+        {
+            Level();
+            Transform player = m_Player.transform.parent;
+            AudioSource step = null;
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            Input.SetAxis("L_XAxis_1", 1);
+            try
+            {
+                for (int i = 0; i < 60 && step == null; i++)
+                {
+                    TestHost.Frames(1);
+                    step = UnityEngine.Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.isPlaying);
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Input.SetAxis("L_XAxis_1", 0);
+            }
+            Assert.Contains(step.clip, AudioManager.instance.m_SFX_Footsteps);
+            Assert.Equal(player.position.x, step.transform.position.x, 0.5f);
+            Assert.Contains("FMOD: start event:/Player/Footstep", log.ToString());
+        }
+
+        [Fact]
+        public void AspectCorrectionSizesItsTexturesToTheScreenAndZoomsIn1440Screens()
+        {
+            Resolution screen = Screen.currentResolution;
+            FullScreenMode mode = Screen.fullScreenMode;
+            RenderTexture target = new RenderTexture(1920, 1080, 0), zoom = new RenderTexture(1920, 1080, 0);
+            GameObject cam = null;
+            Screen.SetResolution(3440, 1440, mode, 60);
+            try
+            {
+                TestHost.Load(() =>
+                {
+                    cam = Designer.Object("Main Camera", null, typeof(Camera), typeof(ProCamera2DPixelPerfect), typeof(AspectCorrection));
+                    cam.GetComponent<AspectCorrection>().RenderTextures = new[] { target };
+                    OscillateZoom pulse = Designer.Object("Zoom Pulse", null, typeof(OscillateZoom)).GetComponent<OscillateZoom>();
+                    pulse.m_Texture = zoom;
+                    pulse.m_Transform = pulse.transform;
+                });
+            }
+            finally { Screen.SetResolution(screen.width, screen.height, mode, screen.refreshRate); }
+            Assert.Equal(new[] { 2580, 1080 }, new[] { target.width, target.height });
+            Assert.Equal(2, cam.GetComponent<ProCamera2DPixelPerfect>().Zoom);
+            Assert.True(cam.GetComponent<Camera>().enabled);
+            Assert.Equal(new[] { 3440, 1440 }, new[] { zoom.width, zoom.height });
+        }
+
+        [Fact]
+        public void LightningStrikesAndFlickerVaryTheirLightsOverTime()
+        {
+            Material sky = new Material(Shader.Find("Lightning")), lamp = new Material(Shader.Find("Flicker"));
+            lamp.SetFloat("_Strength", 2);
+            Renderer lampRenderer = null;
+            TestHost.Load(() =>
+            {
+                LightningEffect storm = Designer.Object("Storm", null, typeof(LightningEffect)).GetComponent<LightningEffect>();
+                foreach (string light in new[] { "m_AdditiveLightRenderer", "m_MultiplyLightRenderer" })
+                {
+                    Renderer r = Designer.Object(light, storm.transform, typeof(SpriteRenderer)).GetComponent<Renderer>();
+                    Designer.Set(r, "m_SharedMaterial", sky);
+                    Designer.Set(storm, light, r);
+                }
+                lampRenderer = Designer.Object("Lamp", null, typeof(SpriteRenderer), typeof(FlickerEffect)).GetComponent<Renderer>();
+                Designer.Set(lampRenderer, "m_SharedMaterial", lamp);
+                Designer.Set(lampRenderer.GetComponent<FlickerEffect>(), "m_LightRenderer", new[] { lampRenderer });
+            });
+            int lightning = Shader.PropertyToID("_Lightning"), strength = Shader.PropertyToID("_Strength");
+            for (int i = 0; i < 3000 && sky.GetFloat(lightning) == 0; i++) TestHost.Frames(1);
+            Assert.Equal(0.75f, sky.GetFloat(lightning));
+            TestHost.Frames(20);
+            Assert.Equal(0f, sky.GetFloat(lightning));
+
+            float flicker = lampRenderer.material.GetFloat(strength);
+            TestHost.Frames(1);
+            Assert.NotEqual(flicker, lampRenderer.material.GetFloat(strength));
+            Assert.InRange(lampRenderer.material.GetFloat(strength), 0f, 2f);
+            Assert.Equal(2f, lamp.GetFloat(strength));
+        }
+
+        [Fact]
+        public void CharactersAndPaletteSpritesTakeTheirPalettesColours()
+        {
+            SpriteRenderer banner = null;
+            Level(() =>
+            {
+                Prefabs.FootmanAt("Footman", new Vector3(6, 0), 0.1f, -1, false);
+                banner = Designer.Object("Banner", null, typeof(SpriteRenderer), typeof(AssignPalette)).GetComponent<SpriteRenderer>();
+                banner.GetComponent<AssignPalette>().Palette = Assets.FootmanPalette;
+            });
+            Assert.Equal(Assets.FootmanPalette.Colors, SwapColours(Host.Find("Footman Sprite").GetComponent<Renderer>()));
+            Assert.Equal(Assets.PlayerPalette.Colors, SwapColours(m_Player.GetComponent<Renderer>()));
+            Assert.Equal(Assets.FootmanPalette.Colors, SwapColours(banner));
+        }
+
+        [Fact]
+        public void TheBlobShadowFollowsItsCharactersGroundAndParallaxFollowsTheCamera()
+        {
+            Parallax hills = null;
+            Level(() =>
+            {
+                GameLevel.Solid("Low Ground", new Vector2(14, -3), new Vector2(20, 2), ProjectSettings.Default);
+                hills = Designer.Object("Hills", null, typeof(SpriteRenderer), typeof(Parallax)).GetComponent<Parallax>();
+                hills.transform.position = new Vector3(0, 4, 5);
+                hills.target = Host.Find("Main Camera").transform;
+                hills.yBias = 0.5f;
+                Designer.Set(hills.GetComponent<Renderer>(), "m_SharedMaterial", new Material(Shader.Find("Parallax")));
+            });
+            Run(1, 60);
+            TestHost.Frames(60);
+            Transform player = m_Player.transform.parent;
+            Assert.True(player.position.x > 5 && player.position.y < -1.9f);
+            Transform shadow = UnityEngine.Object.FindObjectsOfType<BlobShadow>().Single(s => s.parent == m_Player).transform;
+            Assert.Equal(player.position.x, shadow.position.x, 0.01f);
+            Assert.InRange(shadow.position.y, -2.6f, -1.85f);
+            Transform cam = hills.target;
+            Assert.Equal(cam.position.x, hills.transform.position.x, 0.1f);
+            Assert.Equal((4 + cam.position.y) / 2, hills.transform.position.y, 0.1f);
+        }
+
         [Fact]
         public void FirstMusicManagerPlaysItsEventOnceAndLaterCopiesGo()
         {
