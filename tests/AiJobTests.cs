@@ -1,12 +1,13 @@
 using ElroMex;
 using Example;
 using Unity.Entities;
+using Unity.Mathematics;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Enemy AI jobs: sight, alert and the targets they lead to.</summary>
+    /// <summary>Enemy AI jobs: the virtual stick, stance loadouts, sight, hearing, search and chase.</summary>
     public class AiJobTests
     {
         [Fact]
@@ -25,6 +26,168 @@ namespace Tests
             for (int i = 0; i < 300 && !em.HasComponent<TargetData>(guard.Entity); i++) TestHost.Frames(1);
             Assert.Equal(player.Entity, em.GetComponentData<TargetData>(guard.Entity).Value);
             Assert.True(em.HasComponent<AlertStateData>(guard.Entity));
+        }
+
+        /// <summary>Ground from x -46 to 46 (and a pit beyond its left end when <paramref name="pit"/>), the player at
+        /// <paramref name="playerX"/>, what <paramref name="more"/> adds, and the baked navigation; returns the player.</summary>
+        static Character Scene(float playerX, System.Action more, bool pit = false)
+        {
+            Character player = null;
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(92, 2), ProjectSettings.Default);
+                if (pit) GameLevel.Solid("Pit", new Vector2(-51, -4), new Vector2(10, 2), ProjectSettings.Default);
+                player = Prefabs.Player(new Vector3(playerX, 0)).GetComponentInChildren<Character>();
+                more();
+                GameLevel.Navigation(pit ? -56 : -46, 1, 46, 12);
+            });
+            TestHost.Frames(10);
+            return player;
+        }
+
+        /// <summary>A footman facing right at x, standing still unless <paramref name="patrol"/>.</summary>
+        static Enemy Footman(string name, float x, bool patrol = false, bool cone = false)
+        {
+            GameObject root = Prefabs.FootmanAt(name, new Vector3(x, 0), 6, 1, cone);
+            root.GetComponentInChildren<PatrolComponent>().enabled = patrol;
+            return root.GetComponentInChildren<Enemy>();
+        }
+
+        static Entity Entity(Component c, out EntityManager em)
+        {
+            GameObjectEntity goe = c.GetComponent<GameObjectEntity>();
+            em = goe.EntityManager;
+            return goe.Entity;
+        }
+
+        [Fact]
+        public void AGuardWalksAndFacesByItsVirtualStickAndAThinkingPauseHoldsIt()
+        {
+            Enemy guard = null;
+            Scene(-20, () => guard = Footman("Guard", 0));
+            Entity e = Entity(guard, out EntityManager em);
+            em.SetComponentData(e, new JoystickData { Value = new float2(-1, 0) });
+            TestHost.Frames(30);
+            Assert.True(guard.transform.position.x < -1);
+            Assert.True(guard.FlipX);
+            em.AddComponentData(e, new ThinkingData { Duration = 1 });
+            TestHost.Frames(20);
+            float x = guard.transform.position.x;
+            TestHost.Frames(20);
+            Assert.Equal(x, guard.transform.position.x, 2);
+            TestHost.Frames(30);
+            Assert.False(em.HasComponent<ThinkingData>(e));
+        }
+
+        [Fact]
+        public void AnAlertedGuardTakesItsCombatLoadoutAndGoesBackToIdleAfterTheAlert()
+        {
+            Enemy guard = null;
+            Scene(-20, () => guard = Footman("Guard", 0, patrol: true));
+            Entity e = Entity(guard, out EntityManager em);
+            Assert.Equal((int)e_LoadOut.IDLE, guard.CurrentLoadout);
+            em.AddComponentData(e, new AlertStateData { Duration = 2 });
+            TestHost.Frames(60);
+            Assert.Equal((int)e_LoadOut.WALK, guard.CurrentLoadout);
+            // Back on patrol once the alert runs out (a patrol pause at its end may hold it up to 5 s).
+            for (int i = 0; i < 600 && guard.CurrentLoadout != (int)e_LoadOut.IDLE; i++) TestHost.Frames(1);
+            Assert.False(em.HasComponent<AlertStateData>(e));
+            Assert.Equal((int)e_LoadOut.IDLE, guard.CurrentLoadout);
+        }
+
+        [Fact]
+        public void TheVisionConeBuildsItsMeshAndTargetsThePlayerInsideIt()
+        {
+            Enemy guard = null;
+            Character player = Scene(1.5f, () =>
+            {
+                guard = Footman("Guard", -2, cone: true);
+                guard.GetComponent<SimpleLineOfSightComponent>().enabled = false;
+            });
+            Entity e = Entity(guard, out EntityManager em);
+            Assert.Equal(Entity(player, out _), em.GetComponentData<TargetData>(e).Value);
+            // Eight rays of the 60 degree, 5 unit cone fan out from the guard: 9 vertices, 7 triangles.
+            Mesh mesh = guard.transform.Find("Vision Cone").GetComponent<MeshFilter>().mesh;
+            Assert.Equal(9, mesh.vertices.Length);
+            Assert.Equal(21, mesh.triangles.Length);
+            Assert.Equal(4.330f, mesh.vertices[1].x, 3);
+            Assert.Equal(2.5f, mesh.vertices[1].y, 3);
+        }
+
+        [Fact]
+        public void AGuardThatLosesSightOfThePlayerGoesWhereHeWasAndSearchesOn()
+        {
+            Enemy guard = null;
+            Character player = Scene(5, () =>
+            {
+                guard = Footman("Guard", -20);
+                GameObject door = Designer.Object("Door", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Door));
+                door.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 3);
+                door.GetComponent<BoxCollider2D>().offset = new Vector2(0, 1.5f);
+            }, pit: true);
+            Entity e = Entity(guard, out EntityManager em);
+            // The shut door between them hides the player from the guard chasing him.
+            guard.SetTarget(player);
+            for (int i = 0; i < 300 && !em.HasComponent<ObjectiveData>(e); i++) TestHost.Frames(1);
+            Assert.False(em.HasComponent<TargetData>(e));
+            LastKnownTargetLocationData seen = em.GetComponentData<LastKnownTargetLocationData>(e);
+            Assert.Equal(seen.Position.x, em.GetComponentData<ObjectiveData>(e).Position.x, 2);
+            // The player steals away unseen; at the spot the guard picks a neighbouring platform (the pit) to search.
+            Input.SetAxis("L_XAxis_1", 0.5f);
+            for (int i = 0; i < 300 && em.GetComponentData<LastKnownTargetLocationData>(e).Location.platformId == seen.Location.platformId; i++) TestHost.Frames(1);
+            Input.SetAxis("L_XAxis_1", 0);
+            Assert.InRange(guard.transform.position.x, seen.Position.x - 2, seen.Position.x + 2);
+            Assert.False(em.HasComponent<TargetData>(e));
+            Assert.NotEqual(seen.Location.platformId, em.GetComponentData<LastKnownTargetLocationData>(e).Location.platformId);
+        }
+
+        [Fact]
+        public void ARunningFootstepSendsAGuardToLookAndTwoChasingGuardsCallItToThePlayer()
+        {
+            Enemy guard = null, a = null, b = null;
+            Character player = Scene(0, () =>
+            {
+                // A wall the guard behind it can neither see nor walk through.
+                GameLevel.Solid("Wall", new Vector2(-4, 10), new Vector2(1, 20), ProjectSettings.Default);
+                guard = Footman("Guard", -6);
+                a = Footman("Chaser A", 42);
+                b = Footman("Chaser B", 43);
+            });
+            Entity e = Entity(guard, out EntityManager em);
+            Input.SetAxis("L_XAxis_1", 1);
+            TestHost.Frames(25);
+            Input.SetAxis("L_XAxis_1", 0);
+            ObjectiveData heard = em.GetComponentData<ObjectiveData>(e);
+            Assert.True((heard.Type & OBJECTIVETYPE.GOTO) != 0);
+            Assert.InRange(heard.Position.x, 0f, player.transform.position.x);
+            // The player stalks on silently; the two guards sent after him call out where he is.
+            Input.SetAxis("L_XAxis_1", 0.5f);
+            TestHost.Frames(30);
+            Input.SetAxis("L_XAxis_1", 0);
+            a.SetTarget(player);
+            b.SetTarget(player);
+            for (int i = 0; i < 600 && em.GetComponentData<ObjectiveData>(e).Position.x < heard.Position.x + 1; i++) TestHost.Frames(1);
+            Assert.Equal(player.transform.position.x, em.GetComponentData<ObjectiveData>(e).Position.x, 1);
+        }
+
+        [Fact]
+        public void TwoChasingGuardsKeepTheirCombatDistanceInTwoRanks()
+        {
+            Enemy a = null, b = null;
+            Character player = Scene(0, () =>
+            {
+                // No movelists: they only close in.
+                a = Footman("Guard A", -8);
+                b = Footman("Guard B", -10);
+                a.GetComponent<MovelistComponent>().enabled = b.GetComponent<MovelistComponent>().enabled = false;
+            });
+            a.SetTarget(player);
+            b.SetTarget(player);
+            TestHost.Frames(240);
+            float front = player.transform.position.x - a.transform.position.x, back = player.transform.position.x - b.transform.position.x;
+            Assert.InRange(front, 1.5f, 2.25f);
+            Assert.InRange(back, front + 0.1f, 2.25f);
+            Assert.NotEqual(a.SortingOrder, b.SortingOrder);
         }
     }
 }
