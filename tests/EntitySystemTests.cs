@@ -1,4 +1,5 @@
 using ElroMex;
+using Example;
 using Unity.Entities;
 using Unity.Mathematics;
 using Unity.Transforms;
@@ -7,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The AI's systems as the World runs them each frame.</summary>
+    /// <summary>The AI's systems and the character data sync as the World runs them each frame.</summary>
     public class EntitySystemTests
     {
         static EntityManager NewWorld()
@@ -91,6 +92,30 @@ namespace Tests
             while (em.HasComponent<PausePatrolData>(e) && frames++ < 400) EngineLoop.RunFrame();
             EngineLoop.RunFrame();
             Assert.Equal(-0.75f, em.GetComponentData<JoystickData>(e).Value.x);
+        }
+
+        [Fact]
+        public void CharacterDataAndPositionFollowThePlayerAfterAMoveAndAHit()
+        {
+            Character player = null, guard = null;
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(40, 2), ProjectSettings.Default);
+                player = Prefabs.Player(new Vector3(0, 0)).GetComponentInChildren<Character>();
+                guard = Prefabs.FootmanAt("Guard", new Vector3(-6, 0), 0.1f, -1, false).GetComponentInChildren<Character>();
+            });
+            TestHost.Frames(30);
+            Input.SetAxis("L_XAxis_1", 1);
+            TestHost.Frames(60);
+            Input.SetAxis("L_XAxis_1", 0);
+            player.OnHitReceived(5, 0, Vector2.zero, guard);
+            TestHost.Frames(5);
+            GameObjectEntity goe = player.GetComponent<GameObjectEntity>();
+            EntityManager em = goe.EntityManager;
+            Assert.Equal(35f, em.GetComponentData<CharacterData>(goe.Entity).health);
+            float3 position = em.GetComponentData<Position>(goe.Entity).Value;
+            Assert.True(position.x > 1);
+            Assert.Equal(player.transform.position.x, position.x, 3);
         }
     }
 }

@@ -1,12 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
 using ElroMex;
 using Example;
+using Unity.Entities;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The player's own jobs (pause, guard, transform, ladder, death, throw), as the example lays them out.</summary>
+    /// <summary>The player's own jobs (pause, guard, transform, ladder, death, throw, second pad, disguise, HUD, shield,
+    /// cutscene hooks), as the example lays them out.</summary>
     public class PlayerJobTests
     {
         Character m_Player, m_Footman;
@@ -51,9 +56,9 @@ namespace Tests
 
         /// <summary>A footman behind the player's left notices him and swings; the player faces him and, if
         /// <paramref name="guard"/>, holds RB as the swing starts. Returns the health the swing took.</summary>
-        float TakeASwing(bool guard, float health = 40)
+        float TakeASwing(bool guard, float health = 40, System.Action more = null)
         {
-            Scene(-4f, 1, () => { m_Player.m_Health = health; GameLevel.Navigation(-10, 1, 10, 12); });
+            Scene(-4f, 1, () => { m_Player.m_Health = health; GameLevel.Navigation(-10, 1, 10, 12); more?.Invoke(); });
             Input.SetAxis("L_XAxis_1", -1);
             TestHost.Frames(2);
             Input.SetAxis("L_XAxis_1", 0);
@@ -129,6 +134,130 @@ namespace Tests
             TestHost.Press("Special_3");
             TestHost.Frames(60);
             Assert.True(m_Footman.Health < health);
+        }
+
+        static Lifebar Hud(Character player) { return Object.FindObjectsOfType<Lifebar>().Single(h => h.controller == player); }
+
+        [Fact]
+        public void ASecondPlayersPadMovesOnlyHimAndHisHudSitsLower()
+        {
+            Character second = null;
+            Scene(more: () => second = Prefabs.Player(new Vector3(6, 0)).GetComponentInChildren<Character>());
+            Transform one = m_Player.transform.parent, two = second.transform.parent;
+            float x1 = one.position.x, x2 = two.position.x;
+            Input.SetAxis("L_XAxis_2", 1);
+            TestHost.Frames(60);
+            Input.SetAxis("L_XAxis_2", 0);
+            Assert.True(two.position.x > x2 + 1);
+            Assert.Equal(x1, one.position.x, 2);
+            Assert.Equal(Hud(m_Player).LifeMeter.transform.localPosition.y - 8, Hud(second).LifeMeter.transform.localPosition.y, 3);
+        }
+
+        [Fact]
+        public void AnAbsorbedBodysDisguiseTakesItsPaletteAndPortraitUntilWatchingGuardsExposeIt()
+        {
+            // The victim faces away from the player; two guards watch from beyond any sight range (12 * 1.5 at FAR).
+            Scene(1.2f, 1, () =>
+            {
+                GameLevel.Navigation(-24, 1, 10, 12);
+                foreach (float x in new[] { -18.5f, -19f })
+                    Prefabs.FootmanAt("Watcher", new Vector3(x, 0), 0.1f, 1, false).GetComponentInChildren<PatrolComponent>().enabled = false;
+            });
+            DisguiseConfigData identity = m_Footman.m_Identity;
+            m_Footman.OnHitReceived(m_Footman.Health, 0, Vector2.zero, m_Player);
+            TestHost.Frames(30);
+            TestHost.Press("Special_1"); // absorb
+            TestHost.Frames(90);
+            Assert.Same(identity, m_Player.m_Identity);
+
+            TestHost.Press("Special_2"); // disguise
+            TestHost.Frames(60);
+            GameObjectEntity e = m_Player.GetComponent<GameObjectEntity>();
+            Assert.True(e.EntityManager.HasComponent<DisguiseData>(e.Entity));
+            Assert.Equal(ProjectSettings.Hunter, m_Player.gameObject.layer);
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            m_Player.GetComponent<SpriteRenderer>().GetPropertyBlock(block);
+            Assert.Same(Assets.FootmanPalette.Texture, ((Dictionary<int, object>)Designer.Get(block, "m_Values"))[Shader.PropertyToID("_SwapTex")]);
+            Assert.StartsWith("Footman Portrait", Hud(m_Player).Portrait.sprite.name);
+
+            Input.SetAxis("L_XAxis_1", -1);
+            for (int i = 0; i < 600 && m_Player.transform.position.x > -13; i++) TestHost.Frames(1);
+            Input.SetAxis("L_XAxis_1", 0);
+            for (int i = 0; i < 600 && e.EntityManager.HasComponent<DisguiseData>(e.Entity); i++) TestHost.Frames(1);
+            Assert.False(e.EntityManager.HasComponent<DisguiseData>(e.Entity));
+            Assert.True(m_Player.IsDisguised);
+            Assert.Equal(ProjectSettings.Monster, m_Player.gameObject.layer);
+        }
+
+        [Fact]
+        public void TheHudShowsTheKeysTheNearestPromptAndAHit()
+        {
+            Scene(-3f, -1, () =>
+            {
+                Designer.Object("Key", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(Pickup)).transform.position = new Vector3(0.5f, 0.5f);
+                GameObject door = Designer.Object("Door", null, typeof(GameObjectEntity), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Door));
+                door.transform.position = new Vector3(2.5f, 0);
+                Designer.Set(door.GetComponent<Door>(), "m_RequiredKeys", 1);
+            });
+            Lifebar hud = Hud(m_Player);
+            Assert.True(hud.InteractablePrompt.activeSelf);
+            Assert.Equal("Pickup Key", hud.InteractableLabel.text);
+
+            Input.SetAxis("DPad_YAxis_1", -1);
+            TestHost.Frames(3);
+            Input.SetAxis("DPad_YAxis_1", 0);
+            TestHost.Frames(3);
+            Assert.Equal("Keys 1", hud.KeyProgress.sprite.name);
+            Assert.Equal("Unlock Door", hud.InteractableLabel.text);
+
+            m_Player.OnHitReceived(4, 0, Vector2.zero, m_Footman);
+            TestHost.Frames(5);
+            Assert.Equal(0.9f, hud.LifeMeter.Value, 3);
+        }
+
+        [Fact]
+        public void AShieldAbsorbsAGuardedBlowBreaksAndLetsTheRestThrough()
+        {
+            EquipShield shield = null;
+            GameObject shard = Designer.Node("Shield Shard", null, true, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D));
+            float lost = TakeASwing(true, 40, () =>
+            {
+                shield = Designer.Object("Shield", m_Player.transform, typeof(EquipShield)).GetComponent<EquipShield>();
+                shield.m_Health = 1;
+                shield.m_Shards = new[] { shard };
+            });
+            Assert.True(shield.m_Health < 0);
+            Assert.Equal(-shield.m_Health, lost);
+            Assert.False(shield.gameObject.activeSelf);
+            Assert.NotNull(Host.Find("Shield Shard(Clone)"));
+        }
+
+        [Fact]
+        public void CutsceneHooksFireOnEnableOnSightAndOnAHit()
+        {
+            int enabled = 0, seen = 0, left = 0, hits = 0;
+            GameObject cam = null;
+            Scene(1.2f, -1, () =>
+            {
+                cam = Designer.Object("Main Camera", null, typeof(Camera), typeof(CameraBounds));
+                cam.transform.position = new Vector3(0, 2, -10);
+                cam.GetComponent<Camera>().orthographic = true;
+                cam.GetComponent<Camera>().orthographicSize = 6;
+                CutsceneTriggers hooks = m_Player.gameObject.AddComponent<CutsceneTriggers>();
+                ((UnityEvent)Designer.Get(hooks, "m_OnEnable")).AddListener(() => enabled++);
+                ((UnityEvent)Designer.Get(hooks, "m_OnSight")).AddListener(() => seen++);
+                ((UnityEvent)Designer.Get(hooks, "m_OnLeaveSight")).AddListener(() => left++);
+                hooks.OnHit.AddListener(() => hits++);
+            });
+            Assert.Equal(1, enabled);
+            Assert.Equal(1, seen);
+            Assert.Equal(0, hits);
+            TestHost.Press("X_1");
+            TestHost.Frames(40);
+            Assert.True(hits > 0);
+            cam.transform.position = new Vector3(60, 2, -10);
+            TestHost.Frames(2);
+            Assert.Equal(1, left);
         }
     }
 }
