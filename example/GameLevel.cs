@@ -1,5 +1,5 @@
 // Scene 1: the game level, laid out as a designer would (camera rig, navigation, ground, player,
-// enemies, door, pickup, ladder, alarm bell, wave and spawn managers).
+// enemies, door, pickup, ladder, alarm bell, wave and spawn managers); scene 2, the title's preview of it.
 using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
 using FMODUnity;
@@ -13,7 +13,9 @@ namespace Example
 {
     public static class GameLevel
     {
-        public static void Build()
+        /// <summary>The level; a <paramref name="preview"/> leaves out the player's side (player, HUD, pause, level
+        /// music and the enemies sent at him).</summary>
+        public static void Build(bool preview)
         {
             // Ground: the floor, a wall over the door, and a passable platform reached by the ladder.
             Solid("Ground", new Vector2(10, -1), new Vector2(76, 2), ProjectSettings.Default);
@@ -21,8 +23,8 @@ namespace Example
             Solid("Platform", new Vector2(15.25f, 4.75f), new Vector2(3.5f, 0.5f), ProjectSettings.PassableTerrain);
             Ladder(13);
 
-            GameObject player = Prefabs.Player(new Vector3(0, 0));
-            ElroMex.PlayerController hero = player.GetComponentInChildren<ElroMex.PlayerController>();
+            GameObject player = preview ? null : Prefabs.Player(new Vector3(0, 0));
+            ElroMex.PlayerController hero = player?.GetComponentInChildren<ElroMex.PlayerController>();
 
             GameObject cam = Object("Main Camera", null, typeof(Camera), typeof(ProCamera2D), typeof(ProCamera2DPixelPerfect), typeof(ProCamera2DShake),
                 typeof(CameraBounds), typeof(CameraQualitySettings));
@@ -30,16 +32,15 @@ namespace Example
             cam.transform.position = new Vector3(0, 2, -10);
             cam.GetComponent<Camera>().orthographic = true;
             cam.GetComponent<Camera>().orthographicSize = 6;
-            cam.GetComponent<ProCamera2D>().CameraTargets.Add(new CameraTarget { TargetTransform = player.transform, TargetOffset = new Vector2(0, 2) });
+            if (!preview) cam.GetComponent<ProCamera2D>().CameraTargets.Add(new CameraTarget { TargetTransform = player.transform, TargetOffset = new Vector2(0, 2) });
             CameraQualitySettings quality = cam.GetComponent<CameraQualitySettings>();
-            quality.HighQualityLayers = quality.LowQualityLayers = ~0;
+            // Advanced lighting leaves the foreground to the blur camera; without it the main camera draws everything.
+            quality.HighQualityLayers = ~(1 << ProjectSettings.Foreground);
+            quality.LowQualityLayers = ~0;
+            quality.ChildCameras = new[] { Object("Blur Camera", cam.transform, typeof(Camera), typeof(ChildCamera)) };
+            quality.ChildCameras[0].GetComponent<Camera>().cullingMask = 1 << ProjectSettings.Foreground;
             Object("EventSystem", null, typeof(EventSystem));
             Set(Object("Effects", null, typeof(EffectSpawner)).GetComponent<EffectSpawner>(), "m_Effects", Prefabs.Effects);
-            StudioEventEmitter emitter = Object("Stealth Music", null, typeof(StudioEventEmitter)).GetComponent<StudioEventEmitter>();
-            emitter.Event = "event:/Music/Stealth";
-            StealthMusicManager stealth = emitter.gameObject.AddComponent<StealthMusicManager>();
-            stealth.m_Player = hero;
-            stealth.m_Emitter = emitter;
 
             // Guards: one patrolling the yard, one with a vision cone near the bell.
             Prefabs.FootmanAt("Footman A", new Vector3(8, 0.5f), 6, 1, false);
@@ -67,11 +68,22 @@ namespace Example
             key.GetComponent<SpriteRenderer>().sprite = Assets.Sprite("Key");
             key.GetComponent<Pickup>().pickupSound = "event:/Objects/Key_Pickup";
 
+            // The platform graph, baked over the level's ground (the editor bakes it when the bounds are set).
+            Navigation(-28, 1, 48, 12);
+            if (preview)
+                return;
+            StudioEventEmitter emitter = Object("Stealth Music", null, typeof(StudioEventEmitter)).GetComponent<StudioEventEmitter>();
+            emitter.Event = "event:/Music/Stealth";
+            StealthMusicManager stealth = emitter.gameObject.AddComponent<StealthMusicManager>();
+            stealth.m_Player = hero;
+            stealth.m_Emitter = emitter;
+
             // Reinforcements answer the alarm bell: spawned out of sight, counted on the HUD.
             Spawner[] spawners = { Spawn("Spawner West", -26), Spawn("Spawner East", 44) };
             WaveManager wm = Reinforcements(hero, spawners);
             Set(wm, "m_TrackOnHUD", true);
             Wire(wm, "m_OnAllWavesComplete", hero, "LevelComplete", null);
+            wm.OnWaveComplete.AddPersistentListener(hero, "WaveComplete");
             Set(bell, "m_GuardsToAnswerAlarm", wm);
 
             // Later on a berserk hunter comes for the player from a hidden spawn point.
@@ -80,9 +92,6 @@ namespace Example
             mobs.m_Target = hero;
             mobs.m_SpawnLocation = spawners;
             mobs.m_MobSpawner = new[] { new SpawnManager.MobSpawner { enemies = new[] { Prefabs.Footman }, options = SpawnManager.SPAWN_OPTIONS.START_TIME, timeUntilStart = 25 } };
-
-            // The platform graph, baked over the level's ground (the editor bakes it when the bounds are set).
-            Navigation(-28, 1, 48, 12);
         }
 
         /// <summary>

@@ -34,6 +34,8 @@ namespace Example
                     default: Console.WriteLine("unknown command: " + w[0]); break;
                 }
             }
+            // The engine saves the settings as the application quits.
+            PlayerPrefs.Save();
             Console.WriteLine("ran " + Time.frameCount + " frames");
             return 0;
         }

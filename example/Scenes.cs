@@ -10,12 +10,13 @@ namespace Example
 {
     public static class Scenes
     {
-        public const int TitleScene = 0, GameScene = 1;
+        public const int TitleScene = 0, GameScene = 1, PreviewScene = 2;
 
         public static void Register()
         {
             SceneManager.AddScene("Title", Title);
-            SceneManager.AddScene("Game", GameLevel.Build);
+            SceneManager.AddScene("Game", () => GameLevel.Build(false));
+            SceneManager.AddScene("Preview", () => GameLevel.Build(true));
         }
 
         /// <summary>Scene 0: the title. The previewer keeps the menu alive while it shows the level behind it.</summary>
@@ -23,7 +24,7 @@ namespace Example
         {
             GameObject root = Object("ScenePreviewer");
             ScenePreviewer previewer = root.AddComponent<ScenePreviewer>();
-            previewer.Scenes = new[] { GameScene };
+            previewer.Scenes = new[] { PreviewScene };
             previewer.FadeUnder = Object("FadeUnder", root.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             previewer.FadeOver = Object("FadeOver", root.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             previewer.FadeUnder.color = previewer.FadeOver.color = new Color(0, 0, 0, 0);

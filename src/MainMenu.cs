@@ -94,6 +94,7 @@ public class MainMenu : MonoBehaviour
     public void StartGame()
     {
         ScenePreviewer.LoadScene(GameScene);
+        ElroMex.Enemy.AliveCount = 0;
     }
 
     public void PlayAct(int scene)

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using ElroMex;
 using Example;
 using FMOD.Studio;
@@ -14,31 +16,57 @@ namespace Tests
     public class JobTests
     {
         [Fact]
-        public void TheMenusStartButtonLeavesTheMenuForTheLevel()
+        public void TheMenusStartButtonLeavesTheMenuForTheLevelWhereTheTimedHunterComes()
         {
             TestHost.Title();
-            TestHost.Frames(30);
+            // Long enough for the previews to load their guards several times.
+            TestHost.Frames(1800);
             Assert.NotNull(Host.Find("Menu"));
             Assert.True(EventSystem.Click(Host.Find("Start")));
-            TestHost.Frames(200);
+            // Into the level, then out of the first guard's sight until the hunter is due (25 s in).
+            TestHost.Frames(70);
+            Input.SetAxis("L_XAxis_1", -0.5f);
+            TestHost.Frames(90);
+            Input.SetAxis("L_XAxis_1", 0);
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.Null(Host.Find("Menu"));
             Assert.Null(Host.Find("ScenePreviewer"));
             Assert.NotNull(Host.Find("Player"));
+            TestHost.Frames(1450);
+            Assert.NotNull(Host.Find("Footman(Clone)"));
         }
 
         [Fact]
-        public void AVolumeSettingStepsItsBusAndLabel()
+        public void AVolumeSettingStepsItsBusAndLabelAndIsKeptForTheNextRun()
         {
-            TestHost.Title();
-            TestHost.Frames(30);
+            string commands = Path.Combine(Path.GetTempPath(), "volume-step.txt");
+            File.WriteAllLines(commands, new[] { "frames 30", "click Master Volume -", "quit" });
+            File.Delete(PlayerPrefs.Path);
             float before = MainMenu.Settings.MasterVolume;
-            EventSystem.Click(Host.Find("Master Volume -"));
+            EngineLoop.Reset();
+            Program.Main(new[] { commands });
             float after = Mathf.Clamp01(before - 0.1f);
             Assert.Equal(after, MainMenu.Settings.MasterVolume, 4);
             RuntimeManager.GetBus("bus:/Master").getVolume(out float volume);
             Assert.Equal(after, volume, 4);
             Assert.Equal("Master Volume [" + Mathf.RoundToInt(after * 100).ToString("00") + "]", Host.Find("Master Volume").GetComponent<Text>().text);
+            Assert.Contains("MasterVolume=" + after.ToString("R", CultureInfo.InvariantCulture), File.ReadAllLines(PlayerPrefs.Path));
+        }
+
+        [Fact]
+        public void TheLightingSettingSwapsTheCamerasLayersAndTurnsTheBlurCameraOffAndOn()
+        {
+            TestHost.Title();
+            TestHost.Frames(30);
+            Camera cam = Camera.main;
+            int before = cam.cullingMask;
+            EventSystem.Click(Host.Find("Lighting +"));
+            Assert.NotEqual(before, cam.cullingMask);
+            GameObject blur = cam.GetComponent<CameraQualitySettings>().ChildCameras[0];
+            Assert.Equal(MainMenu.Settings.AdvancedLighting, blur.activeSelf);
+            EventSystem.Click(Host.Find("Lighting -"));
+            Assert.Equal(before, cam.cullingMask);
+            Assert.Equal(MainMenu.Settings.AdvancedLighting, blur.activeSelf);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    /// <summary>The UI event dispatcher. current is the most recently enabled one still enabled.</summary>
+    /// <summary>The UI event dispatcher. current is the first enabled one still enabled.</summary>
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> s_Systems = new List<EventSystem>();
@@ -13,7 +13,7 @@ namespace UnityEngine.EventSystems
         [NonSerialized] GameObject m_Selected;
         [NonSerialized] bool m_Selecting;
 
-        public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; } }
+        public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[0] : null; } }
 
         /// <summary>The selected object (read-back for the host and tests).</summary>
         public GameObject currentSelectedGameObject { get { return m_Selected; } }

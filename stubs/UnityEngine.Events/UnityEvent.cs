@@ -12,7 +12,7 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        /// <summary>A designer-wired call: a method by name on a target object, with an optional fixed argument.</summary>
+        /// <summary>A designer-wired call: a method by name on a target object, with a fixed argument or else the event's own.</summary>
         [Serializable]
         class PersistentCall { public Object target; public string method; public object argument; public bool hasArgument; }
 
@@ -29,10 +29,10 @@ namespace UnityEngine.Events
             m_Calls.Add(new PersistentCall { target = target, method = methodName, argument = argument, hasArgument = true });
         }
 
-        internal void InvokePersistent()
+        internal void InvokePersistent(object arg = null, bool hasArg = false)
         {
             foreach (PersistentCall c in m_Calls.ToArray())
-                if (c.target != null) EngineLoop.Call(c.target, c.method, c.argument, c.hasArgument);
+                if (c.target != null) EngineLoop.Call(c.target, c.method, c.hasArgument ? c.argument : arg, c.hasArgument || hasArg);
         }
     }
 
@@ -55,7 +55,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
         public void Invoke(T0 arg0)
         {
-            InvokePersistent();
+            InvokePersistent(arg0, true);
             foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
         }
     }
