@@ -210,16 +210,12 @@ namespace Tests
                 b = Footman("Chaser B", 43);
             });
             Entity e = Entity(guard, out EntityManager em);
-            Input.SetAxis("L_XAxis_1", 1);
-            TestHost.Frames(25);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", 1, 25);
             ObjectiveData heard = em.GetComponentData<ObjectiveData>(e);
             Assert.True((heard.Type & OBJECTIVETYPE.GOTO) != 0);
             Assert.InRange(heard.Position.x, 0f, player.transform.position.x);
             // The player stalks on silently; the two guards sent after him call out where he is.
-            Input.SetAxis("L_XAxis_1", 0.5f);
-            TestHost.Frames(30);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", 0.5f, 30);
             a.SetTarget(player);
             b.SetTarget(player);
             for (int i = 0; i < 600 && em.GetComponentData<ObjectiveData>(e).Position.x < heard.Position.x + 1; i++) TestHost.Frames(1);

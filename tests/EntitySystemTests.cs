@@ -105,9 +105,7 @@ namespace Tests
                 guard = Prefabs.FootmanAt("Guard", new Vector3(-6, 0), 0.1f, -1, false).GetComponentInChildren<Character>();
             });
             TestHost.Frames(30);
-            Input.SetAxis("L_XAxis_1", 1);
-            TestHost.Frames(60);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", 1, 60);
             player.OnHitReceived(5, 0, Vector2.zero, guard);
             TestHost.Frames(5);
             GameObjectEntity goe = player.GetComponent<GameObjectEntity>();

@@ -25,9 +25,7 @@ namespace Tests
             Assert.True(EventSystem.Click(Host.Find("Start")));
             // Into the level, then out of the first guard's sight until the hunter is due (25 s in).
             TestHost.Frames(70);
-            Input.SetAxis("L_XAxis_1", -0.5f);
-            TestHost.Frames(90);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", -0.5f, 90);
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.Null(Host.Find("Menu"));
             Assert.Null(Host.Find("ScenePreviewer"));
@@ -79,9 +77,7 @@ namespace Tests
             });
             Transform player = Host.Find("Player").transform;
             TestHost.Frames(30);
-            Input.SetAxis("L_XAxis_1", 1);
-            TestHost.Frames(60);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", 1, 60);
             float walked = player.position.x;
             Assert.True(walked > 1);
             TestHost.Frames(60);
@@ -107,20 +103,11 @@ namespace Tests
             BoxCollider2D doorway = Host.Find("Door").GetComponent<BoxCollider2D>();
             TestHost.Frames(80);
             Assert.True(doorway.enabled);
-            Interact();
+            TestHost.Interact();
             Assert.Equal(1, player.Keys);
             Assert.Null(Host.Find("Key"));
-            Interact();
+            TestHost.Interact();
             Assert.False(doorway.enabled);
-        }
-
-        /// <summary>D-pad up: the player's interact input.</summary>
-        static void Interact()
-        {
-            Input.SetAxis("DPad_YAxis_1", -1);
-            TestHost.Frames(3);
-            Input.SetAxis("DPad_YAxis_1", 0);
-            TestHost.Frames(3);
         }
     }
 }

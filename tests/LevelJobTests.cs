@@ -71,17 +71,6 @@ namespace Tests
 
         static GameObjectEntity Entity(Component c) { return c.GetComponent<GameObjectEntity>(); }
 
-        /// <summary>What the game logs (analytics events included) while <paramref name="act"/> runs.</summary>
-        static string Logged(System.Action act)
-        {
-            TextWriter console = System.Console.Out;
-            StringWriter log = new StringWriter();
-            System.Console.SetOut(log);
-            try { act(); }
-            finally { System.Console.SetOut(console); }
-            return log.ToString();
-        }
-
         [Fact]
         public void AFootmanBroughtToZeroHealthDiesAndLeavesACorpse()
         {
@@ -234,7 +223,7 @@ namespace Tests
         {
             Level();
             TestHost.Frames(30);
-            string log = Logged(() =>
+            string log = TestHost.Logged(() =>
             {
                 TestHost.Press("Special_3");
                 TestHost.Frames(60);
@@ -247,7 +236,7 @@ namespace Tests
 
             Level();
             TestHost.Frames(30);
-            log = Logged(() =>
+            log = TestHost.Logged(() =>
             {
                 m_Player.OnHitReceived(m_Player.Health, 0, Vector2.zero, m_Player);
                 TestHost.Frames(400);
@@ -303,7 +292,7 @@ namespace Tests
             File.Delete(saved);
             PlayerPrefs.Path = saved;
             string log;
-            try { log = Logged(() => EventSystem.Click(Host.Find("Exit"))); }
+            try { log = TestHost.Logged(() => EventSystem.Click(Host.Find("Exit"))); }
             finally { PlayerPrefs.Path = prefs; }
             Assert.Contains(File.ReadAllLines(saved), l => l.StartsWith("MasterVolume="));
             File.Delete(saved);

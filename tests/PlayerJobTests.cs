@@ -59,9 +59,7 @@ namespace Tests
         float TakeASwing(bool guard, float health = 40, System.Action more = null)
         {
             Scene(-4f, 1, () => { m_Player.m_Health = health; GameLevel.Navigation(-10, 1, 10, 12); more?.Invoke(); });
-            Input.SetAxis("L_XAxis_1", -1);
-            TestHost.Frames(2);
-            Input.SetAxis("L_XAxis_1", 0);
+            TestHost.Hold("L_XAxis_1", -1, 2);
             int swing = -1;
             for (int i = 0; i < 400 && (swing < 0 || i < swing + 60); i++)
             {
@@ -120,9 +118,7 @@ namespace Tests
             Scene(more: () => GameLevel.Ladder(1));
             Transform player = m_Player.transform.parent;
             float y = player.position.y;
-            Input.SetAxis("L_YAxis_1", 1);
-            TestHost.Frames(65);
-            Input.SetAxis("L_YAxis_1", 0);
+            TestHost.Hold("L_YAxis_1", 1, 65);
             Assert.True(player.position.y > y + 2);
         }
 
@@ -186,9 +182,7 @@ namespace Tests
             Scene(more: () => second = Prefabs.Player(new Vector3(6, 0)).GetComponentInChildren<Character>());
             Transform one = m_Player.transform.parent, two = second.transform.parent;
             float x1 = one.position.x, x2 = two.position.x;
-            Input.SetAxis("L_XAxis_2", 1);
-            TestHost.Frames(60);
-            Input.SetAxis("L_XAxis_2", 0);
+            TestHost.Hold("L_XAxis_2", 1, 60);
             Assert.True(two.position.x > x2 + 1);
             Assert.Equal(x1, one.position.x, 2);
             Assert.Equal(Hud(m_Player).LifeMeter.transform.localPosition.y - 8, Hud(second).LifeMeter.transform.localPosition.y, 3);
@@ -244,10 +238,7 @@ namespace Tests
             Assert.True(hud.InteractablePrompt.activeSelf);
             Assert.Equal("Pickup Key", hud.InteractableLabel.text);
 
-            Input.SetAxis("DPad_YAxis_1", -1);
-            TestHost.Frames(3);
-            Input.SetAxis("DPad_YAxis_1", 0);
-            TestHost.Frames(3);
+            TestHost.Interact();
             Assert.Equal("Keys 1", hud.KeyProgress.sprite.name);
             Assert.Equal("Unlock Door", hud.InteractableLabel.text);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
@@ -36,14 +35,6 @@ namespace Tests
             TestHost.Frames(30);
         }
 
-        /// <summary>Holds the left stick at <paramref name="x"/> for some frames, then lets go.</summary>
-        static void Run(float x, int frames)
-        {
-            Input.SetAxis("L_XAxis_1", x);
-            TestHost.Frames(frames);
-            Input.SetAxis("L_XAxis_1", 0);
-        }
-
         /// <summary>The first colours of the palette texture a renderer swaps its sprite's colours with (its _SwapTex).</summary>
         static Color[] SwapColours(Renderer renderer)
         {
@@ -58,7 +49,7 @@ namespace Tests
         {
             Level();
             ProCamera2D rig = ProCamera2D.Instance;
-            Run(1, 60);
+            TestHost.Hold("L_XAxis_1", 1, 60);
             Assert.True(rig.OffsetX > 0.5f);
             Input.SetAxis("R_XAxis_1", -1);
             Input.SetAxis("R_YAxis_1", -1);
@@ -75,26 +66,19 @@ namespace Tests
             Level();
             Transform player = m_Player.transform.parent;
             AudioSource step = null;
-            TextWriter console = Console.Out;
-            StringWriter log = new StringWriter();
-            Console.SetOut(log);
-            Input.SetAxis("L_XAxis_1", 1);
-            try
+            string log = TestHost.Logged(() =>
             {
+                Input.SetAxis("L_XAxis_1", 1);
                 for (int i = 0; i < 60 && step == null; i++)
                 {
                     TestHost.Frames(1);
                     step = UnityEngine.Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.isPlaying);
                 }
-            }
-            finally
-            {
-                Console.SetOut(console);
                 Input.SetAxis("L_XAxis_1", 0);
-            }
+            });
             Assert.Contains(step.clip, AudioManager.instance.m_SFX_Footsteps);
             Assert.Equal(player.position.x, step.transform.position.x, 0.5f);
-            Assert.Contains("FMOD: start event:/Player/Footstep", log.ToString());
+            Assert.Contains("FMOD: start event:/Player/Footstep", log);
         }
 
         [Fact]
@@ -183,7 +167,7 @@ namespace Tests
                 hills.yBias = 0.5f;
                 Designer.Set(hills.GetComponent<Renderer>(), "m_SharedMaterial", new Material(Shader.Find("Parallax")));
             });
-            Run(1, 60);
+            TestHost.Hold("L_XAxis_1", 1, 60);
             TestHost.Frames(60);
             Transform player = m_Player.transform.parent;
             Assert.True(player.position.x > 5 && player.position.y < -1.9f);

@@ -45,5 +45,31 @@ namespace Tests
             Frames(frames);
             Input.SetButton(button, false);
         }
+
+        /// <summary>Holds an axis at <paramref name="value"/> for some frames, then lets go.</summary>
+        public static void Hold(string axis, float value, int frames)
+        {
+            Input.SetAxis(axis, value);
+            Frames(frames);
+            Input.SetAxis(axis, 0);
+        }
+
+        /// <summary>D-pad up: the player's interact input.</summary>
+        public static void Interact()
+        {
+            Hold("DPad_YAxis_1", -1, 3);
+            Frames(3);
+        }
+
+        /// <summary>What the game logs (analytics events and the stand-ins' reports included) while <paramref name="act"/> runs.</summary>
+        public static string Logged(Action act)
+        {
+            System.IO.TextWriter console = Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try { act(); }
+            finally { Console.SetOut(console); }
+            return log.ToString();
+        }
     }
 }
