@@ -33,15 +33,11 @@ namespace Tests
         public void TwoFootmenInATwoByTwoFormationHoldTheirRanks()
         {
             Enemy[] guards = new Enemy[2];
-            Character player = null;
-            TestHost.Load(() =>
+            Character player = Scene(0, () =>
             {
-                GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(40, 2), ProjectSettings.Default);
-                player = Prefabs.Player(new Vector3(0, 0)).GetComponentInChildren<Character>();
                 for (int i = 0; i < 2; i++)
                 {
-                    guards[i] = Prefabs.FootmanAt("Guard " + i, new Vector3(-5 - i, 0), 0.1f, 1, false).GetComponentInChildren<Enemy>();
-                    guards[i].GetComponent<PatrolComponent>().enabled = false;
+                    guards[i] = Footman("Guard " + i, -5 - i);
                     guards[i].gameObject.AddComponent<RankComponent>().Value = new RankData(-1, -1, RankFormation.TwoByTwo, 9);
                 }
             });

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using ElroMex;
 using Example;
@@ -210,9 +209,7 @@ namespace Tests
             GameObjectEntity e = m_Player.GetComponent<GameObjectEntity>();
             Assert.True(e.EntityManager.HasComponent<DisguiseData>(e.Entity));
             Assert.Equal(ProjectSettings.Hunter, m_Player.gameObject.layer);
-            MaterialPropertyBlock block = new MaterialPropertyBlock();
-            m_Player.GetComponent<SpriteRenderer>().GetPropertyBlock(block);
-            Assert.Same(Assets.FootmanPalette.Texture, ((Dictionary<int, object>)Designer.Get(block, "m_Values"))[Shader.PropertyToID("_SwapTex")]);
+            Assert.Same(Assets.FootmanPalette.Texture, TestHost.SwapTexture(m_Player.GetComponent<SpriteRenderer>()));
             Assert.StartsWith("Footman Portrait", Hud(m_Player).Portrait.sprite.name);
 
             Input.SetAxis("L_XAxis_1", -1);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Com.LuisPedroFonseca.ProCamera2D;
 using ElroMex;
@@ -38,10 +37,7 @@ namespace Tests
         /// <summary>The first colours of the palette texture a renderer swaps its sprite's colours with (its _SwapTex).</summary>
         static Color[] SwapColours(Renderer renderer)
         {
-            MaterialPropertyBlock block = new MaterialPropertyBlock();
-            renderer.GetPropertyBlock(block);
-            object swap = ((Dictionary<int, object>)Designer.Get(block, "m_Values"))[Shader.PropertyToID("_SwapTex")];
-            return ((Color[])Designer.Get(swap, "m_Pixels")).Take(2).ToArray();
+            return ((Color[])Designer.Get(TestHost.SwapTexture(renderer), "m_Pixels")).Take(2).ToArray();
         }
 
         [Fact]

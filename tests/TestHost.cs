@@ -61,6 +61,14 @@ namespace Tests
             Frames(3);
         }
 
+        /// <summary>The palette texture a renderer swaps its sprite's colours with (its _SwapTex), as its property block holds it.</summary>
+        public static object SwapTexture(Renderer renderer)
+        {
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            renderer.GetPropertyBlock(block);
+            return ((System.Collections.Generic.Dictionary<int, object>)Example.Designer.Get(block, "m_Values"))[Shader.PropertyToID("_SwapTex")];
+        }
+
         /// <summary>What the game logs (analytics events and the stand-ins' reports included) while <paramref name="act"/> runs.</summary>
         public static string Logged(Action act)
         {
