@@ -163,7 +163,24 @@ namespace Example
         /// <summary>A footman guard (team Hunter): patrols, notices foes, fights from its movelist, switches stance loadouts.</summary>
         public static GameObject FootmanAt(string name, Vector3 position, float patrolRange, float direction, bool visionCone, bool asset = false)
         {
-            GameObject sprite = Body(name, position, asset, ProjectSettings.Hunter, 0.5f, TEAM.HUNTER, FootmanIdle, Assets.FootmanHits, false);
+            GameObject sprite = Soldier(name, position, asset, ProjectSettings.Hunter, TEAM.HUNTER, 16, patrolRange, direction, visionCone);
+            sprite.GetComponent<Enemy>().m_Identity = Assets.FootmanIdentity();
+            return sprite.transform.parent.gameObject;
+        }
+
+        /// <summary>The monster's minion (team Monster, as its master): a footman's body and moves, patrolling around
+        /// the player and leashed to him within MaxRange.</summary>
+        static GameObject MinionPrefab()
+        {
+            GameObject sprite = Soldier("Minion", Vector3.zero, true, ProjectSettings.Monster, TEAM.MONSTER, 10, 4, 1, false);
+            sprite.AddComponent<MinionComponent>().Value = new MinionData { MaxRange = 8 };
+            return sprite.transform.parent.gameObject;
+        }
+
+        /// <summary>A footman's body on <paramref name="team"/>, with the components an enemy needs to move, see and fight; returns its sprite.</summary>
+        static GameObject Soldier(string name, Vector3 position, bool asset, int layer, TEAM team, float health, float patrolRange, float direction, bool visionCone)
+        {
+            GameObject sprite = Body(name, position, asset, layer, 0.5f, team, FootmanIdle, Assets.FootmanHits, false);
             sprite.AddComponent<JoystickComponent>();
             sprite.AddComponent<InputComponent>();
             sprite.AddComponent<PatrolComponent>().Value = new PatrolData(patrolRange, direction);
@@ -177,30 +194,10 @@ namespace Example
                 sprite.AddComponent<LoSTargetMeshComponent>().Value = new LoSRenderData { filter = cone.GetComponent<MeshFilter>(), renderer = cone.GetComponent<MeshRenderer>() };
             }
             Enemy e = sprite.AddComponent<Enemy>();
-            Stats(e, 16, 70, new[] { FootmanIdle, FootmanCombat }, Assets.FootmanPalette);
+            Stats(e, health, 70, new[] { FootmanIdle, FootmanCombat }, Assets.FootmanPalette);
             e.m_ShuffleDistance = 2;
             e.m_AirSpeed = 60;
-            e.m_Identity = Assets.FootmanIdentity();
-            return sprite.transform.parent.gameObject;
-        }
-
-        /// <summary>The monster's minion (team Monster, as its master): a footman's body and moves, patrolling around
-        /// the player and leashed to him within MaxRange.</summary>
-        static GameObject MinionPrefab()
-        {
-            GameObject sprite = Body("Minion", Vector3.zero, true, ProjectSettings.Monster, 0.5f, TEAM.MONSTER, FootmanIdle, Assets.FootmanHits, false);
-            sprite.AddComponent<JoystickComponent>();
-            sprite.AddComponent<InputComponent>();
-            sprite.AddComponent<PatrolComponent>().Value = new PatrolData(4, 1);
-            sprite.AddComponent<SimpleLineOfSightComponent>().Value = new SimpleLineOfSightData { distance = 12 };
-            sprite.AddComponent<FireGroupComponent>().Value = new FireGroup(FireGroupType.BATTLE, 0, 0);
-            sprite.AddComponent<MovelistComponent>().Value = Assets.FootmanMoves;
-            sprite.AddComponent<MinionComponent>().Value = new MinionData { MaxRange = 8 };
-            Enemy e = sprite.AddComponent<Enemy>();
-            Stats(e, 10, 70, new[] { FootmanIdle, FootmanCombat }, Assets.FootmanPalette);
-            e.m_ShuffleDistance = 2;
-            e.m_AirSpeed = 60;
-            return sprite.transform.parent.gameObject;
+            return sprite;
         }
 
         /// <summary>The player's HUD (Lifebar): meters, XP, keys, portrait, visibility, suspicion, timer, prompt, ability petal.</summary>
