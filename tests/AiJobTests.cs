@@ -88,10 +88,10 @@ namespace Tests
             TestHost.Load(() =>
             {
                 GameLevel.Solid("Ground", new Vector2(0, -1), new Vector2(92, 2), ProjectSettings.Default);
-                if (pit) GameLevel.Solid("Pit", new Vector2(-51, -4), new Vector2(10, 2), ProjectSettings.Default);
+                if (pit) GameLevel.Solid("Pit", new Vector2(51, -4), new Vector2(10, 2), ProjectSettings.Default);
                 player = Prefabs.Player(new Vector3(playerX, 0)).GetComponentInChildren<Character>();
                 more();
-                GameLevel.Navigation(pit ? -56 : -46, 1, 46, 12);
+                GameLevel.Navigation(-46, 1, pit ? 56 : 46, 12);
             });
             TestHost.Frames(10);
             return player;

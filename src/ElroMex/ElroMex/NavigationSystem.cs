@@ -434,7 +434,7 @@ namespace ElroMex.ElroMex
                 // The character has reached the last known platform without regaining a target. A
                 // random neighbouring connection becomes the new last known location, so it keeps
                 // searching, and travel toward it starts in this same pass.
-                if(targetLocation.platformId > 0 && targetLocation.platformId == m_FollowLocationGroup.LocationData[i].platformId)
+                if(targetLocation.platformId >= 0 && targetLocation.platformId == m_FollowLocationGroup.LocationData[i].platformId)
                 {
                     var adjacency = NavData.Platforms[targetLocation.platformId].adjacent;
                     // Random.Range with ints excludes the upper bound, so any connection of the
