@@ -46,7 +46,7 @@ namespace Tests
                 // One spawner in view and one out of sight.
                 Spawner[] spawners = bell || waves || mobs != null ? new[] { GameLevel.Spawn("Spawner In View", 8), GameLevel.Spawn("Spawner Hidden", 40) } : null;
                 if (bell || waves)
-                    m_Waves = GameLevel.Reinforcements(m_Player, spawners);
+                    Set(m_Waves = GameLevel.Reinforcements(m_Player, spawners), "m_TrackOnHUD", true);
                 if (mobs is SpawnManager.MobSpawner group)
                 {
                     group.enemies = new[] { Prefabs.Footman };
@@ -121,6 +121,37 @@ namespace Tests
             TestHost.Frames(5);
             Assert.Equal(new[] { 0, 1 }, completed);
             Assert.Equal(1, allDone);
+        }
+
+        [Fact]
+        public void AHudGoneWithItsDeadPlayerNoLongerShowsTheWaves()
+        {
+            Level(waves: true);
+            TestHost.Frames(10);
+            Lifebar hud = UnityEngine.Object.FindObjectsOfType<Lifebar>().Single();
+            m_Waves.OnWaveComplete.Invoke(0);
+            Assert.Equal("Wave 1", hud.TimeLabel.text);
+            // A second player's HUD sits lower, and his death takes it away.
+            hud.Offset(8);
+            m_Player.OnHitReceived(m_Player.Health, 0, Vector2.zero, m_Player);
+            for (int i = 0; i < 600 && hud != null; i++) TestHost.Frames(1);
+            Assert.True(hud == null);
+            m_Waves.OnWaveComplete.Invoke(1);
+            m_Waves.OnAllWavesComplete.Invoke();
+            Assert.Equal("Wave 1", hud.TimeLabel.text);
+        }
+
+        [Fact]
+        public void TheCamerasBoundsSurroundItAfterAZoom()
+        {
+            Level();
+            TestHost.Frames(2);
+            Camera.main.orthographicSize = 4;
+            TestHost.Frames(1);
+            // Centred on the camera at (0, 2): 8 high.
+            Assert.True(CameraBounds.Instance.Contains(new Vector2(1, 5)));
+            Assert.False(CameraBounds.Instance.Contains(new Vector2(1, 7)));
+            Assert.Equal(new Vector2(0, 2), CameraBounds.Instance.Bounds.center);
         }
 
         [Fact]

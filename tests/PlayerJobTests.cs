@@ -172,6 +172,39 @@ namespace Tests
             Assert.True(Mathf.Abs(carried.position.x - m_Player.transform.position.x) < 8);
         }
 
+        [Fact]
+        public void ATriggerProjectileWithNoOwnerHitsAndIsGone()
+        {
+            Scene(4f, 1);
+            GameObject dart = Designer.Node("Dart", null, true, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(ProjectileTrigger));
+            dart.GetComponent<BoxCollider2D>().isTrigger = true;
+            ProjectileTrigger trigger = dart.GetComponent<ProjectileTrigger>();
+            trigger.m_RigidBody = dart.GetComponent<Rigidbody2D>();
+            trigger.m_Speed = 900;
+            trigger.m_Damage = 3;
+            float health = m_Footman.Health;
+            Object.Instantiate(dart, new Vector3(2, 1), Quaternion.identity).GetComponent<Projectile>().Fire(null, Vector2.right, ProjectSettings.Monster);
+            TestHost.Frames(30);
+            Assert.True(m_Footman.Health < health);
+            Assert.Empty(Object.FindObjectsOfType<ProjectileTrigger>());
+        }
+
+        [Fact]
+        public void AKnockedDownGuardTakesNoCriticalFromBehindOnEitherSide()
+        {
+            foreach (float side in new[] { -1.2f, 1.2f })
+            {
+                // The guard faces away from the player, who turns to him and swings a heavy (a critical from behind).
+                Scene(side);
+                m_Footman.FlipX = side < 0;
+                m_Footman.EVENT_KNOCKDOWN();
+                TestHost.Hold("L_XAxis_1", side, 2);
+                TestHost.Press("Y_1");
+                TestHost.Frames(60);
+                Assert.InRange(m_Footman.Health, 1, m_Footman.MaxHealth - 1);
+            }
+        }
+
         static Lifebar Hud(Character player) { return Object.FindObjectsOfType<Lifebar>().Single(h => h.controller == player); }
 
         [Fact]
@@ -185,6 +218,40 @@ namespace Tests
             Assert.True(two.position.x > x2 + 1);
             Assert.Equal(x1, one.position.x, 2);
             Assert.Equal(Hud(m_Player).LifeMeter.transform.localPosition.y - 8, Hud(second).LifeMeter.transform.localPosition.y, 3);
+        }
+
+        [Fact]
+        public void AFirstPlayerEnabledAgainTakesBackHisOwnPad()
+        {
+            Character second = null;
+            Scene(more: () => second = Prefabs.Player(new Vector3(6, 0)).GetComponentInChildren<Character>());
+            float hud = Hud(m_Player).LifeMeter.transform.localPosition.y;
+            m_Player.enabled = false;
+            TestHost.Frames(2);
+            m_Player.enabled = true;
+            Transform one = m_Player.transform.parent, two = second.transform.parent;
+            float x1 = one.position.x, x2 = two.position.x;
+            TestHost.Hold("L_XAxis_1", 1, 60);
+            Assert.True(one.position.x > x1 + 1);
+            Assert.Equal(x2, two.position.x, 2);
+            Assert.Equal(hud, Hud(m_Player).LifeMeter.transform.localPosition.y, 3);
+        }
+
+        [Fact]
+        public void ShoulderPagedAbilityLabelsFollowAMorphUnderThem()
+        {
+            Scene(more: () => ((ElroMex.PlayerController)m_Player).m_XpToTransform = 0);
+            UnityEngine.UI.Text[] labels = (UnityEngine.UI.Text[])Designer.Get(Hud(m_Player).GetComponentInChildren<AbilityPetal>(), "m_Labels");
+            Input.SetAxis("TriggersL_1", 1);
+            TestHost.Frames(5);
+            Assert.Equal("Absorb", labels[0].text);
+            TestHost.Press("Morph");
+            TestHost.Frames(100);
+            Assert.Equal(1, m_Player.CurrentLoadout);
+            Assert.Equal(new[] { "Howl", "Summon", "", "" }, labels.Select(l => l.text));
+            Input.SetAxis("TriggersL_1", 0);
+            TestHost.Frames(5);
+            Assert.Equal("Basic Attack", labels[0].text);
         }
 
         [Fact]

@@ -136,6 +136,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ALightingEventWithTheMapsAlreadyInPlaceKeepsThem()
+        {
+            Level();
+            LightingData data = ScriptableObject.CreateInstance<LightingData>();
+            data.NormalMap = new Texture2D(1, 1);
+            data.EmissionMap = new Texture2D(1, 1);
+            AnimationEvent e = new AnimationEvent { objectReferenceParameter = data };
+            m_Player.UpdateLightingData(e);
+            m_Player.UpdateLightingData(e);
+            Assert.Same(data.NormalMap, m_Player.m_NormalMap);
+            Assert.Same(data.EmissionMap, m_Player.m_EmissionMap);
+        }
+
+        [Fact]
         public void CharactersAndPaletteSpritesTakeTheirPalettesColours()
         {
             SpriteRenderer banner = null;

@@ -56,5 +56,19 @@ namespace Tests
             Assert.Equal(4, fixedAndLate.calls.Count);
             Assert.Equal(3, updateOnly.calls.Count);
         }
+
+        struct Named { public string Name; public int Id; }
+
+        [Fact]
+        public void AStructWithAStringGoesToBytesAndBack()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                byte[] bytes = ElroMex.BinaryStructConverter.ToByteArray(new Named { Name = "Guard " + i, Id = i });
+                Named back = ElroMex.BinaryStructConverter.FromByteArray<Named>(bytes);
+                Assert.Equal("Guard " + i, back.Name);
+                Assert.Equal(i, back.Id);
+            }
+        }
     }
 }

@@ -77,11 +77,11 @@ namespace ElroMex
         public void SetAbility(int button, AbilityData ability)
         {
             string name = (ability == null) ? "" : string.IsNullOrEmpty(ability.DisplayName) ? "" : ability.DisplayName;
-            // Any slot 0..11 can be stored, but only slots below 4 update a label immediately. The
-            // others appear when AbilityOffset brings them into view.
+            // Any slot 0..11 can be stored, but only a slot in view at the current AbilityOffset
+            // updates its label immediately. The others appear when AbilityOffset brings them into view.
             Abilities[button] = ability;
 
-            if (button < 4) m_Labels[button].text = name;
+            if (button >= m_AbilityOffset && button < m_AbilityOffset + 4) m_Labels[button % 4].text = name;
         }
 
         private void SetLabel(int button, AbilityData ability)

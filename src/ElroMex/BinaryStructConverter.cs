@@ -38,8 +38,8 @@ namespace ElroMex {
                 int size = Marshal.SizeOf(typeof(T));
                 ptr = Marshal.AllocHGlobal(size);
 
-                // copy to an unmanaged memory
-                Marshal.StructureToPtr(obj, ptr, true);
+                // copy to an unmanaged memory; the fresh buffer holds no old contents to destroy
+                Marshal.StructureToPtr(obj, ptr, false);
 
                 // copy to array
                 byte[] array = new byte[size];

@@ -77,7 +77,7 @@ namespace ElroMex
         private Rect CalcBounds()
         {
             // The centre follows the transform on every call. The size is recomputed only when
-            // orthographicSize changes.
+            // orthographicSize changes, and the rect is then centred again around the camera.
             m_Rect.center = m_Transform.position;
 
             float v = this.m_Camera.orthographicSize;
@@ -88,6 +88,7 @@ namespace ElroMex
             m_Size = v;
             // For example, size 5 and aspect 16/9 give a 17.78 x 10 rect.
             m_Rect.size = new Vector2(v * 2f * this.m_Camera.aspect, v * 2f);
+            m_Rect.center = m_Transform.position;
 
             return m_Rect;
         }

@@ -931,7 +931,7 @@ namespace ElroMex
             float time = Time.time;
             m_KnockbackLockTimer -= dTime;
             m_Animator.SetFloat("yKnockDot",
-                Mathf.InverseLerp(-1, 1, math.dot(new float2(0, -1), math.normalize((float2) m_RigidBody.velocity))));
+                Mathf.InverseLerp(-1, 1, math.dot(new float2(0, -1), math.normalizesafe((float2) m_RigidBody.velocity))));
 
 
             if (networkObject == null || networkObject.IsOwner)
@@ -2224,7 +2224,7 @@ namespace ElroMex
                         Target = new TargetData(entity),
                         LastKnownLocation = new LastKnownTargetLocationData
                         {
-                            Direction = Math.normalize((float2) m_RigidBody.velocity),
+                            Direction = Math.normalizesafe((float2) m_RigidBody.velocity),
                             Position = (Vector2) Transform.position,
                             Location = data
                         },
@@ -2318,7 +2318,7 @@ namespace ElroMex
                     {
                         float damage = data.Damage;
                         if (data.TheirHitbox.Flags.HasFlag(HitboxManager.AttackFlag.CRITICAL_FROM_BEHIND) &&
-                            ((!KnockedDown && data.TheirHitbox.Owner.Transform.position.x < Transform.position.x &&
+                            !KnockedDown && ((data.TheirHitbox.Owner.Transform.position.x < Transform.position.x &&
                               !FlipX) || (data.TheirHitbox.Owner.Transform.position.x > Transform.position.x && FlipX)))
                         {
                             damage = m_Entity.EntityManager.HasComponent<AlertStateData>(m_Entity.Entity) ? (damage * 2) : m_Health;
@@ -2404,12 +2404,12 @@ namespace ElroMex
         {
             if (networkObject == null)
             {
-                onhit(new RpcArgs(new object[] {dmg, str, force, from.NetworkId}, default(RPCInfo)));
+                onhit(new RpcArgs(new object[] {dmg, str, force, from == null ? 0u : from.NetworkId}, default(RPCInfo)));
             }
             else if (networkObject.IsOwner)
             {
                 SendRPC(8, Receivers.All, dmg, str, force,
-                    from.NetworkId);
+                    from == null ? 0u : from.NetworkId);
             }
         }
 

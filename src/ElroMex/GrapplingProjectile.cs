@@ -23,7 +23,7 @@ namespace ElroMex
 
         bool m_GrabbedEnemy;
 
-        static WaitForFixedUpdate m_Wait;
+        static WaitForFixedUpdate m_Wait = new WaitForFixedUpdate();
 
         Character m_Target;
 

@@ -105,6 +105,8 @@ namespace ElroMex
         /// the elapsed time into TimeLabel.
         /// </summary>
         private int m_CurrentWave = -1;
+        private UnityAction<int> m_OnWaveComplete;
+        private UnityAction m_OnAllWavesComplete;
 
         public Sprite SpriteHUD
         {
@@ -265,8 +267,8 @@ namespace ElroMex
 
         public void Start()
         {// let's track all wave managers that are tracked in the HUD
-            // Only managers already in WaveManager.Instances when Start runs are hooked. A
-            // completed wave index of 2 shows "Wave 3".
+            // Only managers already in WaveManager.Instances when Start runs are hooked, until
+            // OnDestroy unhooks them. A completed wave index of 2 shows "Wave 3".
             List<WaveManager> managers = WaveManager.Instances;
 
             for (int i = 0; i < managers.Count; ++i)
@@ -275,7 +277,7 @@ namespace ElroMex
                 {
                     managers[i].OnWaveComplete.AddListener
                     (
-                        (int arg0) =>
+                        m_OnWaveComplete = (int arg0) =>
                         {
                             m_CurrentWave = arg0;
                             TimeLabel.text = "Wave " + (m_CurrentWave + 1);
@@ -283,7 +285,7 @@ namespace ElroMex
                     );
                     managers[i].OnAllWavesComplete.AddListener
                     (
-                        () =>
+                        m_OnAllWavesComplete = () =>
                         {
                             TimeLabel.text = "Escape";
                         }
@@ -292,6 +294,17 @@ namespace ElroMex
             }
         }
 
+        void OnDestroy()
+        {
+            // Nothing was hooked when no tracked manager was found at Start. The listeners of every
+            // manager are equal delegates, so the last ones made remove them all.
+            if (m_OnWaveComplete == null) return;
+            foreach (WaveManager manager in WaveManager.Instances)
+            {
+                manager.OnWaveComplete.RemoveListener(m_OnWaveComplete);
+                manager.OnAllWavesComplete.RemoveListener(m_OnAllWavesComplete);
+            }
+        }
 
         public void AssignInteractable(IInteractable interactable)
         {
@@ -464,8 +477,13 @@ namespace ElroMex
             // Fill the LifeMeter
             if (health != m_LastHP)
             {
-                // The splash plays only when health drops, not when it rises.
-                if (health < m_LastHP) StartCoroutine(SplashScreen());
+                // The splash plays only when health drops, not when it rises. A new splash
+                // replaces one still fading, which would otherwise clear it early.
+                if (health < m_LastHP)
+                {
+                    if (m_Splash != null) StopCoroutine(m_Splash);
+                    m_Splash = StartCoroutine(SplashScreen());
+                }
 
                 LifeMeter.SetValue(health, m_MaxHP);
                 m_LastHP = health;
@@ -556,6 +574,7 @@ namespace ElroMex
 
         #region ANIMATION METHODS
         float alpha = 0f;
+        Coroutine m_Splash;
         IEnumerator SplashScreen()
         {
             float time = 0f;

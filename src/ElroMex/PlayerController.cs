@@ -24,10 +24,12 @@ namespace ElroMex
         private bool m_InputsEnabled;
         
         /// <summary>
-        /// This count is shared by every player instance. It picks each player's input suffix and
-        /// HUD offset, so it must rise before Assign and fall on disable.
+        /// Shared by every player instance: bit n is set while an enabled player holds number n.
+        /// Each player takes the lowest free number on enable, for its input suffix and HUD offset,
+        /// and frees it on disable.
         /// </summary>
         private static int m_ActivePlayers;
+        private int m_PlayerNumber;
         private IInteractable m_Interactable;
 
         private float m_LineOfSightTime;
@@ -79,14 +81,15 @@ namespace ElroMex
             // Music rises once XP reaches a third of the transform cost.
             StartCoroutine(IncreaseMusicInCombat(new WaitUntil(() => (float)CurrentXP / (float)m_XpToTransform >= 0.33f)));
             StartCoroutine(IncreaseMusicMonster(new WaitUntil(() => m_ID == CharacterID.MONSTER)));
-            m_ActivePlayers++;
-            // The counter is incremented first, so the first player binds to "_1" and the second
-            // to "_2".
-            m_Input.Assign("_" + m_ActivePlayers);
+            // The first player binds to "_1" and the second to "_2"; a player enabled again takes
+            // the number it left free.
+            for (m_PlayerNumber = 1; (m_ActivePlayers & (1 << m_PlayerNumber)) != 0; m_PlayerNumber++) { }
+            m_ActivePlayers |= 1 << m_PlayerNumber;
+            m_Input.Assign("_" + m_PlayerNumber);
             EnableInputs();
             m_Lifebar.gameObject.SetActive(true);
-            if (m_ActivePlayers > 1)
-                m_Lifebar.Offset((m_ActivePlayers - 1) * 8f);
+            if (m_PlayerNumber > 1)
+                m_Lifebar.Offset((m_PlayerNumber - 1) * 8f);
             BindAbilities();
         }
 
@@ -132,9 +135,8 @@ namespace ElroMex
 
         protected override void OnDisable()
         {
-            // The count is dropped before the base disable runs, so a later enable reassigns the
-            // same suffix.
-            m_ActivePlayers--;
+            // The number is freed before the base disable runs, so a later enable can take it again.
+            m_ActivePlayers &= ~(1 << m_PlayerNumber);
             base.OnDisable();
             DisableInputs();
             if (m_Lifebar != null && m_Lifebar.gameObject != null)
@@ -149,6 +151,8 @@ namespace ElroMex
             // the same key can close it.
             if (Input.GetButtonDown(m_Input.InputLabel[INPUTFLAG.OPTIONS]) && (m_InputsEnabled || PauseMenu.IsOpen))
                 PauseMenu.Toggle(() => DisableInputs(), () => EnableInputs());
+            if (Input.GetKeyUp(KeyCode.H))
+                m_Lifebar.gameObject.SetActive(!m_Lifebar.gameObject.activeSelf);
             base.UpdateMe();
             // InLineOfSight sets 0.5 s. Without a refresh the value decays to 0 and the HUD
             // indicator clears.
@@ -160,9 +164,6 @@ namespace ElroMex
 
         public override void FixedUpdateMe()
         {
-            if (Input.GetKeyUp(KeyCode.H))
-                m_Lifebar.gameObject.SetActive(!m_Lifebar.gameObject.activeSelf);
-
             if (m_InputsEnabled)
             {
                 float LSTICK_X = Input.GetAxis(m_Input.InputLabel[INPUTFLAG.LSTICK_X]);

@@ -7,9 +7,9 @@ namespace ElroMex
 		protected override void OnHit(Character target, HitboxManager.HitboxType hitboxType)
 		{
 			base.OnHit(target, hitboxType);
-			// Cutscene hooks fire only when the owner carries CutsceneTriggers; otherwise nothing
-			// happens.
-			Owner.GetComponent<CutsceneTriggers>()?.OnHit?.Invoke();
+			// Cutscene hooks fire only when there is an owner and it carries CutsceneTriggers;
+			// otherwise nothing happens.
+			if (Owner != null) Owner.GetComponent<CutsceneTriggers>()?.OnHit?.Invoke();
 		}
 	}
 }

@@ -39,6 +39,8 @@ namespace Unity.Mathematics
 
         /// <summary>Unit vector; a zero vector gives NaN components.</summary>
         public static float2 normalize(float2 v) => v * (1f / MathF.Sqrt(dot(v, v)));
+        /// <summary>Unit vector, or <paramref name="defaultvalue"/> for a vector too short to normalize.</summary>
+        public static float2 normalizesafe(float2 v, float2 defaultvalue = default) { float len = dot(v, v); return len > 1.175494351e-38f ? v * (1f / MathF.Sqrt(len)) : defaultvalue; }
         public static float2 pow(float2 a, float2 b) => new float2(MathF.Pow(a.x, b.x), MathF.Pow(a.y, b.y));
 
         /// <summary>Rounds to the nearest integer; halves go to the even neighbour.</summary>
