@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Enemy AI jobs: the virtual stick, stance loadouts, sight, hearing, search and chase, ranks around a target,
-    /// paths across platforms.</summary>
+    /// paths across platforms, minions' leash.</summary>
     public class AiJobTests
     {
         [Fact]
@@ -27,6 +27,160 @@ namespace Tests
             for (int i = 0; i < 300 && !em.HasComponent<TargetData>(guard.Entity); i++) TestHost.Frames(1);
             Assert.Equal(player.Entity, em.GetComponentData<TargetData>(guard.Entity).Value);
             Assert.True(em.HasComponent<AlertStateData>(guard.Entity));
+        }
+
+        /// <summary>The listener stands beyond sight of the player; the player stands still while the guard closes in.</summary>
+        [Fact]
+        public void AGuardWhoNoticesThePlayerCallsOutWhereHeStandsAndKeepsHisHeading()
+        {
+            Enemy guard = null, listener = null;
+            Character player = Scene(0, () =>
+            {
+                guard = Footman("Guard", -4);
+                listener = Footman("Listener", -15);
+            });
+            // The player's body rests, as the engine's sleeping bodies do, so he stays exactly where he is.
+            player.GetComponentInParent<Rigidbody2D>().simulated = false;
+            Entity g = Entity(guard, out EntityManager em), l = Entity(listener, out _);
+            for (int i = 0; i < 300 && !em.HasComponent<ObjectiveData>(l); i++) TestHost.Frames(1);
+            Assert.True(em.HasComponent<TargetData>(g));
+            Assert.Equal(player.transform.position.x, em.GetComponentData<ObjectiveData>(l).Position.x, 1);
+            for (int i = 0; i < 30; i++)
+            {
+                TestHost.Frames(1);
+                Assert.False(float.IsNaN(em.GetComponentData<LastKnownTargetLocationData>(g).Direction.x));
+            }
+        }
+
+        /// <summary>A stranger of the third team stands between the guard and the player.</summary>
+        [Fact]
+        public void AGuardSeeingFoesOfTwoTeamsTargetsTheNearerOnce()
+        {
+            Enemy guard = null, stranger = null;
+            EntityManager em = null;
+            Entity g = default;
+            string log = TestHost.Logged(() =>
+            {
+                Scene(0, () =>
+                {
+                    // The guard opens his eyes once the scene has settled.
+                    guard = Footman("Guard", -4);
+                    guard.GetComponent<SimpleLineOfSightComponent>().enabled = false;
+                    stranger = Footman("Stranger", -2);
+                    stranger.GetComponent<TeamComponent>().Value = new TeamData(TEAM.NEUTRAL);
+                });
+                g = Entity(guard, out em);
+                guard.GetComponent<SimpleLineOfSightComponent>().enabled = true;
+                for (int i = 0; i < 60 && !em.HasComponent<TargetData>(g); i++) TestHost.Frames(1);
+            });
+            Assert.Equal(Entity(stranger, out _), em.GetComponentData<TargetData>(g).Value);
+            Assert.DoesNotContain("Error:", log);
+        }
+
+        /// <summary>Two footmen fall 8 and 9 units ahead of a third.</summary>
+        [Fact]
+        public void AGuardSeeingTwoFallenAlliesFarOffGoesToLookWithoutAClash()
+        {
+            Enemy guard = null;
+            Enemy[] fallen = new Enemy[2];
+            Character player = Scene(40, () =>
+            {
+                guard = Footman("Guard", -10);
+                fallen[0] = Footman("A", -2);
+                fallen[1] = Footman("B", -1);
+            });
+            Entity g = Entity(guard, out EntityManager em);
+            string log = TestHost.Logged(() =>
+            {
+                foreach (Enemy e in fallen) e.OnHitReceived(e.Health, 0, Vector2.zero, player);
+                TestHost.Frames(20);
+            });
+            Assert.DoesNotContain("Error:", log);
+            Assert.True(em.HasComponent<ObjectiveData>(g));
+        }
+
+        [Fact]
+        public void AGuardReachedByTwoSoundsInOneFrameGoesToLookWithoutAClash()
+        {
+            Enemy guard = null;
+            Scene(-20, () => guard = Footman("Guard", 0));
+            Entity g = Entity(guard, out EntityManager em);
+            string log = TestHost.Logged(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                    em.AddComponentData(em.CreateEntity(), new SoundNotificationData { Range = 20, Team = TEAM.MONSTER, LastKnownLocation = new LastKnownTargetLocationData { Position = new float2(3 + i, 0) } });
+                TestHost.Frames(2);
+            });
+            Assert.DoesNotContain("Error:", log);
+            Assert.True(em.HasComponent<ObjectiveData>(g));
+        }
+
+        [Fact]
+        public void ALoneGuardRunningAfterThePlayerCallsHimOutInTime()
+        {
+            Enemy guard = null;
+            Character player = Scene(40, () => guard = Footman("Guard", -44));
+            guard.SetTarget(player);
+            Assert.Contains("NPC_Speech_TargetSighted", TestHost.Logged(() => TestHost.Frames(600)));
+        }
+
+        /// <summary>Minions of a footman of their team, one beside him and one beyond its 8 unit leash, lose him.</summary>
+        [Fact]
+        public void MinionsWhoseMasterIsDestroyedAreReleased()
+        {
+            Enemy master = null;
+            Scene(40, () =>
+            {
+                master = Footman("Master", -20);
+                master.GetComponent<TeamComponent>().Value = new TeamData(TEAM.MONSTER);
+            });
+            Entity m = Entity(master, out EntityManager em);
+            Entity[] minions = new Entity[2];
+            for (int i = 0; i < 2; i++)
+            {
+                Transform minion = Object.Instantiate(Prefabs.Minion, new Vector3(-18 + 12 * i, 0), Quaternion.identity).transform;
+                minion.GetComponentInChildren<MinionComponent>().Value = new MinionData { Master = m, MaxRange = 8 };
+                minions[i] = Entity(minion.GetComponentInChildren<Enemy>(), out _);
+            }
+            TestHost.Frames(5);
+            Assert.True(em.HasComponent<MinionOutOfRange>(minions[1]));
+            Object.Destroy(master.transform.parent.gameObject);
+            string log = TestHost.Logged(() => TestHost.Frames(10));
+            Assert.DoesNotContain("Exception:", log);
+            Assert.All(minions, e => Assert.False(em.HasComponent<MinionData>(e)));
+        }
+
+        /// <summary>The guard chases a minion that is then destroyed, as an unsummoned one is.</summary>
+        [Fact]
+        public void AGuardWhoseTargetIsDestroyedDropsIt()
+        {
+            Enemy guard = null;
+            Scene(40, () => guard = Footman("Guard", -20));
+            Entity g = Entity(guard, out EntityManager em);
+            GameObject minion = Object.Instantiate(Prefabs.Minion, new Vector3(-16, 0), Quaternion.identity);
+            TestHost.Frames(2);
+            guard.SetTarget(minion.GetComponentInChildren<Character>());
+            TestHost.Frames(5);
+            Object.Destroy(minion);
+            string log = TestHost.Logged(() => TestHost.Frames(5));
+            Assert.DoesNotContain("Exception:", log);
+            Assert.False(em.HasComponent<TargetData>(g));
+        }
+
+        [Fact]
+        public void AGuardFarBehindAnotherChasingTheSameFoeIsNotStackedWithHim()
+        {
+            Enemy near = null, far = null;
+            Character player = Scene(0, () =>
+            {
+                near = Footman("Near", -3);
+                far = Footman("Far", -10);
+            });
+            Entity f = Entity(far, out EntityManager em);
+            near.SetTarget(player);
+            far.SetTarget(player);
+            TestHost.Frames(3);
+            Assert.Equal(-1, em.GetComponentData<RankData>(f).row);
         }
 
         [Fact]

@@ -199,6 +199,45 @@ namespace Tests
         }
 
         [Fact]
+        public void AMonsterFormHuntingPartyComesOnlyForTheMonsterAndNotPastTheLiveLimit()
+        {
+            Enemy.AliveCount = 0;
+            // The prisoner is left alone.
+            Level(mobs: new SpawnManager.MobSpawner { options = SpawnManager.SPAWN_OPTIONS.MONSTER_FORM });
+            TestHost.Frames(30);
+            Assert.Empty(Spawned());
+            // At the limit of 8 live enemies the monster brings no one more.
+            Enemy.AliveCount = 8;
+            ((ElroMex.PlayerController)m_Player).m_XpToTransform = 0;
+            TestHost.Press("Morph");
+            TestHost.Frames(100);
+            Assert.Equal(1, m_Player.CurrentLoadout);
+            Assert.Empty(Spawned());
+            Enemy.AliveCount = 7;
+            TestHost.Frames(10);
+            Assert.Single(Spawned());
+        }
+
+        /// <summary>One row of grid: a bump 0.2 high at its left end, level ground, then a step 1 up running to its end.</summary>
+        [Fact]
+        public void TheNavigationBakeSplitsAtAStepOnlyAndKeepsThePlatformAtTheGridsEnd()
+        {
+            TestHost.Load(() =>
+            {
+                GameLevel.Solid("Bump", new Vector2(0.5f, 0.1f), new Vector2(1, 0.2f), ProjectSettings.Default);
+                GameLevel.Solid("Ground", new Vector2(5.5f, -1), new Vector2(9, 2), ProjectSettings.Default);
+                GameLevel.Solid("Step", new Vector2(15, 0), new Vector2(10, 2), ProjectSettings.Default);
+                GameLevel.Navigation(0.5f, 2, 20, 3);
+            });
+            List<Platform> platforms = NavigationDataGenerator.instance.Platforms;
+            Assert.Equal(2, platforms.Count);
+            Assert.Equal(10, platforms.Single(p => p.tiles.Any(t => t.point.y == 0)).tiles.Count);
+            Bounds step = platforms.Single(p => p.tiles.All(t => t.point.y == 1)).bounds;
+            Assert.Equal(new Vector3(10.5f, 1), step.min);
+            Assert.Equal(new Vector3(19.5f, 1), step.max);
+        }
+
+        [Fact]
         public void TheNavigationBakeLinksTheGroundAndAPlatformByJumpFallAndLadder()
         {
             TestHost.Load(() =>

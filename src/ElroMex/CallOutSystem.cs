@@ -46,11 +46,16 @@ namespace ElroMex
         {
             float delta_time = Time.deltaTime;
 
-            // callout cooldown
+            // callout cooldown: below 5 it climbs back, but not for a team with a fast-moving enemy
+            // this frame (the first such enemy takes the climb back off below).
+            bool[] climbed = new bool[m_CallCooldown.Length];
 
             for (int i = 0; i < m_CallCooldown.Length; i++)
                 if (m_CallCooldown[i] < 5f)
+                {
                     m_CallCooldown[i] += delta_time;
+                    climbed[i] = true;
+                }
 
             for (int i = 0; i < m_Group.Length; i++)
             {
@@ -64,6 +69,12 @@ namespace ElroMex
                 if (math.abs(speed.x) > .75f)
                 {
                     float cooldown = m_CallCooldown[(int)team] - delta_time;
+
+                    if (climbed[(int)team])
+                    {
+                        cooldown -= delta_time;
+                        climbed[(int)team] = false;
+                    }
 
                     if (cooldown <= 0f)
                     {
@@ -79,8 +90,7 @@ namespace ElroMex
                                 }
                         };
 
-                        // After a call the team waits 4 to 8 seconds, less what the climb adds,
-                        // before the next.
+                        // After a call the team waits 4 to 8 seconds of running before the next.
                         cooldown = UnityEngine.Random.Range(4f, 8f);
 
                         // Creates a new entity holding the notification for other systems to hear.

@@ -104,7 +104,14 @@ namespace ElroMex
                 Entity entity = m_RangeGroup.Entities[i];
                 MinionData md = m_RangeGroup.MinionData[i];
 
-                // Assumes the master still exists; only the first loop checks that.
+                // A dead master frees the minion to pick foes again; the first loop then releases it.
+                if (!EntityManager.Exists(md.Master))
+                {
+                    PostUpdateCommands.RemoveComponent<MinionOutOfRange>(entity);
+                    PostUpdateCommands.RemoveComponent<TargetData>(entity);
+                    continue;
+                }
+
                 Position masterPos = EntityManager.GetComponentData<Position>(md.Master);
                 float2 masterPosVec = masterPos.Value.xy;
                 Position entityPos = m_RangeGroup.PositionData[i];
@@ -125,6 +132,9 @@ namespace ElroMex
             {
                 PatrolOriginData pd = m_MinionGroup.PatrolData[i];
                 Entity masterEntity = m_MinionGroup.MinionData[i].Master;
+                // A dead master's minion is released by the loops above.
+                if (!EntityManager.Exists(masterEntity))
+                    continue;
                 Position masterPosition = EntityManager.GetComponentData<Position>(masterEntity);
 
                 pd.Value = masterPosition.Value.xy;

@@ -193,6 +193,9 @@ namespace ElroMex
                 }
             }
 
+            // The scan can end on an open platform, such as ground reaching the grid's end.
+            if (tiles.Count > 0) m_Platforms.Add(new Platform { tiles = tiles });
+
             // Enable hit if was true before this calculation
             Physics2D.queriesStartInColliders = hitStart;
 
@@ -224,7 +227,8 @@ namespace ElroMex
                         for (int i = t; i < platform.tiles.Count; i++) newPlatform.tiles.Add(platform.tiles[i]);
                         platform.tiles.RemoveRange(t, platform.tiles.Count - t);
                         m_Platforms.Add(newPlatform);
-                        p = t = 0;
+                        // The tail is checked when the outer loop reaches it at the end.
+                        break;
                     }
 
                     lastHeight = tile.point.y;
@@ -511,6 +515,7 @@ namespace ElroMex
             // Calculate each platforms bounds
             foreach (Platform platform in m_Platforms)
             {
+                platform.bounds = new Bounds(platform.tiles[0].point, Vector3.zero);
                 foreach (Tile tile in platform.tiles)
                     platform.bounds.Encapsulate(tile.point);
             }

@@ -22,7 +22,9 @@ namespace ElroMex
 			// 2 seconds. It never drops below zero, so the == 0 test below holds once it runs out.
 			m_LastSpeechPlayedInSeconds = math.max(m_LastSpeechPlayedInSeconds - deltaTime, 0);
 
-			// Update Sound Notifications
+			// Update Sound Notifications; a guard reacts to the first sound that reaches it in a
+			// frame only.
+			var reached = new System.Collections.Generic.HashSet<Entity>();
 			for (int i = 0; i < m_SoundGroup.Length; i++)
 			{
 				var data = m_SoundGroup.SoundNotificationData[i];
@@ -45,13 +47,13 @@ namespace ElroMex
 						return false;
 					}
 
-					if (CheckDistance())
+					if (CheckDistance() && reached.Add(m_NeedTargetGroup.Entities[j]))
 					{
 						var entity = m_NeedTargetGroup.Entities[j];
 
 						// Structural changes are deferred to PostUpdateCommands, so HasComponent
-						// sees the state from the start of the frame. Two sounds reaching one
-						// guard in the same frame can both choose Add.
+						// sees the state from the start of the frame; that is why a second sound
+						// in the same frame is not let through to choose Add again.
 						if (EntityManager.HasComponent<LastKnownTargetLocationData>(entity))
 						{
 							PostUpdateCommands.SetComponent(entity, data.LastKnownLocation);

@@ -73,8 +73,8 @@ namespace ElroMex
         ComponentGroup m_TargetGroup;
 
         /// <summary>
-        /// m_Index holds a group row index, and m_Data at the same position holds that row's best
-        /// target; both lists are kept in step.
+        /// m_Index holds a viewer's entity index, and m_Data at the same position holds that viewer's
+        /// best target over all team passes; both lists are kept in step.
         /// </summary>
         NativeList<int> m_Index;
         NativeList<NewTargetData> m_Data;
@@ -154,9 +154,9 @@ namespace ElroMex
                         if (characterData[j].health <= 0) continue;
                         float distance = math.distance(targetPosition[j].Value.xy, m_BerserkGroup.PositionData[i].Value.xy);
 
-                        // Linear search, so each berserk row keeps one entry holding its nearest
+                        // Linear search, so each berserk entity keeps one entry holding its nearest
                         // target.
-                        int index = NativeArrayExtensions.IndexOf<int, int>(m_Index, i);
+                        int index = NativeArrayExtensions.IndexOf<int, int>(m_Index, m_BerserkGroup.Entities[i].Index);
                         if (index >= 0)
                         {
                             var target = m_Data[index];
@@ -169,15 +169,11 @@ namespace ElroMex
                         }
                         else
                         {
-                            m_Index.Add(i);
+                            m_Index.Add(m_BerserkGroup.Entities[i].Index);
                             m_Data.Add(new NewTargetData(m_BerserkGroup.Entities[i], entities[j], targetPosition[j].Value.xy, distance));
                         }
                     }
                 }
-                
-                // Only m_Index is cleared; m_Data keeps berserk targets, but later IndexOf lookups
-                // can no longer reach them, so a viewer that sees someone gets a second entry.
-                m_Index.Clear();
 
                 for (int i = 0; i < m_Group.Length; i++)
                 {
@@ -237,6 +233,9 @@ namespace ElroMex
                                         eventName = "event:/NPC/Speech/NPC_Speech_Investigate"
                                     });
                                 }
+                                // The first body seen is the one reacted to, so the rest of this team
+                                // is skipped.
+                                break;
                             }
                             else if(hasHit >= 0)
                             {
@@ -309,7 +308,7 @@ namespace ElroMex
                                         continue;
                                     }
                                 }
-                                int index = NativeArrayExtensions.IndexOf<int, int>(m_Index, i);
+                                int index = NativeArrayExtensions.IndexOf<int, int>(m_Index, m_Group.Entities[i].Index);
                                 if (index >= 0)
                                 {
                                     var target = m_Data[index];
@@ -324,7 +323,7 @@ namespace ElroMex
                                 }
                                 else
                                 {
-                                    m_Index.Add(i);
+                                    m_Index.Add(m_Group.Entities[i].Index);
                                     m_Data.Add(new NewTargetData(m_Group.Entities[i], entities[j], targetPosition[j].Value.xy, hasHit));
                                 }
                             }
@@ -390,8 +389,8 @@ namespace ElroMex
                         Team = EntityManager.GetSharedComponentData<TeamData>(t.entity).Value,
                         LastKnownLocation = new LastKnownTargetLocationData()
                         {
-                            Location = EntityManager.GetComponentData<LocationData>(t.entity),
-                            Position = EntityManager.GetComponentData<Position>(t.entity).Value.xy
+                            Location = EntityManager.GetComponentData<LocationData>(t.targetEntity),
+                            Position = EntityManager.GetComponentData<Position>(t.targetEntity).Value.xy
                         }
                     };
                     

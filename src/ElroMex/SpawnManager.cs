@@ -60,12 +60,12 @@ namespace ElroMex
             public bool Evaluate(int limit, float deltaTime)
             {
                 if (
-                        Flag(options, SPAWN_OPTIONS.MONSTER_FORM) ||
+                        (Flag(options, SPAWN_OPTIONS.MONSTER_FORM) && target.CurrentLoadout == 0) ||
                         ((Flag(options, SPAWN_OPTIONS.ON_TRANSFORM) && target.CurrentLoadout == 0)) ||
                         (Flag(options, SPAWN_OPTIONS.HUMAN_FORM) && target.CurrentLoadout != 0)
                     ) return false;
 
-                if (!(Enemy.AliveCount - enemies.Length < limit)) return false;
+                if (!(Enemy.AliveCount + enemies.Length <= limit)) return false;
 
                 // Timer cycle for REPEAT_TIME: count down, fire, reload, then shrink the interval.
                 // With repeatTime 10 and repeatDecay 2 the gaps are 10, 8, 6, 4 and 2, and then

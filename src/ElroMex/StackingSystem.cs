@@ -97,6 +97,14 @@ namespace ElroMex
                 int order = m_EnemyGroup.RankData[j].order;
 
                 float2 pos = m_EnemyGroup.PositionData[j].Value.xy;
+
+                // A destroyed target is dropped by FollowTargetSystem later this frame.
+                if (!EntityManager.Exists(target_entity))
+                {
+                    j++;
+                    continue;
+                }
+
                 // Despite its name, dir holds the target's position.
                 float2 dir = EntityManager.GetComponentData<Position>(target_entity).Value.xy;
 
@@ -163,9 +171,9 @@ namespace ElroMex
                         RankData rank = m_EnemyGroup.RankData[val_indices[j].intValue];
                         FireGroup fire_group = m_EnemyGroup.FireGroupData[val_indices[j].intValue];
 
-                        // Distances rise along the sorted list, so this difference is never
-                        // positive and the reset here never fires as written.
-                        if (dist - val_indices[j].floatValue > 4f)
+                        // Distances rise along the sorted list; a gap of more than 4 to the one
+                        // before starts a new cluster.
+                        if (val_indices[j].floatValue - dist > 4f)
                         {
                             new_rank = new RankData(-1, -1, rank.formation, rank.order);
                             k = 0;
@@ -453,7 +461,7 @@ namespace ElroMex
         public void Unstack(int value, float speed)
         {
             m_EnemyGroup.EnemyData[value].StanceOffset = 0f;
-            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, 0f, math.clamp(speed, -1f, 1f)), -1.2f, 1f);
+            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, 0f, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
             // Unlike the stack methods, footing is not doubled here, so order only runs 6 to 8.
             m_EnemyGroup.EnemyData[value].SortingOrder = 7 - (int)math.round(m_EnemyGroup.EnemyData[value].Footing);
         }

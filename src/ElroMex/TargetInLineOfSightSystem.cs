@@ -108,12 +108,11 @@ namespace ElroMex
                         {
                             LastKnownTargetLocationData prev = m_Group.LocationData[i];
 
-                            // If the target has not moved, the normalize gets a zero vector and
-                            // Direction is not a valid unit vector.
+                            // A target that has not moved keeps the direction it was last heading.
                             m_Group.LocationData[i] = new LastKnownTargetLocationData()
                             {
                                 Position = pos,
-                                Direction = math.normalize(pos - prev.Position),
+                                Direction = math.all(pos - prev.Position == 0f) ? prev.Direction : math.normalize(pos - prev.Position),
                                 Location = EntityManager.GetComponentData<LocationData>(target_ent)
                             };
 

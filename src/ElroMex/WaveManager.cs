@@ -216,10 +216,8 @@ namespace ElroMex
                         }
                         else
                         {
-                            // A prefab without an Enemy still counts as dead. This also lowers
-                            // minimumCount for units not counted toward completion, which can push
-                            // it below zero.
-                            minimumCount--;
+                            // A prefab without an Enemy still counts as dead.
+                            if (unit.countedTowardsWaveCompletion) minimumCount--;
                             totalCount--;
                         }
                         // Spreads instantiation over frames, one character per frame.
