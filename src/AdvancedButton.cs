@@ -94,8 +94,8 @@ public class AdvancedButton : Button
     private IEnumerator SwitchSprite()
     {
         yield return m_Wait;
-        // Clearing the override shows the Image's regular sprite again.
-        image.overrideSprite = null;
+        // The override shows the button's disabled sprite over the Image's regular sprite.
+        image.overrideSprite = spriteState.disabledSprite;
     }
 
 

@@ -12,6 +12,6 @@ public class AnimationEventSound : MonoBehaviour
     public void PlaySound_1()
     {
         print("animation should play sound NOW!");
-        RuntimeManager.PlayOneShot("event:/Objects/Bell_Ring", transform.position);
+        RuntimeManager.PlayOneShot(AlarmBell, transform.position);
     }
 }

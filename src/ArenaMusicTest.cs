@@ -46,5 +46,6 @@ public class ArenaMusicTest : MonoBehaviour
     {
         // ALLOWFADEOUT lets the event fade out instead of cutting off when the object goes away.
         PlayMusic.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        PlayMusic.release();
     }
 }

@@ -142,10 +142,10 @@ public class InputHistory : MonoBehaviour
     {
         // Nothing is polled until Assign has filled the labels.
         if (InputLabel.Count == 0) return;
-        // Keeps the first 15 entries and drops the rest before this frame's entry is added, so the
-        // history never exceeds 16.
+        // Keeps the newest 15 entries and drops the older ones before this frame's entry is added,
+        // so the history never exceeds 16.
         if(m_RecordedInputs.Count >= 16)
-            m_RecordedInputs.RemoveRange(15, m_RecordedInputs.Count - 15);
+            m_RecordedInputs.RemoveRange(0, m_RecordedInputs.Count - 15);
         // released starts from the NEGATIVE flag so listeners can tell a release set from a press
         // set. It is only sent if some release was added.
         INPUTFLAG pressed = 0, released = INPUTFLAG.NEGATIVE;

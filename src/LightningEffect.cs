@@ -129,7 +129,7 @@ public class LightningEffect : MonoBehaviour, UpdaterInterface
         yield return null;
         m_AddLight.Update(0.0f);
         m_MulLight.Update(0.0f);
-        // Cleared only after brightness is back to 0, so the next strike can begin.
+        // Cleared after brightness is back to 0 (or when disabled), so the next strike can begin.
         routine = null;
     }
 
@@ -146,6 +146,11 @@ public class LightningEffect : MonoBehaviour, UpdaterInterface
     public void OnDisable()
     {
         UpdateManager.RemoveItem(this);
+        // Deactivating the object ends a running strike, so it is stopped and cleared here or no
+        // strike would ever start again.
+        if (routine != null)
+            StopCoroutine(routine);
+        routine = null;
     }
 
     //=============================================================================================

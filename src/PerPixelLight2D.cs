@@ -67,7 +67,7 @@ public class PerPixelLight2D : MonoBehaviour, UpdaterInterface
         }
         else
         {
-            resolution = new Vector2Int(Quality, (ShadowType == CasterType.ECLIPSE_SHADOW || ShadowType == CasterType.EXCLUDE_SHADOW) ? Mathf.RoundToInt(Quality * (lightScale.x / lightScale.y)) - Quality : Quality);
+            resolution = new Vector2Int(Quality, (ShadowType == CasterType.ECLIPSE_SHADOW || ShadowType == CasterType.EXCLUDE_SHADOW) ? Mathf.RoundToInt(Quality * (lightScale.y / lightScale.x)) : Quality);
         }
 
         // The larger axis becomes the occluder camera's full view height, so the capture covers
@@ -146,6 +146,14 @@ public class PerPixelLight2D : MonoBehaviour, UpdaterInterface
     private void OnDisable()
     {
         UpdateManager.RemoveItem(this);
+    }
+
+    private void OnDestroy()
+    {
+        Destroy(m_OccluderMap);
+        Destroy(m_ShadowMap);
+        Destroy(m_ShadowMaterial);
+        Destroy(m_LightMaterial);
     }
 
     public void UpdateMe()

@@ -89,7 +89,10 @@ public class UpdateManager : MonoBehaviour
     {
         for (int i = 0; i < regularList.Count; i++)
         {
-            regularList[i].UpdateMe();
+            UpdaterInterface item = regularList[i];
+            item.UpdateMe();
+            // An item that removed itself or an earlier one shifted the rest down by one.
+            if (i < regularList.Count && regularList[i] != item) i--;
         }
 
         // The counter ticks only after every item has run for this frame.
@@ -100,7 +103,10 @@ public class UpdateManager : MonoBehaviour
     {
         for (int i = 0; i < fixedList.Count; i++)
         {
-            fixedList[i].FixedUpdateMe();
+            UpdaterInterface item = fixedList[i];
+            item.FixedUpdateMe();
+            // An item that removed itself or an earlier one shifted the rest down by one.
+            if (i < fixedList.Count && fixedList[i] != item) i--;
         }
 
         m_FixedCounter.Increment();
@@ -110,7 +116,10 @@ public class UpdateManager : MonoBehaviour
     {
         for (int i = 0; i < lateList.Count; i++)
         {
-            lateList[i].LateUpdateMe();
+            UpdaterInterface item = lateList[i];
+            item.LateUpdateMe();
+            // An item that removed itself or an earlier one shifted the rest down by one.
+            if (i < lateList.Count && lateList[i] != item) i--;
         }
 
         m_LateCounter.Increment();

@@ -29,4 +29,9 @@ public class WeatherTest : MonoBehaviour {
             PlayWeather.setParameterByName("Rain", 0);
         }
     }
+
+    private void OnDestroy() {
+        PlayWeather.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        PlayWeather.release();
+    }
 }

@@ -109,9 +109,10 @@ namespace Tests
             Material sky = new Material(Shader.Find("Lightning")), lamp = new Material(Shader.Find("Flicker"));
             lamp.SetFloat("_Strength", 2);
             Renderer lampRenderer = null;
+            LightningEffect storm = null;
             TestHost.Load(() =>
             {
-                LightningEffect storm = Designer.Object("Storm", null, typeof(LightningEffect)).GetComponent<LightningEffect>();
+                storm = Designer.Object("Storm", null, typeof(LightningEffect)).GetComponent<LightningEffect>();
                 foreach (string light in new[] { "m_AdditiveLightRenderer", "m_MultiplyLightRenderer" })
                 {
                     Renderer r = Designer.Object(light, storm.transform, typeof(SpriteRenderer)).GetComponent<Renderer>();
@@ -127,12 +128,37 @@ namespace Tests
             Assert.Equal(0.75f, sky.GetFloat(lightning));
             TestHost.Frames(20);
             Assert.Equal(0f, sky.GetFloat(lightning));
+            // A strike cut short by deactivating the storm does not stop the later ones.
+            for (int i = 0; i < 3000 && sky.GetFloat(lightning) == 0; i++) TestHost.Frames(1);
+            storm.gameObject.SetActive(false);
+            TestHost.Frames(1);
+            storm.gameObject.SetActive(true);
+            sky.SetFloat(lightning, 0);
+            for (int i = 0; i < 3000 && sky.GetFloat(lightning) == 0; i++) TestHost.Frames(1);
+            Assert.Equal(0.75f, sky.GetFloat(lightning));
 
             float flicker = lampRenderer.material.GetFloat(strength);
             TestHost.Frames(1);
             Assert.NotEqual(flicker, lampRenderer.material.GetFloat(strength));
             Assert.InRange(lampRenderer.material.GetFloat(strength), 0f, 2f);
             Assert.Equal(2f, lamp.GetFloat(strength));
+        }
+
+        [Fact]
+        public void AnEclipseLightWiderThanTallGetsMapsOfItsAspect()
+        {
+            PerPixelLight2D light = null;
+            TestHost.Load(() =>
+            {
+                Designer.Object("Main Camera", null, typeof(Camera), typeof(CameraBounds));
+                Designer.Object("Occluder Camera", null, typeof(Camera), typeof(OccluderCamera));
+                light = Designer.Object("Light", null, typeof(SpriteRenderer), typeof(PerPixelLight2D)).GetComponent<PerPixelLight2D>();
+                light.ShadowType = PerPixelLight2D.CasterType.ECLIPSE_SHADOW;
+                light.transform.localScale = new Vector3(1.1f, 1, 1);
+            });
+            TestHost.Frames(2);
+            RenderTexture map = (RenderTexture)Designer.Get(light, "m_ShadowMap");
+            Assert.Equal(new[] { 256, 233 }, new[] { map.width, map.height });
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Selectable (engine UI): interactable flag, tint settings and target graphic; select/pointer hooks to override.
+// Stand-in for UnityEngine.UI.Selectable (engine UI): interactable flag, tint and sprite-swap settings and target graphic; select/pointer hooks to override.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,11 +13,13 @@ namespace UnityEngine.UI
 
         Transition m_Transition = Transition.ColorTint;
         ColorBlock m_Colors = ColorBlock.Default;
+        SpriteState m_SpriteState;
         Graphic m_TargetGraphic;
         bool m_Interactable = true;
 
         public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
+        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
