@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using Unity.Mathematics;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Persists across scene loads and cycles preview scenes behind a black fade until LoadScene hands

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Unity.Mathematics;
+using Random = UnityEngine.Random;
 
 namespace ElroMex {
     /// <summary>
