@@ -32,11 +32,17 @@ namespace ElroMex
         /// </summary>
         float[] m_CallCooldown;
 
+        /// <summary>
+        /// Per team, whether its cooldown climbed back this frame.
+        /// </summary>
+        bool[] m_Climbed;
+
         protected override void OnCreateManager(int capacity)
         {
             base.OnCreateManager(capacity);
 
             m_CallCooldown = new float[3];
+            m_Climbed = new bool[3];
 
             for (int i = 0; i < m_CallCooldown.Length; i++)
                 m_CallCooldown[i] = 8f;
@@ -48,14 +54,12 @@ namespace ElroMex
 
             // callout cooldown: below 5 it climbs back, but not for a team with a fast-moving enemy
             // this frame (the first such enemy takes the climb back off below).
-            bool[] climbed = new bool[m_CallCooldown.Length];
-
             for (int i = 0; i < m_CallCooldown.Length; i++)
-                if (m_CallCooldown[i] < 5f)
-                {
+            {
+                m_Climbed[i] = m_CallCooldown[i] < 5f;
+                if (m_Climbed[i])
                     m_CallCooldown[i] += delta_time;
-                    climbed[i] = true;
-                }
+            }
 
             for (int i = 0; i < m_Group.Length; i++)
             {
@@ -70,10 +74,10 @@ namespace ElroMex
                 {
                     float cooldown = m_CallCooldown[(int)team] - delta_time;
 
-                    if (climbed[(int)team])
+                    if (m_Climbed[(int)team])
                     {
                         cooldown -= delta_time;
-                        climbed[(int)team] = false;
+                        m_Climbed[(int)team] = false;
                     }
 
                     if (cooldown <= 0f)

@@ -14,6 +14,10 @@ namespace ElroMex
 	public class NotificationSystem : ComponentSystem
 	{
 		private float m_LastSpeechPlayedInSeconds;
+		/// <summary>
+		/// Guards a sound has reached this frame; emptied at the start of each update.
+		/// </summary>
+		private readonly System.Collections.Generic.HashSet<Entity> m_Reached = new System.Collections.Generic.HashSet<Entity>();
 
 		protected override void OnUpdate()
 		{
@@ -24,7 +28,7 @@ namespace ElroMex
 
 			// Update Sound Notifications; a guard reacts to the first sound that reaches it in a
 			// frame only.
-			var reached = new System.Collections.Generic.HashSet<Entity>();
+			m_Reached.Clear();
 			for (int i = 0; i < m_SoundGroup.Length; i++)
 			{
 				var data = m_SoundGroup.SoundNotificationData[i];
@@ -47,7 +51,7 @@ namespace ElroMex
 						return false;
 					}
 
-					if (CheckDistance() && reached.Add(m_NeedTargetGroup.Entities[j]))
+					if (CheckDistance() && m_Reached.Add(m_NeedTargetGroup.Entities[j]))
 					{
 						var entity = m_NeedTargetGroup.Entities[j];
 
