@@ -10,12 +10,12 @@ public class ChatMaker : MonoBehaviour
         SceneManager.sceneLoaded += CreateInlineChat;
     }
 
-    private void CreateInlineChat(Scene arg0, LoadSceneMode arg1)
+    private void CreateInlineChat(Scene scene, LoadSceneMode mode)
     {
         // Unsubscribing first means only the next scene load creates a chat manager.
         // DontDestroyOnLoad keeps it through later loads.
         SceneManager.sceneLoaded -= CreateInlineChat;
-        ChatManagerBehavior obj = NetworkManager.Instance.InstantiateChatManager();
-        DontDestroyOnLoad(obj.gameObject);
+        ChatManagerBehavior chatManager = NetworkManager.Instance.InstantiateChatManager();
+        DontDestroyOnLoad(chatManager.gameObject);
     }
 }

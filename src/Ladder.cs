@@ -17,11 +17,11 @@ public class Ladder : MonoBehaviour
             trigger.size = triggerSize;
         }
 
-        var snip = transform.GetChild(0);
-        if (snip != null) {
-            var platform = snip.GetComponent<BoxCollider2D>();
+        var child = transform.GetChild(0);
+        if (child != null) {
+            var platform = child.GetComponent<BoxCollider2D>();
             if (platform != null)
-                snip.localPosition = new Vector3(0, -(Height + platform.size.y) / 2, 0);
+                child.localPosition = new Vector3(0, -(Height + platform.size.y) / 2, 0);
         }
     }
 

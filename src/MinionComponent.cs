@@ -14,9 +14,9 @@ public class MinionComponent : ComponentDataWrapper<MinionData>
         Enemy.AliveCount--;
         if (Value.Master == Entity.Null)
         {
-            var go = GetComponent<GameObjectEntity>();
-            var entity = go.Entity;
-            var manager = go.EntityManager;
+            var gameObjectEntity = GetComponent<GameObjectEntity>();
+            var entity = gameObjectEntity.Entity;
+            var manager = gameObjectEntity.EntityManager;
             
             using(var entities = manager.GetAllEntities(Allocator.Temp))
             {
@@ -24,14 +24,14 @@ public class MinionComponent : ComponentDataWrapper<MinionData>
                 var team = manager.GetSharedComponentData<TeamData>(entity).Value;
                 for (int i = 0; i < entities.Length; i++)
                 {
-                    var child = entities[i];
-                    if (manager.HasComponent<ElroMex.PlayerController>(child))
+                    var candidate = entities[i];
+                    if (manager.HasComponent<ElroMex.PlayerController>(candidate))
                     {
                         // The loop does not stop at the first match, so with several same-team
                         // players the last one found becomes master. MaxRange is carried over.
-                        if (manager.GetSharedComponentData<TeamData>(child).Value == team)
+                        if (manager.GetSharedComponentData<TeamData>(candidate).Value == team)
                         {
-                            var data = new MinionData() { Master = child, MaxRange = Value.MaxRange };
+                            var data = new MinionData() { Master = candidate, MaxRange = Value.MaxRange };
                             Value = data;
                             // The wrapper's Value and the entity's component are both written so
                             // they stay in sync.

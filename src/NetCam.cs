@@ -64,9 +64,9 @@ public class NetCam : NetworkCameraBehavior
             RaycastHit hit;
             if (Physics.Raycast(cameraRef.ScreenPointToRay(Input.mousePosition), out hit))
             {
-                Primitive p = hit.transform.GetComponent<Primitive>();
+                Primitive primitive = hit.transform.GetComponent<Primitive>();
                 // Returning here also skips the position sync at the end of this frame.
-                if (p == null)
+                if (primitive == null)
                     return;
 
                 Vector3 newPos = hit.transform.position;
@@ -76,8 +76,8 @@ public class NetCam : NetworkCameraBehavior
 
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) {
                     // Read-only primitives are never destroyed; shift-clicking them does nothing.
-                    if(!p.readOnly)
-                        CubeForgeGame.Instance.DestroyPrimitive(p);
+                    if(!primitive.readOnly)
+                        CubeForgeGame.Instance.DestroyPrimitive(primitive);
                 }
                 else
                     CubeForgeGame.Instance.CreatePrimitive(newPos);
