@@ -70,18 +70,18 @@ public class InputHistory : MonoBehaviour
     {
         INPUTFLAG result = 0;
 
-        bool current_lastY = Mathf.Abs(current.y) >= m_Epsilon;
-        bool current_lastX = Mathf.Abs(current.x) >= m_Epsilon;
-        bool last_lastY = Mathf.Abs(last.y) <= m_Epsilon;
-        bool last_lastX = Mathf.Abs(last.x) <= m_Epsilon;
+        bool currentYActive = Mathf.Abs(current.y) >= m_Epsilon;
+        bool currentXActive = Mathf.Abs(current.x) >= m_Epsilon;
+        bool lastYIdle = Mathf.Abs(last.y) <= m_Epsilon;
+        bool lastXIdle = Mathf.Abs(last.x) <= m_Epsilon;
 
         if (Mathf.Abs(current.y) >= m_Epsilon)
             if (Mathf.Abs(last.y) <= m_Epsilon ||
-                    ((last_lastX && current_lastX) || (IsZero(current.x) && !IsZero(last.x))))
+                    ((lastXIdle && currentXActive) || (IsZero(current.x) && !IsZero(last.x))))
                 result |= (current.y <= -m_Epsilon ? INPUTFLAG.LSTICK_U :
                     (current.y >= m_Epsilon ? INPUTFLAG.LSTICK_D : 0));
         if (Mathf.Abs(current.x) >= m_Epsilon)
-            if ((current_lastY && last_lastY) || (IsZero(current.y) && !IsZero(last.y)) || Mathf.Abs(last.x) <= m_Epsilon)
+            if ((currentYActive && lastYIdle) || (IsZero(current.y) && !IsZero(last.y)) || Mathf.Abs(last.x) <= m_Epsilon)
                 result |= (current.x >= m_Epsilon ? INPUTFLAG.LSTICK_R : (current.x <= -m_Epsilon ? INPUTFLAG.LSTICK_L : 0));
         last = current;
         return result;
