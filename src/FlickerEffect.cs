@@ -11,7 +11,7 @@ public class FlickerEffect : MonoBehaviour, UpdaterInterface
 
     private float m_FlickerSpeed = 6f;
 
-    private float m_A = 1f;
+    private float m_Brightness = 1f;
 
     public bool m_UseUpdate { get { return false; } }
     public bool m_UseFixedUpdate { get { return false; } }
@@ -31,13 +31,13 @@ public class FlickerEffect : MonoBehaviour, UpdaterInterface
 
     public void LateUpdateMe()
     {
-        float targetA = UnityEngine.Random.Range(0f, 1f);
-        // math.lerp does not clamp, so m_A eases about deltaTime*6 of the way toward a new random
+        float targetBrightness = UnityEngine.Random.Range(0f, 1f);
+        // math.lerp does not clamp, so m_Brightness eases about deltaTime*6 of the way toward a new random
         // target each frame (0.1 at 60 fps). Frames longer than 1/6 s overshoot.
-        m_A = math.lerp(m_A, targetA, Time.deltaTime * m_FlickerSpeed);
+        m_Brightness = math.lerp(m_Brightness, targetBrightness, Time.deltaTime * m_FlickerSpeed);
 
         for (int i = 0; i < m_Light.Length; i++)
-            m_Light[i].Update(m_A);
+            m_Light[i].Update(m_Brightness);
     }
 
     private class Light
