@@ -13,7 +13,7 @@ public class AspectCorrection : MonoBehaviour
         // The camera stays off while its targets are resized, then returns to its previous state.
         camera.enabled = false;
 
-        double aspect = (double)Screen.width / (double)Screen.height;
+        double aspect = (double)Screen.width / Screen.height;
         // Keeps DefaultHeight and scales the width: 1920x1200 gives 1.6 * 1080 = 1728.
         int newWidth = (int)math.round(aspect*DefaultHeight);
 

@@ -19,7 +19,7 @@ public class ZoomMaterialWithCamera : MonoBehaviour
         {
             m_CurrentZoom = m_Camera.Zoom;
             // Example: 4 / zoom 2 gives a mask zoom of 2.
-            m_Material.SetFloat(m_ShaderVarID, m_ZoomPerLevel / (float)m_CurrentZoom);
+            m_Material.SetFloat(m_ShaderVarID, m_ZoomPerLevel / m_CurrentZoom);
         }
     }
 }
