@@ -88,9 +88,9 @@ namespace ElroMex
                 
                 // A hit distance of zero is taken as no hit, and the full ray length is used
                 // instead.
-                float flag = raycastHit.distance == 0 ? raycastCommand.distance : raycastHit.distance;
+                float rayLength = raycastHit.distance == 0 ? raycastCommand.distance : raycastHit.distance;
                 // Maps length to 0.5..1: a hit at half range gives 0.5/2+0.5 = 0.75.
-                float uv = flag / raycastCommand.distance / 2 + 0.5f;
+                float uv = rayLength / raycastCommand.distance / 2 + 0.5f;
                 rayData.vertices[i + 1] = raycastCommand.direction * (raycastHit.distance == 0 ? raycastCommand.distance : raycastHit.distance);
                 rayData.uv[i + 1] = new Vector2(uv, uv);
             }
