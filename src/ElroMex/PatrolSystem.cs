@@ -78,7 +78,7 @@ namespace ElroMex
 
                 float distance = math.distance(currentPosition.xy, origin);
                 // Positive when the enemy is past the origin on the side it is moving toward.
-                float vector = math.dot(new float2(data.direction, 0.0f), currentPosition.xy - origin);
+                float offsetAlongDirection = math.dot(new float2(data.direction, 0.0f), currentPosition.xy - origin);
 
                 Rect bounds = new Rect(new Vector2(currentPosition.x - 2.0f, currentPosition.y - 1.0f), new Vector2(4.0f, 2.0f));
 
@@ -88,7 +88,7 @@ namespace ElroMex
                 JoystickData joystickData = m_Group.JoystickData[i];
 
                 // check to see if they're past patrol range
-                if (vector > 0 && distance > data.range / 2f)
+                if (offsetAlongDirection > 0 && distance > data.range / 2f)
                 {
                     data.direction *= -1.0f;
                     joystickData.Value.x = 0f;
