@@ -99,9 +99,9 @@ namespace ElroMex
 				var condition = data.Condition;
 				// An event touches others only when it names a team relation. OPPOSING_TEAM
 				// outranks SHARE_TEAM if both flags are set.
-				var or = (condition & MoraleEventData.CONDITION.OPPOSING_TEAM) != 0 || (condition & MoraleEventData.CONDITION.SHARE_TEAM) != 0;
+				var affectsOthers = (condition & MoraleEventData.CONDITION.OPPOSING_TEAM) != 0 || (condition & MoraleEventData.CONDITION.SHARE_TEAM) != 0;
 				var shareTeam = (condition & MoraleEventData.CONDITION.OPPOSING_TEAM) == 0 && (condition & MoraleEventData.CONDITION.SHARE_TEAM) != 0;
-				if (or == true)
+				if (affectsOthers == true)
 				{
 					for (int j = 0; j < m_MoraleGroup.Length; j++)
 					{
