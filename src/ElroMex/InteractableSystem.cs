@@ -32,14 +32,14 @@ namespace ElroMex
 				if (doorIndex % throttle != incremental)
 					continue;
 				
-				// zero counts guards within 2 units, one within 2.5, and detected within 5. The
+				// inOpenRange counts guards within 2 units, inShutRange within 2.5, and detected within 5. The
 				// guard loop stops early as soon as one guard is within 2.
-				var zero = 0;
-				var one = 0;
+				var inOpenRange = 0;
+				var inShutRange = 0;
 				var left = 0;
 				var right = 0;
 				var detected = 0;
-				for (int aiIndex = 0; aiIndex < m_AIGroup.Length && zero == 0; aiIndex++)
+				for (int aiIndex = 0; aiIndex < m_AIGroup.Length && inOpenRange == 0; aiIndex++)
 				{
 					var doorPos = m_DoorGroup.PositionData[doorIndex].Value.xy;
 					var aiPos = m_AIGroup.PositionData[aiIndex].Value.xy;
@@ -51,9 +51,9 @@ namespace ElroMex
 						detected++;
 						if (dist <= 2.5f)
 						{
-							one++;
+							inShutRange++;
 							if (dist <= 2)
-								zero++;
+								inOpenRange++;
 						}
 						
 						// Counts as "right" when the guard faces toward the door's x position,
@@ -65,10 +65,10 @@ namespace ElroMex
 					}
 				}
 
-				// zero - open
-				if (zero > 0)
+				// inOpenRange - open
+				if (inOpenRange > 0)
 					m_DoorGroup.DoorData[doorIndex].Open(false);
-				else if ((detected <= one || (left == 0 && right > 0)) && one > 0) // detected - shut
+				else if ((detected <= inShutRange || (left == 0 && right > 0)) && inShutRange > 0) // detected - shut
 					m_DoorGroup.DoorData[doorIndex].Shut(false);
 			}
 			
