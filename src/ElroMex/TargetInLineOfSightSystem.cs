@@ -92,15 +92,15 @@ namespace ElroMex
 
                         float2 pos = EntityManager.GetComponentData<Position>(target_ent).Value.xy;
                         // Rays start one unit above the looker's feet.
-                        float2 dir = m_Group.PositionData[i].Value.xy + new float2(0f, 1f);
+                        float2 rayStart = m_Group.PositionData[i].Value.xy + new float2(0f, 1f);
 
                         float2 frame_bottom = pos;
                         Vector2 frame_middle = bounds.center;
                         Vector2 frame_top = bounds.center + (bounds.extents.y * 0.8f * Vector3.up);
 
-                        bool bottom = Physics2D.LinecastNonAlloc(dir, frame_bottom, m_Results, m_TerrainLayerMask) > 0;
-                        bool middle = Physics2D.LinecastNonAlloc(dir, frame_middle, m_Results, m_TerrainLayerMask) > 0;
-                        bool top = Physics2D.LinecastNonAlloc(dir, frame_top, m_Results, m_TerrainLayerMask) > 0;
+                        bool bottom = Physics2D.LinecastNonAlloc(rayStart, frame_bottom, m_Results, m_TerrainLayerMask) > 0;
+                        bool middle = Physics2D.LinecastNonAlloc(rayStart, frame_middle, m_Results, m_TerrainLayerMask) > 0;
+                        bool top = Physics2D.LinecastNonAlloc(rayStart, frame_top, m_Results, m_TerrainLayerMask) > 0;
 
                         // Seen unless all three rays, to feet, centre and upper body, hit terrain;
                         // one clear line is enough.
