@@ -70,8 +70,8 @@ namespace ElroMex
 
                 Position masterPos = EntityManager.GetComponentData<Position>(md.Master);
                 float2 masterPosVec = masterPos.Value.xy;
-                Position e = this.m_Group.PositionData[i];
-                float2 entityPos = e.Value.xy;
+                Position entityPosition = this.m_Group.PositionData[i];
+                float2 entityPos = entityPosition.Value.xy;
 
                 float distance = math.distance(masterPosVec,
                     entityPos);
