@@ -53,11 +53,11 @@ namespace ElroMex
             LoSRaySystem.outputDeps.Complete();
 
             // One pass per TEAM value 0..2; adding a team value needs this bound raised.
-            for (int x = 0; x < 3; x++)
+            for (int team = 0; team < 3; team++)
             {
-                m_TargetGroup.SetFilter(new TeamData((TEAM)x));
+                m_TargetGroup.SetFilter(new TeamData((TEAM)team));
 
-                // Length and arrays are taken after SetFilter, so they cover only team x.
+                // Length and arrays are taken after SetFilter, so they cover only that team.
                 int length = m_TargetGroup.CalculateLength();
                 var targetPosition = m_TargetGroup.GetComponentDataArray<Position>();
                 var characterData = m_TargetGroup.GetComponentDataArray<CharacterData>();
@@ -66,7 +66,7 @@ namespace ElroMex
                 for (int i = 0; i < m_Group.Length; i++)
                 {
                     // don't calculate if they are on the same team
-                    if (x == (int)m_Group.TeamData[i].Value)
+                    if (team == (int)m_Group.TeamData[i].Value)
                     {
                         continue;
                     }
@@ -94,7 +94,7 @@ namespace ElroMex
                     // side.
                     var handle = job.Schedule(inputDeps);
 
-                    var job1 = new CheckCollisionResults
+                    var resultsJob = new CheckCollisionResults
                     {
                         commandBuffer = m_Barrier.CreateCommandBuffer(),
                         length = length,
@@ -104,11 +104,11 @@ namespace ElroMex
                     };
 
                     // Runs after the collision job, so it reads finished hit results.
-                    var job1Handle = job1.Schedule(handle);
+                    var resultsHandle = resultsJob.Schedule(handle);
 
                     // Every pair is folded in so the returned handle and outDeps cover all of
                     // them.
-                    outDeps = JobHandle.CombineDependencies(outDeps, job1Handle);
+                    outDeps = JobHandle.CombineDependencies(outDeps, resultsHandle);
                 }
             }
 
