@@ -65,7 +65,7 @@ namespace ElroMex
             {
                 TEAM team = m_Group.TeamData[i].Value;
                 float2 speed = m_Group.JoystickData[i].Value;
-                Enemy ent = m_Group.EnemyData[i];
+                Enemy enemy = m_Group.EnemyData[i];
                 TargetData target_data = m_Group.TargetData[i];
 
                 // Only a fast-moving enemy calls out; its team's cooldown drops once for each such
@@ -101,8 +101,8 @@ namespace ElroMex
                         PostUpdateCommands.CreateEntity();
                         PostUpdateCommands.AddComponent(notif);
 
-                        ent.CastAlertableAudio(notif, true);
-                        ent.EVENT_PLAY_AUDIO(new FMODAudioEvent.Data { attached = true, eventName = "event:/NPC/Speech/NPC_Speech_TargetSighted" });
+                        enemy.CastAlertableAudio(notif, true);
+                        enemy.EVENT_PLAY_AUDIO(new FMODAudioEvent.Data { attached = true, eventName = "event:/NPC/Speech/NPC_Speech_TargetSighted" });
                     }
 
                     m_CallCooldown[(int)team] = cooldown;
