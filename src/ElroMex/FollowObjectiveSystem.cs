@@ -33,9 +33,9 @@ namespace ElroMex
         {
             for (int i = 0; i < m_Group.Length; i++)
             {
-                var objmov = m_Group.ObjectiveData[i];
+                var objective = m_Group.ObjectiveData[i];
 
-                float2 dest = objmov.Position;
+                float2 dest = objective.Position;
                 float distance = math.distance(dest, m_Group.PositionData[i].Value.xy);
                 // Sign of horizontal offset to the destination; when it is zero it counts as left.
                 float dir = m_Group.ObjectiveData[i].Position.x - m_Group.PositionData[i].Value.x > 0 ? 1 : -1;
@@ -59,9 +59,9 @@ namespace ElroMex
                 // objective completion
 
                 if (
-                    (objmov.Type & OBJECTIVETYPE.GOTO) != 0 && distance < objmov.Distance ||
-                    (objmov.Type & OBJECTIVETYPE.BREAK_IF_AGGRO) != 0 && (berserkOver = EntityManager.HasComponent<TargetData>(m_Group.Entities[i])) ||
-                    (objmov.Type & OBJECTIVETYPE.BREAK_IF_MORALE_RESTORED) != 0 && (moraleOver = m_Group.MoraleData[i].Value >= objmov.IntValue)
+                    (objective.Type & OBJECTIVETYPE.GOTO) != 0 && distance < objective.Distance ||
+                    (objective.Type & OBJECTIVETYPE.BREAK_IF_AGGRO) != 0 && (berserkOver = EntityManager.HasComponent<TargetData>(m_Group.Entities[i])) ||
+                    (objective.Type & OBJECTIVETYPE.BREAK_IF_MORALE_RESTORED) != 0 && (moraleOver = m_Group.MoraleData[i].Value >= objective.IntValue)
                    )
                 {
                     Entity objEntity = m_Group.Entities[i];
@@ -76,29 +76,29 @@ namespace ElroMex
                         RemoveComponent<EntryData>(objEntity);
                     }
 
-                    if ((objmov.Type & OBJECTIVETYPE.RAISE_ALARM) != 0)
-                        EntityManager.GetComponentObject<AlarmBell>(objmov.Entity)?.Activate(false);
+                    if ((objective.Type & OBJECTIVETYPE.RAISE_ALARM) != 0)
+                        EntityManager.GetComponentObject<AlarmBell>(objective.Entity)?.Activate(false);
 
-                    if ((objmov.Type & OBJECTIVETYPE.SPAWN_OVERHEAD) != 0)
-                        EntityManager.GetComponentObject<Enemy>(objEntity)?.SpawnOverhead(objmov.IntValue, true);
+                    if ((objective.Type & OBJECTIVETYPE.SPAWN_OVERHEAD) != 0)
+                        EntityManager.GetComponentObject<Enemy>(objEntity)?.SpawnOverhead(objective.IntValue, true);
 
-                    if ((objmov.Type & OBJECTIVETYPE.THINK) != 0)
-                        UpdateComponent(objEntity, new ThinkingData { Duration = objmov.Duration });
+                    if ((objective.Type & OBJECTIVETYPE.THINK) != 0)
+                        UpdateComponent(objEntity, new ThinkingData { Duration = objective.Duration });
 
-                    if ((objmov.Type & OBJECTIVETYPE.BECOME_TERRIFIED) != 0)
-                        UpdateComponent(objEntity, new TerrifiedData { Duration = objmov.Duration });
+                    if ((objective.Type & OBJECTIVETYPE.BECOME_TERRIFIED) != 0)
+                        UpdateComponent(objEntity, new TerrifiedData { Duration = objective.Duration });
 
-                    if ((objmov.Type & OBJECTIVETYPE.BECOME_ALERT) != 0)
-                        UpdateComponent(objEntity, new AlertStateData { Duration = objmov.Duration });
+                    if ((objective.Type & OBJECTIVETYPE.BECOME_ALERT) != 0)
+                        UpdateComponent(objEntity, new AlertStateData { Duration = objective.Duration });
 
-                    if ((objmov.Type & OBJECTIVETYPE.CLEAR_ALERT) != 0)
+                    if ((objective.Type & OBJECTIVETYPE.CLEAR_ALERT) != 0)
                         RemoveComponent<AlertStateData>(objEntity);
 
-                    if ((objmov.Type & OBJECTIVETYPE.CLEAR_TERROR) != 0)
+                    if ((objective.Type & OBJECTIVETYPE.CLEAR_TERROR) != 0)
                         RemoveComponent<TerrifiedData>(objEntity);
 
-                    if ((objmov.Type & OBJECTIVETYPE.PATROL_POSITION) != 0)
-                        UpdateComponent(objEntity, new PatrolOriginData() { Value = objmov.Position });
+                    if ((objective.Type & OBJECTIVETYPE.PATROL_POSITION) != 0)
+                        UpdateComponent(objEntity, new PatrolOriginData() { Value = objective.Position });
                 }
             }
         }
