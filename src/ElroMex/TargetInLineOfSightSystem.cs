@@ -138,8 +138,7 @@ namespace ElroMex
                             // applies.
                             if (value.Value > 2f)
                             {
-                                var pc_ref = PostUpdateCommands;
-                                pc_ref.RemoveComponent<TargetData>(entity);
+                                PostUpdateCommands.RemoveComponent<TargetData>(entity);
 
                                 // An existing objective is replaced only if it is progressive;
                                 // other objectives are kept.
@@ -147,8 +146,7 @@ namespace ElroMex
                                 {
                                     if (EntityManager.GetComponentData<ObjectiveData>(entity).Type.HasFlag(OBJECTIVETYPE.PROGRESSIVE))
                                     {
-                                        pc_ref = PostUpdateCommands;
-                                        pc_ref.SetComponent(entity, new ObjectiveData
+                                        PostUpdateCommands.SetComponent(entity, new ObjectiveData
                                             {             
                                                 Distance = 2f,
                                                 Location = EntityManager.GetComponentData<LocationData>(target_ent),
@@ -159,8 +157,7 @@ namespace ElroMex
                                 }
                                 else
                                 {
-                                    pc_ref = PostUpdateCommands;
-                                    pc_ref.AddComponent(entity, new ObjectiveData
+                                    PostUpdateCommands.AddComponent(entity, new ObjectiveData
                                         {
                                             Distance = 2f,
                                             Location = EntityManager.GetComponentData<LocationData>(target_ent),
