@@ -88,10 +88,9 @@ namespace ElroMex
 					var gatePos = m_InteractableGroup.PositionData[gateIndex].Value.xy;
 
 					var dist = math.distance(aiPos, gatePos);
-					var closest = dist;
-					if (dist <= m_InteractableGroup.InteractableData[gateIndex].Range && closest < minDistance)
+					if (dist <= m_InteractableGroup.InteractableData[gateIndex].Range && dist < minDistance)
 					{
-						minDistance = closest;
+						minDistance = dist;
 						// Uses the strict < test, so when distances tie the first interactable in
 						// group order wins. The result is null if the entity has no Transform or
 						// no IInteractable.
@@ -112,10 +111,9 @@ namespace ElroMex
 					var interactablePos = m_InteractableGroup.PositionData[interactableIndex].Value.xy;
 
 					var dist = math.distance(playerPos, interactablePos);
-					var closest = dist;
-					if (dist <= m_InteractableGroup.InteractableData[interactableIndex].Range && closest < minDistance)
+					if (dist <= m_InteractableGroup.InteractableData[interactableIndex].Range && dist < minDistance)
 					{
-						minDistance = closest;
+						minDistance = dist;
 						m_PlayerGroup.PlayerData[playerIndex].CurrentInteractable = EntityManager.GetComponentObject<Transform>(m_InteractableGroup.Entities[interactableIndex])?.GetComponent<IInteractable>();
 					}
 				}
