@@ -101,25 +101,25 @@ namespace ElroMex {
 		}
 
 		HitboxFeeder GetFeederFromCollision(Collider2D collision) {
-			var f = collision.GetComponent<HitboxFeeder>();
-			if (f == null)
+			var other = collision.GetComponent<HitboxFeeder>();
+			if (other == null)
 				return null;
-			if (f.m_DidHit)
+			if (other.m_DidHit)
 				return null;
-			HitboxCollisionMatrix.EVENT eType = HitboxCollisionMatrix.TestPair(m_Type, f.m_Type);
+			HitboxCollisionMatrix.EVENT eType = HitboxCollisionMatrix.TestPair(m_Type, other.m_Type);
 			// Only RECV and BOTH results let this box take contact from the other one.
 			if (eType != HitboxCollisionMatrix.EVENT.RECV && eType != HitboxCollisionMatrix.EVENT.BOTH)
 				return null;
-			return f;
+			return other;
 		}
 
 		void OnTriggerStay2D(Collider2D collision) {
 
-			var f = GetFeederFromCollision(collision);
+			var other = GetFeederFromCollision(collision);
 	
-			if (f != null) {
+			if (other != null) {
 
-				m_Manager.AddContact(new HitboxManager.ContactPair() { a = this, b = f });
+				m_Manager.AddContact(new HitboxManager.ContactPair() { a = this, b = other });
 
 			}
 
@@ -139,7 +139,7 @@ namespace ElroMex {
 
 			feeder.m_DidHit = true;
 
-			var t = feeder.Collider;
+			var theirCollider = feeder.Collider;
 
 			// Direction is lerped between direction.x and direction.y, which are used as two
 			// vectors. Strength is lerped between force.x and force.y as a scalar range. The two
@@ -149,13 +149,13 @@ namespace ElroMex {
 			if (feeder.Owner.FlipX)
 				forceThisFrame.x *= -1;
 
-			var hitPoint = Collider.bounds.ClosestPoint(t.bounds.center);
+			var hitPoint = Collider.bounds.ClosestPoint(theirCollider.bounds.center);
 
 			// The hit point's height is picked at random between the lower of the two top edges
 			// and the higher of the two bottom edges. This box's range is only half its height
 			// around its centre. When the boxes barely overlap, the two limits can cross, and Lerp
 			// then runs from top to bottom.
-			hitPoint.y = Mathf.Lerp(Mathf.Min(t.bounds.center.y + t.bounds.extents.y, Collider.bounds.center.y + Collider.bounds.extents.y / 2), Mathf.Max(t.bounds.center.y - t.bounds.extents.y, Collider.bounds.center.y - Collider.bounds.extents.y / 2), UnityEngine.Random.Range(0.0f, 1.0f));
+			hitPoint.y = Mathf.Lerp(Mathf.Min(theirCollider.bounds.center.y + theirCollider.bounds.extents.y, Collider.bounds.center.y + Collider.bounds.extents.y / 2), Mathf.Max(theirCollider.bounds.center.y - theirCollider.bounds.extents.y, Collider.bounds.center.y - Collider.bounds.extents.y / 2), UnityEngine.Random.Range(0.0f, 1.0f));
 
 			Owner.HitboxContact(new ContactData() { MyHitbox = this, TheirHitbox = feeder, Data = feeder.m_Data, Force = forceThisFrame, Point = hitPoint });
 

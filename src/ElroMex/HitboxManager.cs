@@ -256,11 +256,11 @@ namespace ElroMex {
 		}
 
 		HitboxFeeder CreateFeeder(string name) {
-			var obj = new GameObject(name, typeof(BoxCollider2D));
-			obj.layer = gameObject.layer;
-			obj.transform.SetParent(transform, false);
+			var feederObject = new GameObject(name, typeof(BoxCollider2D));
+			feederObject.layer = gameObject.layer;
+			feederObject.transform.SetParent(transform, false);
 			// Added after parenting: the feeder's Awake reads its parent.
-			return obj.AddComponent<HitboxFeeder>();
+			return feederObject.AddComponent<HitboxFeeder>();
 		}
 
 		/// <inheritdoc/>
