@@ -233,9 +233,9 @@ public class MainMenu : MonoBehaviour
 
     private void SetVolume(string busName, float volume)
     {
-        Bus MasterBus = RuntimeManager.GetBus(busName);
+        Bus bus = RuntimeManager.GetBus(busName);
 
-        MasterBus.setVolume(volume);
+        bus.setVolume(volume);
     }
 
     public void SwitchLighting(int change)

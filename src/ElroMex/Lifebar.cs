@@ -277,9 +277,9 @@ namespace ElroMex
                 {
                     managers[i].OnWaveComplete.AddListener
                     (
-                        m_OnWaveComplete = (int arg0) =>
+                        m_OnWaveComplete = (int wave) =>
                         {
-                            m_CurrentWave = arg0;
+                            m_CurrentWave = wave;
                             TimeLabel.text = "Wave " + (m_CurrentWave + 1);
                         }
                     );

@@ -173,12 +173,12 @@ namespace ElroMex
                 m_JoystickInput.x = (((LSTICK_X < 0f) == (m_JoystickInput.x < 0f)) ? LSTICK_X : (m_JoystickInput.x == 0f ? LSTICK_X : 0f));
                 m_JoystickInput.y = Input.GetAxis(m_Input.InputLabel[INPUTFLAG.LSTICK_Y]);
 
-                float deadZone = math.abs(m_JoystickInput.x);
-                if (deadZone < 0.15f) m_JoystickInput.x = 0f;
+                float horizontalTilt = math.abs(m_JoystickInput.x);
+                if (horizontalTilt < 0.15f) m_JoystickInput.x = 0f;
 
                 // Stalking is used when the stick is held at 0.75 or less, or while SPECIAL is
                 // held. The stalk input is then doubled and clamped, so 0.4 becomes 0.8.
-                SwapStalk(deadZone <= 0.75f || checkflag(m_Input.CurrentState, INPUTFLAG.SPECIAL));
+                SwapStalk(horizontalTilt <= 0.75f || checkflag(m_Input.CurrentState, INPUTFLAG.SPECIAL));
                 if (m_StalkEnabled)
                     m_JoystickInput.x = math.clamp(m_JoystickInput.x * m_StalkMovementModifier, -1f, 1f);
 
@@ -212,18 +212,18 @@ namespace ElroMex
             if (ProCamera2D.Exists)
             {
                 ProCamera2D proCamera2D = ProCamera2D.Instance;
-                float framerateModel = m_RigidBody.velocity.x / 2f;
-                float xStalk = Input.GetAxis(m_Input.InputLabel[INPUTFLAG.RSTICK_X]);
-                float yStalk = -Input.GetAxis(m_Input.InputLabel[INPUTFLAG.RSTICK_Y]);
+                float lookAheadTarget = m_RigidBody.velocity.x / 2f;
+                float lookX = Input.GetAxis(m_Input.InputLabel[INPUTFLAG.RSTICK_X]);
+                float lookY = -Input.GetAxis(m_Input.InputLabel[INPUTFLAG.RSTICK_Y]);
 
                 // Squaring with the sign kept makes the right stick's x response ease in. For
                 // example, 0.5 gives 2.5 units and full deflection gives 10. The y offset instead
                 // eases toward at most 6 units at a rate of 4 per second.
-                m_CameraOffset = new Vector2(xStalk * math.abs(xStalk) * 10f, Mathf.Lerp(m_CameraOffset.y, yStalk * 6f, Time.fixedDeltaTime * 4f));
+                m_CameraOffset = new Vector2(lookX * math.abs(lookX) * 10f, Mathf.Lerp(m_CameraOffset.y, lookY * 6f, Time.fixedDeltaTime * 4f));
                 // The look-ahead follows half the body's x velocity. It catches up slowly while
                 // the direction holds and four times faster after a reversal, so turning round
                 // re-centres quickly. For example, at velocity 8 the target is 4.
-                m_HorizontalCameraVelocity = Mathf.Lerp(m_HorizontalCameraVelocity, framerateModel, (framerateModel < 0f == m_HorizontalCameraVelocity < 0f) ? Time.fixedDeltaTime : Time.fixedDeltaTime * 4f);
+                m_HorizontalCameraVelocity = Mathf.Lerp(m_HorizontalCameraVelocity, lookAheadTarget, (lookAheadTarget < 0f == m_HorizontalCameraVelocity < 0f) ? Time.fixedDeltaTime : Time.fixedDeltaTime * 4f);
 
                 proCamera2D.OffsetX = m_CameraOffset.x + m_HorizontalCameraVelocity;
                 proCamera2D.OffsetY = m_CameraOffset.y;
@@ -268,7 +268,7 @@ namespace ElroMex
             MusicManager.MusicPower = 10f;
         }
 
-        public void WaveComplete(int i) => m_PlayerStats["waves_completed"] = i;
+        public void WaveComplete(int wavesCompleted) => m_PlayerStats["waves_completed"] = wavesCompleted;
 
         public void BlackOut()
         {
