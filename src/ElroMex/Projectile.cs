@@ -129,17 +129,17 @@ namespace ElroMex {
                     return;
 
                 // Check for given feedback
-                HitboxFeeder h = collision.GetComponent<HitboxFeeder>();
-                if (h != null) {
-                    Character target = h.Owner;
-                    switch (h.Type) {
+                HitboxFeeder hitbox = collision.GetComponent<HitboxFeeder>();
+                if (hitbox != null) {
+                    Character target = hitbox.Owner;
+                    switch (hitbox.Type) {
                         case HitboxManager.HitboxType.TRIGGER:
                             // Inflict damage
                             target.OnHitReceived(m_Damage, m_Strength, default, Owner);
                             EffectSpawner.PlayHitEffect(m_OnHitFX, transform.position, target.SortingOrder + 1, (Vector2.Dot(m_RigidBody.velocity, Vector2.right) <= 0f));
                             
                             target.EVENT_PLAY_AUDIO(m_OnHitAudioEvent);
-                            OnHit(target, h.Type);
+                            OnHit(target, hitbox.Type);
 
                             // Destruction is deferred to the end of the frame, so the inert setup
                             // below still runs on this object.
@@ -150,7 +150,7 @@ namespace ElroMex {
                             target.OnGuardReceived(transform.position, default);
                             EffectSpawner.PlayHitEffect(m_OnGuardFX, transform.position, target.SortingOrder + 1, (Vector2.Dot(m_RigidBody.velocity, Vector2.right) >= 0f));
 
-                            OnHit(target, h.Type);
+                            OnHit(target, hitbox.Type);
                             BreakProjectile();
                             break;
                         // Striking a hurtbox breaks the projectile and gives the struck character
@@ -158,7 +158,7 @@ namespace ElroMex {
                         case HitboxManager.HitboxType.HURT:
                             // Gain stamina
                             target.Stamina += m_APGainOnBreak;
-                            OnHit(target, h.Type);
+                            OnHit(target, hitbox.Type);
                             BreakProjectile();
                             break;
                         default: return;
@@ -209,7 +209,7 @@ namespace ElroMex {
 
             GetComponent<SpriteRenderer>().sprite = m_BrokenPieceA;
             // Halves this body's velocity and gives the same halved velocity to the clone.
-            Vector2 v = m_RigidBody.velocity /= 2;
+            Vector2 velocity = m_RigidBody.velocity /= 2;
             m_RigidBody.AddForce(Vector2.up * 300 * rng);
             m_RigidBody.AddTorque(rng * 3);
 
@@ -217,7 +217,7 @@ namespace ElroMex {
             b.m_RigidBody.drag = m_RigidBody.drag = 0;
             b.m_RigidBody.angularDrag = m_RigidBody.angularDrag = 2;
             b.m_RigidBody.gravityScale = m_RigidBody.gravityScale = 1f;
-            b.m_RigidBody.velocity = v;
+            b.m_RigidBody.velocity = velocity;
             b.m_RigidBody.AddForce(Vector2.down * 100 * rng);
             b.m_RigidBody.AddTorque(-rng * 3);
             b.StartCoroutine(b.DisableWhenInactive());

@@ -175,14 +175,14 @@ namespace ElroMex
                             if (spawner != null) break;
                             goto default;
                         default:
-                            float min2 = float.MaxValue;
+                            float minDistance = float.MaxValue;
                             for (int j = 0; j < spawnLocation.Length; j++)
                             {
                                 if (spawnLocation[j].IsVisible) continue;
                                 float distance = Vector2.Distance(spawnLocation[j].Position, target.Transform.position);
-                                if (distance < min2)
+                                if (distance < minDistance)
                                 {
-                                    min2 = distance;
+                                    minDistance = distance;
                                     spawner = spawnLocation[j];
                                 }
                             }
