@@ -274,8 +274,7 @@ namespace ElroMex
 
         private IEnumerator SetActiveAfterDelay(GameObject gameObject, bool enable, float seconds)
         {
-            WaitForSeconds wait = new WaitForSeconds(seconds);
-            yield return wait;
+            yield return new WaitForSeconds(seconds);
             gameObject.SetActive(enable);
         }
     }

@@ -257,8 +257,7 @@ namespace ElroMex
         public override void OnHitReceived(float dmg, float str, Vector2 force, Character from = null) { base.OnHitReceived(dmg, str, force, from); if (!SuperPoise) EVENT_SHAKE_CAMERA(); }
 
         public void LevelComplete() {
-            float time = m_Lifebar.TimeElapsed;
-            m_PlayerStats["seconds_played"] = time;
+            m_PlayerStats["seconds_played"] = m_Lifebar.TimeElapsed;
             // Only the first of completion or death is reported, while the stored time still
             // updates.
             if (!m_StatsSubmitted) {
@@ -323,8 +322,7 @@ namespace ElroMex
 
         private System.Collections.IEnumerator UnsummonWhenReady(Character minion)
         {
-            WaitUntil yieldUntil = new WaitUntil(() => { AnimatorStateInfo current = minion.Animator.GetCurrentAnimatorStateInfo(0); return minion.m_Grounded && !minion.LedgeCaught && (current.IsName("Idle") || current.IsName("Run") || current.IsName("Shuffle")); });
-            yield return yieldUntil;
+            yield return new WaitUntil(() => { AnimatorStateInfo current = minion.Animator.GetCurrentAnimatorStateInfo(0); return minion.m_Grounded && !minion.LedgeCaught && (current.IsName("Idle") || current.IsName("Run") || current.IsName("Shuffle")); });
             minion.Animator.SetTrigger("loadout");
         }
 
