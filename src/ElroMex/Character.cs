@@ -885,11 +885,11 @@ namespace ElroMex
                     m_RaycastResults[0] = m_NullRaycast;
                     if (IsPassable)
                     {
-                        int temp = m_TerrainFilter.layerMask;
+                        int savedLayerMask = m_TerrainFilter.layerMask;
                         m_TerrainFilter.layerMask &= ~m_PassableFilter.layerMask;
                         Physics2D.Raycast(m_Collider.bounds.center, Vector2.down, m_TerrainFilter,
                             m_RaycastResults, m_Collider.bounds.size.y + 0.1f);
-                        m_TerrainFilter.layerMask = temp;
+                        m_TerrainFilter.layerMask = savedLayerMask;
                     }
                     else Physics2D.Raycast(m_Collider.bounds.center, Vector2.down, m_TerrainFilter,
                         m_RaycastResults, m_Collider.bounds.size.y + 0.1f);
@@ -1014,8 +1014,8 @@ namespace ElroMex
                         m_RigidBody.gravityScale = m_NormalGravity;
                         float2 groundAxis =
                             Math.normalize(new float2(Mathf.Abs(m_GroundNormal.y), -m_GroundNormal.x));
-                        Vector2 grofmd = new Vector2(0, Math.max(0, 1 - (m_BodySize.y + Footing)));
-                        m_Collider.offset = m_Loadouts[m_CurrentLoadoutIndex].CapsuleOffset + grofmd;
+                        Vector2 footingOffset = new Vector2(0, Math.max(0, 1 - (m_BodySize.y + Footing)));
+                        m_Collider.offset = m_Loadouts[m_CurrentLoadoutIndex].CapsuleOffset + footingOffset;
                         m_Collider.size = new Vector2(m_BodySize.x + 0.75f, m_BodySize.y + Footing);
                         m_RigidBody.drag = m_GroundDrag;
                         m_RigidBody.AddForce(groundAxis * movedir * m_GroundSpeed * m_AnimationMovementModifier *
@@ -1346,15 +1346,15 @@ namespace ElroMex
             var ability = m_EquippedAbilities[id];
             if (ability.SpawnOnCast && ability.SpawnObject != null && m_Grounded)
             {
-                int cnt = Random.Range(ability.MinSpawnCount, ability.MaxSpawnCount);
-                for (int i = 0; i < cnt; i++)
+                int spawnCount = Random.Range(ability.MinSpawnCount, ability.MaxSpawnCount);
+                for (int i = 0; i < spawnCount; i++)
                 {
-                    GameObject obj = Instantiate(ability.SpawnObject,
+                    GameObject spawned = Instantiate(ability.SpawnObject,
                         m_Transform.position + new Vector3(
                             Random.Range(-ability.SpawnDistance, ability.SpawnDistance),
                             0), Quaternion.identity);
-                    SpriteRenderer SR = obj.GetComponentInChildren<SpriteRenderer>();
-                    Character character = obj.GetComponentInChildren<Character>();
+                    SpriteRenderer SR = spawned.GetComponentInChildren<SpriteRenderer>();
+                    Character character = spawned.GetComponentInChildren<Character>();
                     if (SR != null)
                         SR.flipX = FlipX;
                     if (character != null)
@@ -1686,7 +1686,7 @@ namespace ElroMex
             uint id = args.GetNext<uint>();
             MainThreadManager.Run(() =>
             {
-                float delta = m_Health;
+                float healthBefore = m_Health;
                 m_Health -= m_ID == CharacterID.MONSTER ? damage / 2f : damage;
                 if (damage > 0)
                 {
@@ -1749,7 +1749,7 @@ namespace ElroMex
                         m_Animator.SetTrigger("die");
                     }
 
-                    if (delta > 0)
+                    if (healthBefore > 0)
                     {
                         gameObject.layer = LayerMask.NameToLayer("NoCollide");
                         CastMoraleEvent(-20, MoraleEventData.CONDITION.NEED_LOS | MoraleEventData.CONDITION.SHARE_TEAM | MoraleEventData.CONDITION.TRIGGER_TEST);
@@ -1758,8 +1758,8 @@ namespace ElroMex
                             GetComponent<CircleCollider2D>();
                         if (blockSneakCollider != null) blockSneakCollider.enabled = false;
 
-                        m_ActiveCharacters.TryGetValue(id, out var info);
-                        var player = info as PlayerController;
+                        m_ActiveCharacters.TryGetValue(id, out var attacker);
+                        var player = attacker as PlayerController;
                         if (player != null)
                             player.CurrentXP = math.clamp(player.CurrentXP + m_BaseXP, 0, player.m_XpToTransform);
                     }
@@ -2201,9 +2201,9 @@ namespace ElroMex
             if (range <= 0) return;
             if (GetEntity(out Entity entity, out EntityManager manager))
             {
-                var newObj = manager.CreateEntity();
+                var eventEntity = manager.CreateEntity();
                 TEAM team = GetEntitySharedData<TeamData>(manager, entity).Value;
-                manager.AddComponentData(newObj, new MoraleEventData {Team = team, Delta = delta, Range = range, Owner = entity, Condition = conditions, Position = (Vector2) Transform.position});
+                manager.AddComponentData(eventEntity, new MoraleEventData {Team = team, Delta = delta, Range = range, Owner = entity, Condition = conditions, Position = (Vector2) Transform.position});
             }
             else Debug.LogWarning(Transform.name + " has no entity and cannot create morale events");
         }
@@ -2213,12 +2213,12 @@ namespace ElroMex
             if (range <= 0) return;
             if (GetEntity(out Entity entity, out EntityManager manager))
             {
-                var newObj = manager.CreateEntity();
+                var eventEntity = manager.CreateEntity();
                 TEAM team = manager.HasComponent<DisguiseData>(entity)
                     ? manager.GetComponentData<DisguiseData>(entity).Team
                     : GetEntitySharedData<TeamData>(manager, entity).Value;
                 LocationData data = GetEntityData<LocationData>(manager, entity);
-                manager.AddComponentData(newObj,
+                manager.AddComponentData(eventEntity,
                     new SoundNotificationData
                     {
                         Target = new TargetData(entity),
@@ -2242,8 +2242,8 @@ namespace ElroMex
         {
             if (!gizmoOnly && GetEntity(out Entity entity, out EntityManager manager))
             {
-                var newObj = manager.CreateEntity();
-                manager.AddComponentData(newObj, data);
+                var eventEntity = manager.CreateEntity();
+                manager.AddComponentData(eventEntity, data);
             }                
         }
         
@@ -2620,10 +2620,10 @@ namespace ElroMex
                 : m_Loadouts[m_CurrentLoadoutIndex].Projectiles[0]);
             int EFFECT_LAYER = IsDisguised ? GetLayerFromTeam(GetEntitySharedData<TeamData>().Value) : m_DefaultLayer;
             m_HitboxManager.DecodeOriginAndDirection(e.intParameter, e.floatParameter, out origin, out direction);
-            Projectile obj = Instantiate(projectile,
+            Projectile firedProjectile = Instantiate(projectile,
                 base.transform.position + (Vector3) (m_Renderer.flipX ? xFlip * origin : origin),
                 Quaternion.identity);
-            obj.Fire(this, m_Renderer.flipX ? xFlip * direction : direction, EFFECT_LAYER);
+            firedProjectile.Fire(this, m_Renderer.flipX ? xFlip * direction : direction, EFFECT_LAYER);
         }
 
         public void EVENT_PROJECTILE_2(AnimationEvent e)
@@ -2634,10 +2634,10 @@ namespace ElroMex
                 : m_Loadouts[m_CurrentLoadoutIndex].Projectiles[1]);
             int EFFECT_LAYER = IsDisguised ? GetLayerFromTeam(GetEntitySharedData<TeamData>().Value) : m_DefaultLayer;
             m_HitboxManager.DecodeOriginAndDirection(e.intParameter, e.floatParameter, out origin, out direction);
-            Projectile obj = Instantiate(projectile,
+            Projectile firedProjectile = Instantiate(projectile,
                 base.transform.position + (Vector3) (m_Renderer.flipX ? xFlip * origin : origin),
                 Quaternion.identity);
-            obj.Fire(this, m_Renderer.flipX ? xFlip * direction : direction, EFFECT_LAYER);
+            firedProjectile.Fire(this, m_Renderer.flipX ? xFlip * direction : direction, EFFECT_LAYER);
         }
 
         public void EVENT_PROJECTILE_3()
