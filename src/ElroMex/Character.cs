@@ -115,7 +115,7 @@ namespace ElroMex
         protected ContactPoint2D[] m_GroundedResults = new ContactPoint2D[4];
         protected Vector2 m_GroundNormal = new Vector2(0, 1);
 
-        protected static uint m_UIDCounter = (uint) 65536;
+        protected static uint m_UIDCounter = 65536;
         protected static Dictionary<uint, Character> m_ActiveCharacters = new Dictionary<uint, Character>(100);
         protected RaycastHit2D[] m_RaycastResults = new RaycastHit2D[1];
         protected RaycastHit2D[] m_LedgecastResults = new RaycastHit2D[1];
@@ -902,7 +902,7 @@ namespace ElroMex
                                 Vector3.MoveTowards(m_Transform.position,
                                     new Vector3(m_Transform.position.x, m_RaycastResults[0].point.y,
                                         m_Transform.position.z),
-                                    (float) 4 * Time.fixedDeltaTime);
+                                    4 * Time.fixedDeltaTime);
                     }
                 }
 
@@ -2340,9 +2340,9 @@ namespace ElroMex
                         }
 
                         if (m_Health - damage <= 0)
-                            EffectSpawner.PlayHitEffect(6, (Vector3) data.Point, SortingOrder + 1, !FlipX);
+                            EffectSpawner.PlayHitEffect(6, data.Point, SortingOrder + 1, !FlipX);
                         else EffectSpawner.PlayHitEffect(m_ID == CharacterID.KNIGHT ? 1 : data.fxID,
-                            (Vector3) data.Point, SortingOrder + 1, !data.TheirHitbox.Owner.FlipX);
+                            data.Point, SortingOrder + 1, !data.TheirHitbox.Owner.FlipX);
                     }
 
                     break;
@@ -2368,7 +2368,7 @@ namespace ElroMex
                                 }
 
                                 EVENT_PLAY_AUDIO(OnHitAudioEvent);
-                                EffectSpawner.PlayHitEffect(5, (Vector3) data.Point, SortingOrder + 1, FlipX);
+                                EffectSpawner.PlayHitEffect(5, data.Point, SortingOrder + 1, FlipX);
                                 OnGuardReceived(data.TheirHitbox.Owner.m_Transform.position, data.Force);
                                 data.TheirHitbox.Owner.OnAttackGuarded();
                             }
@@ -2383,7 +2383,7 @@ namespace ElroMex
                         else
                         {
                             EVENT_PLAY_AUDIO(OnHitAudioEvent);
-                            EffectSpawner.PlayHitEffect(5, (Vector3) data.Point, SortingOrder + 1, FlipX);
+                            EffectSpawner.PlayHitEffect(5, data.Point, SortingOrder + 1, FlipX);
                             if (GuardDamageAbsorption != null &&
                                 (guardedDamage = GuardDamageAbsorption(data.Damage)) > 0)
                             {
