@@ -1538,8 +1538,7 @@ namespace ElroMex
                 }
                 else if (checkflag(thisInput, INPUTFLAG.JUMP) && m_Grounded)
                 {
-                    float currentTime = Time.time;
-                    m_LastActionTime = currentTime;
+                    m_LastActionTime = Time.time;
                     IsClimbing = false;
                     m_Animator.SetTrigger("jump");
                     shout = true;
