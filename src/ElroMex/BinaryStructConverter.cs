@@ -42,9 +42,9 @@ namespace ElroMex {
                 Marshal.StructureToPtr(obj, ptr, false);
 
                 // copy to array
-                byte[] array = new byte[size];
-                Marshal.Copy(ptr, array, 0, size);
-                return array;
+                byte[] bytes = new byte[size];
+                Marshal.Copy(ptr, bytes, 0, size);
+                return bytes;
             }
             finally {
                 if (ptr != IntPtr.Zero)

@@ -83,8 +83,8 @@ namespace ElroMex
 
                 // Footing is clamped to -1..1, scaled by 0.45, then clamped to -0.3..0.45.
                 // Example: footing -1 gives -0.3.
-                var extraScale = (math.clamp(math.clamp(parent.Footing, -1, 1) * 0.45f, -0.3f, 0.45f));
-                m_Transform.position = new Vector3(position.x, m_Result[0].point.y - 0.3f + extraScale, 0f);
+                var footingOffset = (math.clamp(math.clamp(parent.Footing, -1, 1) * 0.45f, -0.3f, 0.45f));
+                m_Transform.position = new Vector3(position.x, m_Result[0].point.y - 0.3f + footingOffset, 0f);
                 m_LastPosition = position;
             }
 
@@ -110,11 +110,11 @@ namespace ElroMex
                 // Scale falls linearly with the gap between the parent (less 1.25) and the shadow.
                 // It is full at 0 and gone at 8 or more, so a gap of 4 gives 0.5. Width is then
                 // scaled by body size.
-                var opacity = new Vector3(Mathf.Clamp01(1 - (Mathf.Abs(p.y - 1.25f - m_Transform.position.y) / 8)), Mathf.Clamp01(1 - (Mathf.Abs(p.y - 1.25f - m_Transform.position.y) / 8)), 1);
+                var scale = new Vector3(Mathf.Clamp01(1 - (Mathf.Abs(p.y - 1.25f - m_Transform.position.y) / 8)), Mathf.Clamp01(1 - (Mathf.Abs(p.y - 1.25f - m_Transform.position.y) / 8)), 1);
 
-                opacity.x *= parent.m_BodySize.x;
+                scale.x *= parent.m_BodySize.x;
 
-                m_Transform.localScale = opacity;
+                m_Transform.localScale = scale;
             }
         }
 

@@ -80,14 +80,14 @@ namespace ElroMex
             // orthographicSize changes, and the rect is then centred again around the camera.
             m_Rect.center = m_Transform.position;
 
-            float v = this.m_Camera.orthographicSize;
+            float orthographicSize = this.m_Camera.orthographicSize;
 
-            if (m_Size == v)
+            if (m_Size == orthographicSize)
                 return m_Rect;
 
-            m_Size = v;
+            m_Size = orthographicSize;
             // For example, size 5 and aspect 16/9 give a 17.78 x 10 rect.
-            m_Rect.size = new Vector2(v * 2f * this.m_Camera.aspect, v * 2f);
+            m_Rect.size = new Vector2(orthographicSize * 2f * this.m_Camera.aspect, orthographicSize * 2f);
             m_Rect.center = m_Transform.position;
 
             return m_Rect;

@@ -67,14 +67,14 @@ namespace ElroMex {
 
         public override void OnTriggerEnter2D(Collider2D collision) {
             // Handle its damage
-            Character c;
-            HitboxFeeder h = collision.GetComponent<HitboxFeeder>();
+            Character target;
+            HitboxFeeder hitbox = collision.GetComponent<HitboxFeeder>();
             // Each character is held only once, and the owner is never caught.
-            if (h != null && h.Type == HitboxManager.HitboxType.HURT && !m_Target.Contains(c = h.Owner) && c != Owner) {
-                m_Target.Add(c);
+            if (hitbox != null && hitbox.Type == HitboxManager.HitboxType.HURT && !m_Target.Contains(target = hitbox.Owner) && target != Owner) {
+                m_Target.Add(target);
 
-                c.IsHeld = true;
-                c.PlaybackSpeed = 0f;
+                target.IsHeld = true;
+                target.PlaybackSpeed = 0f;
             }
         }
 

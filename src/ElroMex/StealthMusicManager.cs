@@ -54,7 +54,7 @@ namespace ElroMex
 
                 if (m_Manager != null)
                 {
-                    float value = 0;
+                    float enemiesChasing = 0;
 
                     // Counts entities whose TargetData points at the player entity. The temp array
                     // must be disposed within the frame.
@@ -64,13 +64,13 @@ namespace ElroMex
                         var entity = entities[i];
                         if (m_Manager.HasComponent<TargetData>(entity))
                         {
-                            if (m_Manager.GetComponentData<TargetData>(entity).Value == m_Entity) value++;
+                            if (m_Manager.GetComponentData<TargetData>(entity).Value == m_Entity) enemiesChasing++;
                         }
                     }
 
                     entities.Dispose();
 
-                    m_Emitter.SetParameter("EnemiesChasing", value);
+                    m_Emitter.SetParameter("EnemiesChasing", enemiesChasing);
                 }
                 else if (m_Player.isActiveAndEnabled) m_Player.GetEntity(out m_Entity, out m_Manager);
             }
