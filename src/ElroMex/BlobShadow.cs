@@ -30,7 +30,7 @@ namespace ElroMex
         /// </summary>
         private Vector2 m_LastPosition = new Vector2(0f, float.PositiveInfinity);
         private Coroutine m_FadeRoutine;
-        private static BlobShadow m_Instance
+        private static BlobShadow m_Prefab
         {
             get;
             set;
@@ -42,12 +42,12 @@ namespace ElroMex
         /// </summary>
         public static BlobShadow Instantiate(Character Parent)
         {
-            if (m_Instance == null)
+            if (m_Prefab == null)
             {
-                m_Instance = Resources.Load<BlobShadow>("BlobShadow");
+                m_Prefab = Resources.Load<BlobShadow>("BlobShadow");
             }
 
-            BlobShadow blobShadow = GameObject.Instantiate(m_Instance);
+            BlobShadow blobShadow = GameObject.Instantiate(m_Prefab);
             blobShadow.parent = Parent;
 
             return blobShadow;

@@ -13,7 +13,7 @@ namespace ElroMex {
         private static int m_GuardHitHash   = Animator.StringToHash("Guard Hit");
 
         private Vector2 m_Direction;
-        private List<Character> m_Target = new List<Character>(8);
+        private List<Character> m_Targets = new List<Character>(8);
 
         public override bool m_UseLateUpdate { get { return false; } }
         public override bool m_UseFixedUpdate { get { return true; } }
@@ -28,10 +28,10 @@ namespace ElroMex {
         /// </summary>
         private void Disable() {
             GetComponent<Collider2D>().enabled = false;
-            for (int i = 0; i < m_Target.Count; ++i) {
-                m_Target[i].IsHeld = false;
-                m_Target[i].PlaybackSpeed = 1f;
-                m_Target[i].SpriteTransform.localPosition = Vector3.zero;
+            for (int i = 0; i < m_Targets.Count; ++i) {
+                m_Targets[i].IsHeld = false;
+                m_Targets[i].PlaybackSpeed = 1f;
+                m_Targets[i].SpriteTransform.localPosition = Vector3.zero;
             }
 
             m_Damage = 0;
@@ -70,8 +70,8 @@ namespace ElroMex {
             Character target;
             HitboxFeeder hitbox = collision.GetComponent<HitboxFeeder>();
             // Each character is held only once, and the owner is never caught.
-            if (hitbox != null && hitbox.Type == HitboxManager.HitboxType.HURT && !m_Target.Contains(target = hitbox.Owner) && target != Owner) {
-                m_Target.Add(target);
+            if (hitbox != null && hitbox.Type == HitboxManager.HitboxType.HURT && !m_Targets.Contains(target = hitbox.Owner) && target != Owner) {
+                m_Targets.Add(target);
 
                 target.IsHeld = true;
                 target.PlaybackSpeed = 0f;
@@ -80,37 +80,37 @@ namespace ElroMex {
 
         public override void FixedUpdateMe() {
             if (m_Damage > 0) {
-                for (int i = 0; i < m_Target.Count; ++i) {
-                    if (m_Target[i].Health > 0) {
+                for (int i = 0; i < m_Targets.Count; ++i) {
+                    if (m_Targets[i].Health > 0) {
                         AnimatorStateInfo state;
-                        if (m_Target[i].GuardDamageAbsorption != null &&
-                            ((state = m_Target[i].CurrentAnimationState()).shortNameHash == m_GuardIdleHash || state.shortNameHash == m_GuardStartHash)) {
+                        if (m_Targets[i].GuardDamageAbsorption != null &&
+                            ((state = m_Targets[i].CurrentAnimationState()).shortNameHash == m_GuardIdleHash || state.shortNameHash == m_GuardStartHash)) {
                             // Damage per step is m_Damage * fixedDeltaTime, e.g. 10 * 0.02 = 0.2.
                             // The push direction passed to the guard is scaled by 300.
-                            float remainDamage = m_Target[i].GuardDamageAbsorption(m_Damage * Time.fixedDeltaTime, m_Direction * 300);
+                            float remainDamage = m_Targets[i].GuardDamageAbsorption(m_Damage * Time.fixedDeltaTime, m_Direction * 300);
                             // Only damage the guard did not absorb is applied, with strength at
                             // least the target's poise, and the guarding target is staggered.
                             if (remainDamage > 0) {
                                 // Deal with overdamage
-                                m_Target[i].OnHitReceived(remainDamage, Mathf.Max(m_Target[i].Poise, m_Strength), default, Owner);
+                                m_Targets[i].OnHitReceived(remainDamage, Mathf.Max(m_Targets[i].Poise, m_Strength), default, Owner);
 
                                 // Stagger 
                                 if (state.shortNameHash == m_GuardStartHash || state.shortNameHash == m_GuardIdleHash || state.shortNameHash == m_GuardHitHash || state.shortNameHash == m_GuardEndHash)
-                                    m_Target[i].Stagger();
+                                    m_Targets[i].Stagger();
                             }
                         }
                         else {
                             // Unguarded targets are held in place while they burn.
-                            m_Target[i].MovementModifier = 0f;
-                            m_Target[i].OnHitReceived(m_Damage * Time.fixedDeltaTime, m_Strength, default, Owner);
+                            m_Targets[i].MovementModifier = 0f;
+                            m_Targets[i].OnHitReceived(m_Damage * Time.fixedDeltaTime, m_Strength, default, Owner);
                         }
 
                         // Shakes the sprite horizontally by up to 3 * 0.03125 = 0.09375 units
                         // either way.
-                        m_Target[i].SpriteTransform.localPosition = new Vector3(Random.Range(-3f, 3f) * 0.03125f, 0f, 0f);
+                        m_Targets[i].SpriteTransform.localPosition = new Vector3(Random.Range(-3f, 3f) * 0.03125f, 0f, 0f);
                         // Push falls with poise, and poise below 1 counts as 1. For example, poise
                         // 5 gives a force of 10.
-                        m_Target[i].RigidBody.AddForce(new Vector2(m_Direction.x, 0f) * 50f / Mathf.Max(1f, m_Target[i].Poise));
+                        m_Targets[i].RigidBody.AddForce(new Vector2(m_Direction.x, 0f) * 50f / Mathf.Max(1f, m_Targets[i].Poise));
                     }
                 }
             }

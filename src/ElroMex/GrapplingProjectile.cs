@@ -17,7 +17,7 @@ namespace ElroMex
         /// <summary>
         /// Starts at the lowest float so the first hit always counts as farther.
         /// </summary>
-        float m_MinDistance = float.MinValue;
+        float m_TargetDistance = float.MinValue;
 
         float m_GrabDistance;
 
@@ -97,9 +97,9 @@ namespace ElroMex
 
                 // Keeps the farthest character touched; the coroutine starts only once, but the
                 // target may change before it runs.
-                if (dist > m_MinDistance) 
+                if (dist > m_TargetDistance) 
                 {
-                    m_MinDistance = dist;
+                    m_TargetDistance = dist;
                     m_Target = otherHitbox.Owner;
 
                     if (m_Coroutine == null) m_Coroutine = StartCoroutine(Yank());
