@@ -21,9 +21,7 @@ namespace ElroMex {
                 Marshal.Copy(bytes, offset, ptr, size);
 
                 // convert to byte[] to T (struct)
-                object o = Marshal.PtrToStructure(ptr, typeof(T));
-
-                return (T)o;
+                return (T)Marshal.PtrToStructure(ptr, typeof(T));
             }
             finally {
                 // The buffer is freed even when the copy or conversion throws.
