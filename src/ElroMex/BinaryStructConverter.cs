@@ -21,9 +21,7 @@ namespace ElroMex {
                 Marshal.Copy(bytes, offset, ptr, size);
 
                 // convert to byte[] to T (struct)
-                object o = Marshal.PtrToStructure(ptr, typeof(T));
-
-                return (T)o;
+                return (T)Marshal.PtrToStructure(ptr, typeof(T));
             }
             finally {
                 // The buffer is freed even when the copy or conversion throws.
@@ -42,9 +40,9 @@ namespace ElroMex {
                 Marshal.StructureToPtr(obj, ptr, false);
 
                 // copy to array
-                byte[] array = new byte[size];
-                Marshal.Copy(ptr, array, 0, size);
-                return array;
+                byte[] bytes = new byte[size];
+                Marshal.Copy(ptr, bytes, 0, size);
+                return bytes;
             }
             finally {
                 if (ptr != IntPtr.Zero)
