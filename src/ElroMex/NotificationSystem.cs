@@ -110,13 +110,13 @@ namespace ElroMex
 						}
 
 						// Spawn  the suspicion icon above NPC.
-						m_NeedTargetGroup.CharacterData[j].SpawnOverhead(10, true);
+						m_NeedTargetGroup.EnemyData[j].SpawnOverhead(10, true);
 
 						// Only the first guard who reacts after the cooldown speaks. The rest
 						// still get the icon and the objective.
 						if (m_LastSpeechPlayedInSeconds == 0)
 						{
-							m_NeedTargetGroup.CharacterData[j].EVENT_PLAY_AUDIO(new FMODAudioEvent.Data()
+							m_NeedTargetGroup.EnemyData[j].EVENT_PLAY_AUDIO(new FMODAudioEvent.Data()
 							{
 								attached = true,
 								eventName = speech
@@ -180,7 +180,7 @@ namespace ElroMex
 			[ReadOnly] public EntityArray Entities;
 			[ReadOnly] public ComponentDataArray<Position> PositionData;
 			[ReadOnly] public SharedComponentDataArray<TeamData> TeamData;
-			[ReadOnly] public ComponentArray<Enemy> CharacterData;
+			[ReadOnly] public ComponentArray<Enemy> EnemyData;
 			[ReadOnly] public SubtractiveComponent<TargetData> filter2;
 			[ReadOnly] public SubtractiveComponent<DeceasedData> filter3;
 		}
