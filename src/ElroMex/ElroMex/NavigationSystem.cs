@@ -299,13 +299,13 @@ namespace ElroMex.ElroMex
         /// </summary>
         private void AssignVisibility()
         {
-            int offset = m_Counter.Throttle,
-                start = m_Counter.ThrottledCount;
+            int throttle = m_Counter.Throttle,
+                slot = m_Counter.ThrottledCount;
             for (int id = 0; id < m_VisibilityGroup.Length; ++id)
             {
                 // Throttled. A character is reassessed only when its entity Index modulo Throttle
                 // equals this frame's slot, and keeps its last value otherwise.
-                if (m_VisibilityGroup.Entities[id].Index % offset != start)
+                if (m_VisibilityGroup.Entities[id].Index % throttle != slot)
                     continue;
 
                 var tile = NavData.GetTile(m_VisibilityGroup.LocationData[id]);
@@ -383,13 +383,13 @@ namespace ElroMex.ElroMex
         /// </summary>
         private void AssignTravelData()
         {
-            int offset = m_Counter.Throttle,
-                start = m_Counter.ThrottledCount;
+            int throttle = m_Counter.Throttle,
+                slot = m_Counter.ThrottledCount;
 
             for (int i = 0; i < m_FollowTargetGroup.Length; ++i)
             {
                 Entity entity = m_FollowTargetGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 Entity target = m_FollowTargetGroup.TargetData[i].Value;
@@ -412,7 +412,7 @@ namespace ElroMex.ElroMex
             for (int i = 0; i < m_FollowObjectiveGroup.Length; ++i)
             {
                 Entity entity = m_FollowObjectiveGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 ObjectiveData objective = m_FollowObjectiveGroup.ObjectiveData[i];
@@ -425,7 +425,7 @@ namespace ElroMex.ElroMex
             for (int i = 0; i < m_FollowLocationGroup.Length; ++i)
             {
                 Entity entity = m_FollowLocationGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 LastKnownTargetLocationData lktl = m_FollowLocationGroup.LKTLData[i];
