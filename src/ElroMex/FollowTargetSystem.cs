@@ -117,7 +117,7 @@ namespace ElroMex
                         int diff = targetTile.x - combatTile.x;
                         // Gives +1 or -1, the step toward the target; diff is never zero here
                         // because the columns differ.
-                        int increment = (int)math.abs(diff) / diff;
+                        int increment = math.abs(diff) / diff;
                         Entity newTarget = targetEntity;
                         // Walks tile by tile from this enemy toward its target, stopping before
                         // the target's own tile, so the first live foe of another team in between

@@ -366,7 +366,7 @@ namespace ElroMex
                                 // Rises above 3 must also be no steeper than a dot of 0.85 with up
                                 // (about 32 degrees from vertical). The exception is a passable
                                 // destination, which allows any angle.
-                                if (count == 0 && (height <= 3 || Vector2.Dot((Vector2)math.normalize(tile2.point - tile.point), Vector2.up) <= (tile2.passable ? 1 : 0.85f)))
+                                if (count == 0 && (height <= 3 || Vector2.Dot(math.normalize(tile2.point - tile.point), Vector2.up) <= (tile2.passable ? 1 : 0.85f)))
                                 {
                                     var dotDown = Vector2.Dot(direction, Vector2.down);
 

@@ -355,7 +355,7 @@ namespace ElroMex
 
             int stride = 5;
 
-            rank.column = (int)math.floor((float)index / (float)stride);
+            rank.column = (int)math.floor((float)index / stride);
 
             if (rank.row == -1)
                 rank.row = index % stride;
@@ -421,7 +421,7 @@ namespace ElroMex
 
             int stride = 2;
 
-            rank.column = (int)math.floor((float)index / (float)stride);
+            rank.column = (int)math.floor((float)index / stride);
 
             if (rank.row == -1)
                 rank.row = index % stride;

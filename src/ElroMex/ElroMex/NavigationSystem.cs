@@ -633,8 +633,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
@@ -690,8 +690,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
@@ -744,8 +744,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
