@@ -186,7 +186,7 @@ namespace ElroMex
                         {
                             origin = origin,
                             point = new Vector2(hit.point.x, hit.point.y),
-                            slope = Vector2.Dot(new Vector2(0, 1), normal) <= 0.975f,
+                            slope = Vector2.Dot(Vector2.up, normal) <= 0.975f,
                             passable = LayerIsPassable(layer)
                         });
                     }

@@ -868,7 +868,7 @@ namespace ElroMex.ElroMex
                     // for the method with value 0 when the drop exceeds two units.
                     if (entryData.method == NavigationDataGenerator.Entry.Method.JUMP)
                         inputData.Value |= INPUTFLAG.JUMP;
-                    else if (entryData.method == 0 && entityPos.y - entryData.destPosition.y > 2f)
+                    else if (entryData.method == NavigationDataGenerator.Entry.Method.FALL && entityPos.y - entryData.destPosition.y > 2f)
                         inputData.Value |= INPUTFLAG.DOWN;
 
                     // The stick eases off within 0.25 units of the destination. For example, 0.1
