@@ -452,9 +452,7 @@ namespace ElroMex
             float dot = Unity.Mathematics.math.dot(a, b);
             float2 aa = Unity.Mathematics.math.pow(a, two);
             float2 bb = Unity.Mathematics.math.pow(b, two);
-            float angle = Unity.Mathematics.math.degrees(Unity.Mathematics.math.acos(dot / (Unity.Mathematics.math.sqrt(aa.x + aa.y) * (Unity.Mathematics.math.sqrt(bb.x + bb.y)))));
-
-            return angle;
+            return Unity.Mathematics.math.degrees(Unity.Mathematics.math.acos(dot / (Unity.Mathematics.math.sqrt(aa.x + aa.y) * (Unity.Mathematics.math.sqrt(bb.x + bb.y)))));
         }
     }
 }

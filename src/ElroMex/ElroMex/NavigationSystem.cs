@@ -451,12 +451,11 @@ namespace ElroMex.ElroMex
                 }
 
                 Enemy entityComponent = m_FollowLocationGroup.EnemyData[i];
-                Entity entityEntity = entity;
                 float2 position = m_FollowLocationGroup.PositionData[i].Value.xy;
                 float2 targetPosition = lktl.Position;
                 LocationData entityLocation = m_FollowLocationGroup.LocationData[i];
 
-                AssignTravelData(entityComponent, entityEntity, position, targetPosition, entityLocation, targetLocation);
+                AssignTravelData(entityComponent, entity, position, targetPosition, entityLocation, targetLocation);
 
             }
         }
