@@ -105,8 +105,7 @@ namespace ElroMex
                     continue;
                 }
 
-                // Despite its name, dir holds the target's position.
-                float2 dir = EntityManager.GetComponentData<Position>(target_entity).Value.xy;
+                float2 targetPos = EntityManager.GetComponentData<Position>(target_entity).Value.xy;
 
                 // Dead enemies still go into the spatial map, keyed by position rounded to whole
                 // units.
@@ -120,7 +119,7 @@ namespace ElroMex
 
                 // Bucket key is (target index, side of target: 1 at or right of it, -1 left, rank
                 // order); the value is the group index and the distance to the target.
-                m_TargetMap.Add(new int3(target_entity.Index, pos.x >= dir.x ? 1 : -1, order), new intfloat(j, math.distance(pos, dir)));
+                m_TargetMap.Add(new int3(target_entity.Index, pos.x >= targetPos.x ? 1 : -1, order), new intfloat(j, math.distance(pos, targetPos)));
 
                 j++;
             }
@@ -289,7 +288,7 @@ namespace ElroMex
         /// Three rows per column; each column adds 1.5 to the offset. Slot 4 gives column 1, row 1:
         /// 0 + 1.5.
         /// </summary>
-        public float Stack3x(int index, int value, float speed, ref RankData rank, RankData prevRank, float offset)
+        public float Stack3x(int index, int groupIndex, float speed, ref RankData rank, RankData prevRank, float offset)
         {
             float side = 0f;
             float stanceOffset = offset;
@@ -334,12 +333,12 @@ namespace ElroMex
             // side is clamped to ±1 here, so row 2 (-1.2) shifts the same as -1: +0.25.
             stanceOffset += (math.clamp(side, -1f, 1f) * -0.25f) + (1.5f * rank.column);
 
-            m_EnemyGroup.EnemyData[value].StanceOffset = stanceOffset;
+            m_EnemyGroup.EnemyData[groupIndex].StanceOffset = stanceOffset;
             // Footing eases toward side by up to |speed| (capped at 1) per frame, kept in [-1.2,
             // 1].
-            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
+            m_EnemyGroup.EnemyData[groupIndex].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[groupIndex].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
             // Footing 1 gives order 5, -1.2 gives 9.
-            m_EnemyGroup.EnemyData[value].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[value].Footing * 2f, -2f, 2f));
+            m_EnemyGroup.EnemyData[groupIndex].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[groupIndex].Footing * 2f, -2f, 2f));
 
             return stanceOffset;
         }
@@ -348,7 +347,7 @@ namespace ElroMex
         /// Five rows per column, each column 3 deep; rows 3 and 4 sit 1.5 further back, half to
         /// each side.
         /// </summary>
-        public float Stack5x(int index, int value, float speed, ref RankData rank, RankData prevRank, float offset)
+        public float Stack5x(int index, int groupIndex, float speed, ref RankData rank, RankData prevRank, float offset)
         {
             float side = 0f;
             float stanceOffset = offset;
@@ -375,7 +374,7 @@ namespace ElroMex
                 }
             }
 
-            float onffset = 0f;
+            float backOffset = 0f;
 
             switch (rank.row)
             {
@@ -392,21 +391,21 @@ namespace ElroMex
                     break;
 
                 case 3:
-                    onffset = 1.5f;
+                    backOffset = 1.5f;
                     side = .51f;
                     break;
 
                 case 4:
-                    onffset = 1.5f;
+                    backOffset = 1.5f;
                     side = -.51f;
                     break;
             }
 
-            stanceOffset += (math.clamp(side, -1f, 1f) * -.25f) + ((5f - 2f) * rank.column) + onffset;
+            stanceOffset += (math.clamp(side, -1f, 1f) * -.25f) + ((5f - 2f) * rank.column) + backOffset;
 
-            m_EnemyGroup.EnemyData[value].StanceOffset = stanceOffset;
-            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
-            m_EnemyGroup.EnemyData[value].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[value].Footing * 2f, -2f, 2f));
+            m_EnemyGroup.EnemyData[groupIndex].StanceOffset = stanceOffset;
+            m_EnemyGroup.EnemyData[groupIndex].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[groupIndex].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
+            m_EnemyGroup.EnemyData[groupIndex].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[groupIndex].Footing * 2f, -2f, 2f));
 
             return stanceOffset;
         }
@@ -414,7 +413,7 @@ namespace ElroMex
         /// <summary>
         /// Two rows per column: row 0 to side -1, row 1 to +1.
         /// </summary>
-        public float Stack2x(int index, int value, float speed, ref RankData rank, RankData prevRank, float offset)
+        public float Stack2x(int index, int groupIndex, float speed, ref RankData rank, RankData prevRank, float offset)
         {
             float side = 0f;
             float stanceOffset = offset;
@@ -451,19 +450,19 @@ namespace ElroMex
 
             stanceOffset += (math.clamp(side, -1f, 1f) * -0.25f) + (1.5f * rank.column);
 
-            m_EnemyGroup.EnemyData[value].StanceOffset = stanceOffset;
-            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
-            m_EnemyGroup.EnemyData[value].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[value].Footing * 2f, -2f, 2f));
+            m_EnemyGroup.EnemyData[groupIndex].StanceOffset = stanceOffset;
+            m_EnemyGroup.EnemyData[groupIndex].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[groupIndex].Footing, side, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
+            m_EnemyGroup.EnemyData[groupIndex].SortingOrder = 7 - (int)math.round(math.clamp(m_EnemyGroup.EnemyData[groupIndex].Footing * 2f, -2f, 2f));
 
             return stanceOffset;
         }
 
-        public void Unstack(int value, float speed)
+        public void Unstack(int groupIndex, float speed)
         {
-            m_EnemyGroup.EnemyData[value].StanceOffset = 0f;
-            m_EnemyGroup.EnemyData[value].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[value].Footing, 0f, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
+            m_EnemyGroup.EnemyData[groupIndex].StanceOffset = 0f;
+            m_EnemyGroup.EnemyData[groupIndex].Footing = math.clamp(Mathf.MoveTowards(m_EnemyGroup.EnemyData[groupIndex].Footing, 0f, math.clamp(math.abs(speed), -1f, 1f)), -1.2f, 1f);
             // Unlike the stack methods, footing is not doubled here, so order only runs 6 to 8.
-            m_EnemyGroup.EnemyData[value].SortingOrder = 7 - (int)math.round(m_EnemyGroup.EnemyData[value].Footing);
+            m_EnemyGroup.EnemyData[groupIndex].SortingOrder = 7 - (int)math.round(m_EnemyGroup.EnemyData[groupIndex].Footing);
         }
 
         private struct intfloat
