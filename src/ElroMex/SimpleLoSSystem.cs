@@ -135,9 +135,9 @@ namespace ElroMex
             Physics2D.queriesHitTriggers = false;
             Physics2D.queriesStartInColliders = false;
 
-            for (int x = 0; x < 3; x++)
+            for (int team = 0; team < 3; team++)
             {
-                m_TargetGroup.SetFilter(new TeamData((TEAM)x));
+                m_TargetGroup.SetFilter(new TeamData((TEAM)team));
 
                 int length = m_TargetGroup.CalculateLength();
                 var targetPosition = m_TargetGroup.GetComponentDataArray<Position>();
@@ -147,7 +147,7 @@ namespace ElroMex
                 
                 for (int i = 0; i < m_BerserkGroup.Length; i++)
                 {
-                    if (x == (int)m_BerserkGroup.TeamData[i].Value) continue;
+                    if (team == (int)m_BerserkGroup.TeamData[i].Value) continue;
                     
                     for (int j = 0; j < length; j++)
                     {
@@ -181,9 +181,9 @@ namespace ElroMex
                     // Throttle 10 and index 23 run when the count is 3.
                     if (currentCount != m_Group.Entities[i].Index % m_Counter.Throttle) continue;
                     // A viewer that has already seen a body does not react to fallen allies again.
-                    if (EntityManager.HasComponent<WitnessedDeadData>(m_Group.Entities[i]) && x == (int)m_Group.TeamData[i].Value) continue;
+                    if (EntityManager.HasComponent<WitnessedDeadData>(m_Group.Entities[i]) && team == (int)m_Group.TeamData[i].Value) continue;
                     
-                    if (x == (int)m_Group.TeamData[i].Value)
+                    if (team == (int)m_Group.TeamData[i].Value)
                     {
                         // go through each character
                         for (int j = 0; j < length; j++)
@@ -194,7 +194,7 @@ namespace ElroMex
 
                             if (visibilityData[j].Value == VISIBILITY.NONE) continue;
                             
-                            float hasHit = TargetInSight(
+                            float sightDistance = TargetInSight(
                                     m_Group.SightData[i],
                                     m_Group.PositionData[i].Value.xy,
                                     targetPosition[j].Value.xy,
@@ -202,7 +202,7 @@ namespace ElroMex
 
                             // Body seen 6 or more units away: walk over to it, be terrified and
                             // alert, unless already engaged.
-                            if (hasHit >= 6)
+                            if (sightDistance >= 6)
                             {
                                 PostUpdateCommands.AddComponent(m_Group.Entities[i], new WitnessedDeadData());
                                 //If they've already seen someone. They are engaged, so no need to dramatics.
@@ -237,7 +237,7 @@ namespace ElroMex
                                 // is skipped.
                                 break;
                             }
-                            else if(hasHit >= 0)
+                            else if(sightDistance >= 0)
                             {
                                 PostUpdateCommands.AddComponent(m_Group.Entities[i], new WitnessedDeadData());
 
@@ -271,14 +271,14 @@ namespace ElroMex
                             if (visibilityData[j].Value == VISIBILITY.NONE) continue;
                             if (characterData[j].health <= 0) continue;
                             // Has this thing gone invisible via disguise?
-                            float hasHit = TargetInSight(
+                            float sightDistance = TargetInSight(
                                     m_Group.SightData[i],
                                     m_Group.PositionData[i].Value.xy,
                                     targetPosition[j].Value.xy,
                                     m_Group.EnemyData[i].FlipX,
                                     visibilityData[j].Value);
 
-                            if (hasHit >= 0)
+                            if (sightDistance >= 0)
                             {
                                 if(EntityManager.HasComponent<DisguiseData>(entities[j]))
                                 {
@@ -312,19 +312,19 @@ namespace ElroMex
                                 if (index >= 0)
                                 {
                                     var target = m_Data[index];
-                                    // hasHit is the distance here, so the nearest visible opponent
+                                    // sightDistance is the distance here, so the nearest visible opponent
                                     // is kept.
-                                    if (hasHit < target.distance)
+                                    if (sightDistance < target.distance)
                                     {
                                         target.targetEntity = entities[j];
-                                        target.distance = hasHit;
+                                        target.distance = sightDistance;
                                         m_Data[index] = target;
                                     }
                                 }
                                 else
                                 {
                                     m_Index.Add(m_Group.Entities[i].Index);
-                                    m_Data.Add(new NewTargetData(m_Group.Entities[i], entities[j], targetPosition[j].Value.xy, hasHit));
+                                    m_Data.Add(new NewTargetData(m_Group.Entities[i], entities[j], targetPosition[j].Value.xy, sightDistance));
                                 }
                             }
                         }
