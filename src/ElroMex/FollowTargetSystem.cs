@@ -92,12 +92,12 @@ namespace ElroMex
                     continue;
                 }
 
-                Position targetPosition = EntityManager.GetComponentData<Position>(targetEntity);
-                float2 currentPosition = targetPosition.Value.xy;
+                Position position = EntityManager.GetComponentData<Position>(targetEntity);
+                float2 targetPosition = position.Value.xy;
                 // The variable is reused; from here it holds this entity's own position, not the
                 // target's.
-                targetPosition = m_CombatGroup.PositionData[i];
-                float2 combatPosition = targetPosition.Value.xy;
+                position = m_CombatGroup.PositionData[i];
+                float2 combatPosition = position.Value.xy;
                 int2 combatTile;
                 int2 targetTile;
 
@@ -108,7 +108,7 @@ namespace ElroMex
                 {
                     TEAM team = m_CombatGroup.TeamData[i].Value;
                     combatTile = (int2)math.round(combatPosition);
-                    targetTile = (int2)math.round(currentPosition);
+                    targetTile = (int2)math.round(targetPosition);
 
                     // Only scans along the row this enemy stands on, so a target on the same
                     // column is never replaced.
@@ -162,37 +162,37 @@ namespace ElroMex
                     }
                 }
 
-                Character thisEnemy;
+                Character targetCharacter;
                 // The target is either a player or another enemy; both expose CombatSize and
                 // Velocity through Character.
                 if (!EntityManager.HasComponent<PlayerController>(targetEntity))
                 {
-                    thisEnemy = EntityManager.GetComponentObject<Enemy>(targetEntity);
+                    targetCharacter = EntityManager.GetComponentObject<Enemy>(targetEntity);
                 }
                 else
                 {
-                    thisEnemy = EntityManager.GetComponentObject<PlayerController>(targetEntity);
+                    targetCharacter = EntityManager.GetComponentObject<PlayerController>(targetEntity);
                 }
 
-                float targetCombatSize = thisEnemy.CombatSize;
+                float targetCombatSize = targetCharacter.CombatSize;
                 JoystickData jd = m_CombatGroup.JoystickData[i];
                 // Desired gap to the target: this enemy's stance offset plus the target's body
                 // size.
                 float attackRange = e.StanceOffset + targetCombatSize;
                 bool canRetreat = e.CanRetreat;
 
-                Vector2 targetVelocity = thisEnemy.Velocity;
+                Vector2 targetVelocity = targetCharacter.Velocity;
                 // Vertical distance counts half, so enemies close in mostly along the ground line.
                 combatPosition.y /= 2f;
-                currentPosition.y /= 2f;
+                targetPosition.y /= 2f;
 
                 // Leads a fast-moving target by one second of its horizontal velocity so the enemy
                 // cuts it off.
                 if (math.abs(targetVelocity.x) > 2f)
-                    currentPosition.x += targetVelocity.x;
+                    targetPosition.x += targetVelocity.x;
 
-                float distance = math.distance(combatPosition, currentPosition); 
-                float flip = currentPosition.x - combatPosition.x > 0 ? 1 : -1;
+                float distance = math.distance(combatPosition, targetPosition); 
+                float flip = targetPosition.x - combatPosition.x > 0 ? 1 : -1;
                 // Stick strength in [-1, 1]; e.g. distance 3.5 with range 2 gives 1 (full push),
                 // distance 1.5 gives -0.5 (back off) only if retreat is allowed, otherwise 0.
                 float range = math.clamp(distance - attackRange,
