@@ -401,23 +401,23 @@ namespace ElroMex
 
             foreach (var ladder in ladders)
             {
-                float2 one, two;
+                float2 topEnd, bottomEnd;
                 Platform platform = null, platform2 = null;
                 Tile tile = null; // Top tile
                 Tile tile2 = null; // Bottom tile
 
                 var offset = ladder.Height / 2f;
-                one = two = ((float3)ladder.transform.position).xy;
-                one.y += offset;
-                two.y -= offset;
+                topEnd = bottomEnd = ((float3)ladder.transform.position).xy;
+                topEnd.y += offset;
+                bottomEnd.y -= offset;
 
                 foreach (Platform pl in m_Platforms)
                 {
                     foreach (Tile ti in pl.tiles)
                     {
                         var npos = (float2)ti.point + new float2(0, TILE_HEIGHT / 2);
-                        var diff = math.abs(npos - one);
-                        var diff2 = math.abs(npos - two);
+                        var diff = math.abs(npos - topEnd);
+                        var diff2 = math.abs(npos - bottomEnd);
 
                         if (tile == null && math.all(diff <= buffer))
                         {
@@ -498,11 +498,11 @@ namespace ElroMex
 
                 foreach (Entry e in search.adjacent)
                 {
-                    var plat = FindPlatform(e, e.platformIdx, goalIdx, history);
-                    if (plat != null)
+                    var arrivingEntry = FindPlatform(e, e.platformIdx, goalIdx, history);
+                    if (arrivingEntry != null)
                     {
                         search.pathTo[goalIdx] = e;
-                        return plat;
+                        return arrivingEntry;
                     }
                 }
             }
