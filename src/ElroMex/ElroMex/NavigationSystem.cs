@@ -299,13 +299,13 @@ namespace ElroMex.ElroMex
         /// </summary>
         private void AssignVisibility()
         {
-            int offset = m_Counter.Throttle,
-                start = m_Counter.ThrottledCount;
+            int throttle = m_Counter.Throttle,
+                slot = m_Counter.ThrottledCount;
             for (int id = 0; id < m_VisibilityGroup.Length; ++id)
             {
                 // Throttled. A character is reassessed only when its entity Index modulo Throttle
                 // equals this frame's slot, and keeps its last value otherwise.
-                if (m_VisibilityGroup.Entities[id].Index % offset != start)
+                if (m_VisibilityGroup.Entities[id].Index % throttle != slot)
                     continue;
 
                 var tile = NavData.GetTile(m_VisibilityGroup.LocationData[id]);
@@ -383,13 +383,13 @@ namespace ElroMex.ElroMex
         /// </summary>
         private void AssignTravelData()
         {
-            int offset = m_Counter.Throttle,
-                start = m_Counter.ThrottledCount;
+            int throttle = m_Counter.Throttle,
+                slot = m_Counter.ThrottledCount;
 
             for (int i = 0; i < m_FollowTargetGroup.Length; ++i)
             {
                 Entity entity = m_FollowTargetGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 Entity target = m_FollowTargetGroup.TargetData[i].Value;
@@ -412,7 +412,7 @@ namespace ElroMex.ElroMex
             for (int i = 0; i < m_FollowObjectiveGroup.Length; ++i)
             {
                 Entity entity = m_FollowObjectiveGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 ObjectiveData objective = m_FollowObjectiveGroup.ObjectiveData[i];
@@ -425,7 +425,7 @@ namespace ElroMex.ElroMex
             for (int i = 0; i < m_FollowLocationGroup.Length; ++i)
             {
                 Entity entity = m_FollowLocationGroup.Entities[i];
-                if (entity.Index % offset != start)
+                if (entity.Index % throttle != slot)
                     continue;
 
                 LastKnownTargetLocationData lktl = m_FollowLocationGroup.LKTLData[i];
@@ -451,12 +451,11 @@ namespace ElroMex.ElroMex
                 }
 
                 Enemy entityComponent = m_FollowLocationGroup.EnemyData[i];
-                Entity entityEntity = entity;
                 float2 position = m_FollowLocationGroup.PositionData[i].Value.xy;
                 float2 targetPosition = lktl.Position;
                 LocationData entityLocation = m_FollowLocationGroup.LocationData[i];
 
-                AssignTravelData(entityComponent, entityEntity, position, targetPosition, entityLocation, targetLocation);
+                AssignTravelData(entityComponent, entity, position, targetPosition, entityLocation, targetLocation);
 
             }
         }
@@ -633,8 +632,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
@@ -690,8 +689,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
@@ -744,8 +743,8 @@ namespace ElroMex.ElroMex
                     {
                         originIdx = travelData.origin.platformId,
                         destIdx = travelData.dest.platformId,
-                        destPosition = (float2)nextTile.point,
-                        originPosition = (float2)tile.point,
+                        destPosition = nextTile.point,
+                        originPosition = tile.point,
                         method = travelData.method
                     });
                 }
@@ -868,7 +867,7 @@ namespace ElroMex.ElroMex
                     // for the method with value 0 when the drop exceeds two units.
                     if (entryData.method == NavigationDataGenerator.Entry.Method.JUMP)
                         inputData.Value |= INPUTFLAG.JUMP;
-                    else if (entryData.method == 0 && entityPos.y - entryData.destPosition.y > 2f)
+                    else if (entryData.method == NavigationDataGenerator.Entry.Method.FALL && entityPos.y - entryData.destPosition.y > 2f)
                         inputData.Value |= INPUTFLAG.DOWN;
 
                     // The stick eases off within 0.25 units of the destination. For example, 0.1
