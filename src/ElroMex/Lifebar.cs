@@ -523,7 +523,7 @@ namespace ElroMex
             if (m_LastXP < controller.CurrentXP)
             {
                 // Upper
-                float target = math.clamp((float)controller.CurrentXP / (float)controller.m_XpToTransform, 0f, 1f);
+                float target = math.clamp((float)controller.CurrentXP / controller.m_XpToTransform, 0f, 1f);
                 float value = math.clamp(XpBar.fillAmount + Time.deltaTime, 0f, target);
                 XpBar.fillAmount = value;
                 Prisoner_Progress.fillAmount = value;
@@ -535,7 +535,7 @@ namespace ElroMex
             else if (m_LastXP > controller.CurrentXP)
             {
                 // Upper
-                float target = math.clamp((float)controller.CurrentXP / (float)controller.m_XpToTransform, 0f, 1f);
+                float target = math.clamp((float)controller.CurrentXP / controller.m_XpToTransform, 0f, 1f);
                 // The fill drains twice as fast as it fills. Ceil keeps m_LastXP at or above the
                 // target until the fill reaches it.
                 float value = math.clamp(XpBar.fillAmount - Time.deltaTime * 2f, target, 1f);

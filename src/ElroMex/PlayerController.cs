@@ -79,7 +79,7 @@ namespace ElroMex
             MusicManager.MusicPower = 10f;
             Invoke("MusicInvoke", 20f);
             // Music rises once XP reaches a third of the transform cost.
-            StartCoroutine(IncreaseMusicInCombat(new WaitUntil(() => (float)CurrentXP / (float)m_XpToTransform >= 0.33f)));
+            StartCoroutine(IncreaseMusicInCombat(new WaitUntil(() => (float)CurrentXP / m_XpToTransform >= 0.33f)));
             StartCoroutine(IncreaseMusicMonster(new WaitUntil(() => m_ID == CharacterID.MONSTER)));
             // The first player binds to "_1" and the second to "_2"; a player enabled again takes
             // the number it left free.
