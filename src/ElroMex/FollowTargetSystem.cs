@@ -195,11 +195,11 @@ namespace ElroMex
                 float flip = targetPosition.x - combatPosition.x > 0 ? 1 : -1;
                 // Stick strength in [-1, 1]; e.g. distance 3.5 with range 2 gives 1 (full push),
                 // distance 1.5 gives -0.5 (back off) only if retreat is allowed, otherwise 0.
-                float range = math.clamp(distance - attackRange,
+                float stickStrength = math.clamp(distance - attackRange,
                     !canRetreat ? 0f : -1f, 
                     1f);
 
-                float moveValue = flip * range;
+                float moveValue = flip * stickStrength;
                 float sign = moveValue > 0 ? 1f : -1f;
 
                 // Shuffling starts once inside combat plus shuffle distance beyond the attack gap,
